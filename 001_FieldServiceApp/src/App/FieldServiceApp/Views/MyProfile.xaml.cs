@@ -1,0 +1,79 @@
+using FieldServiceApp.Helpers;
+using FieldServiceApp.Models;
+using FieldServiceApp.Models.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FieldServiceApp.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MyProfile : ContentView
+    {
+        private int _tabs;
+
+        public MyProfile()
+        {
+            InitializeComponent();
+            BindingContext = new ProfileViewModel();
+        }
+
+        private async System.Threading.Tasks.Task CountDown()
+        {
+            await System.Threading.Tasks.Task.Delay(10000).ConfigureAwait(false);
+            _tabs = 0;
+        }
+
+        private async void ClearDatabase(object sender, System.EventArgs e)
+        {
+            _tabs++;
+
+            if (_tabs == 1)
+            {
+                await CountDown().ConfigureAwait(true);
+            }
+
+            if (_tabs < 5)
+            {
+                return;
+            }
+
+            var vBool = await Application.Current.MainPage.DisplayAlert("Database Reset...",
+                "Are you sure you want to reset the\noff-line database?\nPlease be aware that all local stored data\nwill be lost\nand that a complete new data-set\nwill be downloaded", "YES",
+                "NO");
+
+            _tabs = 0;
+
+            if (!vBool)
+            {
+                return;
+            }
+
+            Models.SelectedObject.Instance = null;
+            StaticData.ActiveUser = null;
+            StaticData.ActiveAuthenticatedUser = null;
+            StaticData.ActiveServiceInfo = null;
+            StaticData.ActiveToken = null;
+
+            StaticData.IsLoggedIn = false;
+
+            Settings.UserName = string.Empty;
+            Settings.CompanyCode = string.Empty;
+            Settings.Password = string.Empty;
+
+            Settings.RememberPassword = false;
+            Settings.AutoLogin = false;
+            Settings.OptIn = false;
+
+            Helpers.Sqlite.SqlClasses.SqlDbBase.Instance.DeleteDb();
+
+            Helpers.Sqlite.SqlClasses.SqlDbBase.Instance = null;
+
+            var vSqlPreSetup = new Helpers.Sqlite.SqlPreSetup();
+
+            vSqlPreSetup.DeleteDb();
+
+            Application.Current.MainPage = new Views.SignIn.Login();
+            RootPageViewModel.Instance = null;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using FieldServiceApp.Helpers.Swagger.Model;
+using FieldServiceApp.Models.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FieldServiceApp.Views.Journal
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Comment : ContentView
+    {
+        public Comment(ReadResponse readResponse, ViewModelBase viewModelBase, string busObRecId)
+        {
+            InitializeComponent();
+            BindingContext = new JournalsViewModel(readResponse, viewModelBase, busObRecId);
+        }
+    }
+}

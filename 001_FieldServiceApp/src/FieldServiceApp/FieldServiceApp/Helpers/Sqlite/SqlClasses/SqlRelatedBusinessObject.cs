@@ -1,0 +1,151 @@
+using System;
+using System.Linq;
+using FieldServiceApp.Helpers.Swagger.Client;
+using FieldServiceApp.Helpers.Swagger.Model;
+using SQLite;
+
+namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
+{
+    public class SqlRelatedBusinessObject
+    {
+        public SqlRelatedBusinessObject()
+        {
+            SqlDbBase.Instance.DatabaseConnection.CreateTable<RelatedBusinessResponse>();
+        }
+
+
+        public int DeleteRelatedBusinessObjectByParentBusObRecId(string parentBusObRecId)
+        {
+            try
+            {
+                return SqlDbBase.Instance.DatabaseConnection.Execute("DELETE FROM RelatedBusinessResponse WHERE ParentBusObRecId=?", parentBusObRecId);
+            }
+            catch (SQLiteException ex)
+            {
+                Display.DisplayMessage("SQL error RelatedBusinessResponse", ex.Message, "OK");
+                return 0;
+            }
+        }
+
+        public int DeleteRelatedBusinessObjectByBusObIdAndParentBusObRecId(string busObId, string parentBusObRecId)
+        {
+            try
+            {
+                return SqlDbBase.Instance.DatabaseConnection.Execute("DELETE FROM RelatedBusinessResponse WHERE BusObId=? AND ParentBusObRecId=?", busObId, parentBusObRecId);
+            }
+            catch (SQLiteException ex)
+            {
+                Display.DisplayMessage("SQL error RelatedBusinessResponse", ex.Message, "OK");
+                return 0;
+            }
+        }
+
+        public TableQuery<RelatedBusinessResponse> GetRelatedBusinessObjectsListByParentBusRecObIAndBusObId(string parentBusObRecId, string busObId)
+        {
+            try
+            {
+                return SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>().Where(x => x.ParentBusObRecId == parentBusObRecId && x.BusObId == busObId);
+            }
+            catch (SQLiteException ex)
+            {
+                Display.DisplayMessage("SQL error RelatedBusinessResponse", ex.Message, "OK");
+                return null;
+            }
+        }
+        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusRecObIAndBusObId(string parentBusObRecId, string busObId)
+        {
+            try
+            {
+                return SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>()
+                    .SingleOrDefault(x => x.ParentBusObRecId == parentBusObRecId && x.BusObId == busObId);
+            }
+            catch (SQLiteException ex)
+            {
+                Display.DisplayMessage("SQL error RelatedBusinessResponse", ex.Message, "OK");
+                return null;
+            }
+        }
+        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusObIdAndParentBusRecObIAndBusObId(string parentBusObId, string parentBusObRecId, string busObRecId)
+        {
+            try
+            {
+                return SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>()
+                    .SingleOrDefault(x => x.ParentBusObId == parentBusObId && x.ParentBusObRecId == parentBusObRecId && x.BusObRecId == busObRecId);
+            }
+            catch (SQLiteException ex)
+            {
+                Display.DisplayMessage("SQL error RelatedBusinessResponse", ex.Message, "OK");
+                return null;
+            }
+        }
+
+
+        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusRecObIAndBusObIdRecId(string parentBusObRecId, string busObRecId)
+        {
+            if (string.IsNullOrEmpty(parentBusObRecId) || string.IsNullOrEmpty(busObRecId))
+            {
+                return null;
+            }
+            try
+            {
+                return SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>()
+                    .SingleOrDefault(x => x.ParentBusObRecId == parentBusObRecId && x.BusObRecId == busObRecId);
+            }
+            catch (SQLiteException ex)
+            {
+                Display.DisplayMessage("SQL error RelatedBusinessResponse", ex.Message, "OK");
+                return null;
+            }
+        }
+
+        public int StoreOrUpdateRelatedBusinessObject(ReadResponse parentReadResponse, ReadResponse childReadResponse)
+        {
+            if (parentReadResponse == null || childReadResponse == null)
+            {
+                return 0;
+            }
+            try
+            {
+                var create = CreateLanneviaRelatedBusinessObjectModel(parentReadResponse, childReadResponse);
+
+                var insertReturn = SqlDbBase.Instance.DatabaseConnection.Update(create);
+                if (insertReturn == 0)
+                {
+                    insertReturn = SqlDbBase.Instance.DatabaseConnection.Insert(create);
+                }
+
+                return insertReturn;
+            }
+            catch (SQLiteException ex)
+            {
+                Display.DisplayMessage("SQL error RelatedBusinessResponse", ex.Message, "OK");
+                return 0;
+            }
+        }
+
+        public static RelatedBusinessResponse CreateLanneviaRelatedBusinessObjectModel(ReadResponse parentReadResponse, ReadResponse childReadResponse)
+        {
+            try
+            {
+                var relatedBusinessResponse = new RelatedBusinessResponse
+                {
+                    Id = parentReadResponse.BusObRecId + ":" + childReadResponse.BusObRecId,
+                    ParentBusObRecId = parentReadResponse.BusObRecId,
+                    ParentBusObPublicId = parentReadResponse.BusObPublicId,
+                    ParentBusObId = parentReadResponse.BusObId,
+                    BusObId = childReadResponse.BusObId,
+                    BusObRecId = childReadResponse.BusObRecId,
+                    BusObPublicId = childReadResponse.BusObPublicId,
+                    Fields = childReadResponse.Fields
+                };
+
+                return relatedBusinessResponse;
+            }
+            catch (Exception ex)
+            {
+                Display.DisplayMessage("SQL error RelatedBusinessResponse", ex.Message, "OK");
+                return null;
+            }
+        }
+    }
+}

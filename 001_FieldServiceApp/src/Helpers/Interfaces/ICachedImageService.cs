@@ -1,0 +1,7 @@
+namespace FieldServiceApp.Helpers.Interfaces
+{
+    public interface ICachedImageService
+    {
+        void RemoveFromCache(string key);
+    }
+}

@@ -1,0 +1,7 @@
+namespace FieldServiceApp.Helpers.Interfaces
+{
+    public interface IFileHelper
+    {
+        string GetLocalFilePath(string filename);
+    }
+}

@@ -1,0 +1,52 @@
+using FieldServiceApp.Helpers.Sqlite.SqlModels;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
+{
+    public class SqlAttachments
+    {
+        public SqlAttachments()
+        {
+            SqlDbBase.Instance.DatabaseConnection.CreateTable<AttachmentsModel>();
+        }
+
+        public static List<AttachmentsModel> GetAllAttachmentsByBusObRecId(string busObRecId)
+        {
+            return SqlDbBase.Instance.DatabaseConnection.Table<AttachmentsModel>().Where(x => x.BusObRecId == busObRecId)
+                .OrderBy(x => x.Id).ToList();
+        }
+
+        public int StoreOrUpdateAttachment(AttachmentsModel lanneviaAttachmentsModel)
+        {
+            var lanneviaInt = SqlDbBase.Instance.DatabaseConnection.Update(lanneviaAttachmentsModel, typeof(AttachmentsModel));
+
+            if (lanneviaInt == 1)
+                return lanneviaInt;
+
+            SqlDbBase.Instance.DatabaseConnection.Insert(lanneviaAttachmentsModel, typeof(AttachmentsModel));
+
+            return lanneviaInt;
+
+        }
+
+        public List<AttachmentsModel> GetAllAttachments()
+        {
+            return SqlDbBase.Instance.DatabaseConnection.Table<AttachmentsModel>().OrderBy(x => x.Id).ToList();
+        }
+
+        public int DeleteAttachment(AttachmentsModel lanneviaAttachmentsModel)
+        {
+            try
+            {
+                return SqlDbBase.Instance.DatabaseConnection.Delete(lanneviaAttachmentsModel);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+                throw;
+            }
+        }
+    }
+}

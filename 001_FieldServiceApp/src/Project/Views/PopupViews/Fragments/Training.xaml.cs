@@ -1,0 +1,73 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FieldServiceApp.Views.PopupViews.Fragments
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Training
+    {
+        private NewTimeSheetEntryViewModel _instance;
+
+        public Training(NewTimeSheetEntryViewModel newTimeSheetEntryViewModel)
+        {
+            InitializeComponent();
+            BindingContext = _instance = newTimeSheetEntryViewModel;
+            TrainingDate.DatePicker.DateSelected += DatePicker_DateSelected;
+            StartTime.HourPicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
+            StartTime.MinutePicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
+            EndTime.HourPicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
+            EndTime.MinutePicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
+            TrainingDate.DatePicker.Date = DateTime.Today;
+            TrainingDate.DatePicker.MinimumDate = DateTime.Today.AddMonths(-3);
+            StartTime.HourPicker.SelectedItem = 12;
+            StartTime.MinutePicker.SelectedItem = "00";
+            EndTime.HourPicker.SelectedItem = 12;
+            EndTime.MinutePicker.SelectedItem = "00";
+            _instance.AutomatedTimesheet.StartTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int) StartTime.HourPicker.SelectedItem, int.Parse(StartTime.MinutePicker.SelectedItem.ToString()), 0);
+            _instance.AutomatedTimesheet.EndTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int) EndTime.HourPicker.SelectedItem, int.Parse(EndTime.MinutePicker.SelectedItem.ToString()), 0);
+            _instance.AutomatedTimesheet.ItemName = "Training";
+            Notes.Editor.TextChanged+= Editor_TextChanged;
+
+        }
+
+        private void Editor_TextChanged(object sender, TextChangedEventArgs e)
+        {
+            _instance.AutomatedTimesheet.Notes = Notes.Editor.Text;
+        }
+
+
+        void Picker_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            try
+            {
+                _instance.AutomatedTimesheet.StartTime = new DateTime(TrainingDate.DatePicker.Date.Year,TrainingDate.DatePicker.Date.Month,TrainingDate.DatePicker.Date.Day, (int) StartTime.HourPicker.SelectedItem, int.Parse(StartTime.MinutePicker.SelectedItem.ToString()), 0);
+                _instance.AutomatedTimesheet.EndTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int)EndTime.HourPicker.SelectedItem, int.Parse(EndTime.MinutePicker.SelectedItem.ToString()), 0);
+                if (_instance.AutomatedTimesheet.EndTime<_instance.AutomatedTimesheet.StartTime)
+                {
+                    EndTime.HourPicker.SelectedItem = StartTime.HourPicker.SelectedItem;
+                    EndTime.MinutePicker.SelectedItem = StartTime.MinutePicker.SelectedItem;
+                }
+
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine(exception);
+                throw;
+            }
+        }
+
+        void DatePicker_DateSelected(object sender, EventArgs e)
+        {
+            try
+            {
+                _instance.AutomatedTimesheet.Date = TrainingDate.DatePicker.Date;
+            }
+            catch (Exception exception)
+            {
+                Console.WriteLine(exception);
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using FieldServiceApp.Helpers.Swagger.Model;
+using FieldServiceApp.Models.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace FieldServiceApp.Views.Journal
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ServiceCallActivity : ContentView
+    {
+        public ServiceCallActivity(ReadResponse readResponse, ViewModelBase viewModelBase , string busObRecId)
+        {
+            InitializeComponent();
+
+            this.BindingContext = new JournalsViewModel(readResponse , viewModelBase , busObRecId);
+        }
+    }
+}

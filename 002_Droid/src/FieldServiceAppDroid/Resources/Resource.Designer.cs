@@ -1,0 +1,41 @@
+#pragma warning disable 1591
+
+namespace FieldServiceApp.Droid
+{
+	public partial class Resource
+	{
+		
+		public partial class Style
+		{
+			
+			static Style()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Style()
+			{
+			}
+		}
+		
+		public class Xml
+		{
+			
+			// aapt resource value: 0x7F070000
+			public const int file_paths = 2131165184;
+			
+			// aapt resource value: 0x7F070001
+			public const int xamarin_essentials_fileprovider_file_paths = 2131165185;
+			
+			static Xml()
+			{
+				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Xml()
+			{
+			}
+		}
+	}
+}
+#pragma warning restore 1591
