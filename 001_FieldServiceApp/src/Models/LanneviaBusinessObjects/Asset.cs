@@ -3,7 +3,6 @@ using FieldServiceApp.Helpers.LanneviaConnector;
 using FieldServiceApp.Helpers.Swagger.Model;
 using FieldServiceApp.Models.ViewModels;
 using FieldServiceApp.Views.PopupViews;
-using FieldServiceApp.Views.SubViews;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,4 @@
 using System;
-using FieldServiceApp.Helpers.Sqlite.SqlModels.BusinessObjects.Minor;
 using FieldServiceApp.Helpers;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;

@@ -179,7 +179,7 @@ namespace FieldServiceApp.Views
             var sortedList = new ObservableCollection<MainScreenItemModel>();
             await Task.Run(() =>
             {
-                foreach (var item in Instance.ItemsListView)
+                foreach (var item in _mainScreenItemModels)
                     if (item.Label1.ToLower().Contains(EntrySearch.SearchText.Text.ToLower()))
                         sortedList.Add(item);
                     else if (item.Label2

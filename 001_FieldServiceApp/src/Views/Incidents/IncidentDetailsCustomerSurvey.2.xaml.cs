@@ -6,7 +6,6 @@ using ImageButton = FieldServiceApp.Controls.ImageButton;
 
 namespace FieldServiceApp.Views.Incidents
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class IncidentDetailsCustomerSurvey : ContentView
     {
         static readonly Color AccentColor = Color.FromHex("#142846");
@@ -14,10 +13,8 @@ namespace FieldServiceApp.Views.Incidents
         static readonly Color LightRowColor = Color.FromHex("#FAFAFA");
         static readonly Color DarkRowColor = Color.FromHex("#EEEEEE");
 
-        public IncidentDetailsCustomerSurvey()
-        {
-            InitializeComponent();
-        }
+        Label Qone, Qtwo, Qtr, Qfour;
+        Image Aaa, Aab, Aac, Aad, Aae, Bba, Bbb, Bbc, Bbd, Bbe, Cca, Ccb, Ccc, Ccd, Cce, Dda, Ddb, Ddc, Ddd, Dde;
 
         private void InitializeComponent()
         {
@@ -202,184 +199,6 @@ namespace FieldServiceApp.Views.Incidents
                 Grid.SetColumn(images[i], i + 1);
                 grid.Children.Add(images[i]);
             }
-        }
-
-        async void Aa(System.Object sender, System.EventArgs e)
-        {
-            Aaa.Source = "Resources.Images.surveys1.png";
-            Aab.Source = "Resources.Images.survey1.png";
-            Aac.Source = "Resources.Images.survey2.png";
-            Aad.Source = "Resources.Images.survey3.png";
-            Aae.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Ab(System.Object sender, System.EventArgs e)
-        {
-            Aaa.Source = "Resources.Images.survey0.png";
-            Aab.Source = "Resources.Images.surveys2.png";
-            Aac.Source = "Resources.Images.survey2.png";
-            Aad.Source = "Resources.Images.survey3.png";
-            Aae.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Ac(System.Object sender, System.EventArgs e)
-        {
-            Aaa.Source = "Resources.Images.survey0.png";
-            Aab.Source = "Resources.Images.survey1.png";
-            Aac.Source = "Resources.Images.surveys3.png";
-            Aad.Source = "Resources.Images.survey3.png";
-            Aae.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Ad(System.Object sender, System.EventArgs e)
-        {
-            Aaa.Source = "Resources.Images.survey0.png";
-            Aab.Source = "Resources.Images.survey1.png";
-            Aac.Source = "Resources.Images.survey2.png";
-            Aad.Source = "Resources.Images.surveys4.png";
-            Aae.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Ae(System.Object sender, System.EventArgs e)
-        {
-            Aaa.Source = "Resources.Images.survey0.png";
-            Aab.Source = "Resources.Images.survey1.png";
-            Aac.Source = "Resources.Images.survey2.png";
-            Aad.Source = "Resources.Images.survey3.png";
-            Aae.Source = "Resources.Images.surveys5.png";
-        }
-
-        async void Ba(System.Object sender, System.EventArgs e)
-        {
-            Bba.Source = "Resources.Images.surveys1.png";
-            Bbb.Source = "Resources.Images.survey1.png";
-            Bbc.Source = "Resources.Images.survey2.png";
-            Bbd.Source = "Resources.Images.survey3.png";
-            Bbe.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Bb(System.Object sender, System.EventArgs e)
-        {
-            Bba.Source = "Resources.Images.survey0.png";
-            Bbb.Source = "Resources.Images.surveys2.png";
-            Bbc.Source = "Resources.Images.survey2.png";
-            Bbd.Source = "Resources.Images.survey3.png";
-            Bbe.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Bc(System.Object sender, System.EventArgs e)
-        {
-            Bba.Source = "Resources.Images.survey0.png";
-            Bbb.Source = "Resources.Images.survey1.png";
-            Bbc.Source = "Resources.Images.surveys3.png";
-            Bbd.Source = "Resources.Images.survey3.png";
-            Bbe.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Bd(System.Object sender, System.EventArgs e)
-        {
-            Bba.Source = "Resources.Images.survey0.png";
-            Bbb.Source = "Resources.Images.survey1.png";
-            Bbc.Source = "Resources.Images.survey2.png";
-            Bbd.Source = "Resources.Images.surveys4.png";
-            Bbe.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Be(System.Object sender, System.EventArgs e)
-        {
-            Bba.Source = "Resources.Images.survey0.png";
-            Bbb.Source = "Resources.Images.survey1.png";
-            Bbc.Source = "Resources.Images.survey2.png";
-            Bbd.Source = "Resources.Images.survey3.png";
-            Bbe.Source = "Resources.Images.surveys5.png";
-        }
-
-        async void Ca(System.Object sender, System.EventArgs e)
-        {
-            Cca.Source = "Resources.Images.surveys1.png";
-            Ccb.Source = "Resources.Images.survey1.png";
-            Ccc.Source = "Resources.Images.survey2.png";
-            Ccd.Source = "Resources.Images.survey3.png";
-            Cce.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Cb(System.Object sender, System.EventArgs e)
-        {
-            Cca.Source = "Resources.Images.survey0.png";
-            Ccb.Source = "Resources.Images.surveys2.png";
-            Ccc.Source = "Resources.Images.survey2.png";
-            Ccd.Source = "Resources.Images.survey3.png";
-            Cce.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Cc(System.Object sender, System.EventArgs e)
-        {
-            Cca.Source = "Resources.Images.survey0.png";
-            Ccb.Source = "Resources.Images.survey1.png";
-            Ccc.Source = "Resources.Images.surveys3.png";
-            Ccd.Source = "Resources.Images.survey3.png";
-            Cce.Source = "Resources.Images.survey4.png";
-        }
-        async void Cd(System.Object sender, System.EventArgs e)
-        {
-            Cca.Source = "Resources.Images.survey0.png";
-            Ccb.Source = "Resources.Images.survey1.png";
-            Ccc.Source = "Resources.Images.survey2.png";
-            Ccd.Source = "Resources.Images.surveys4.png";
-            Cce.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Ce(System.Object sender, System.EventArgs e)
-        {
-            Cca.Source = "Resources.Images.survey0.png";
-            Ccb.Source = "Resources.Images.survey1.png";
-            Ccc.Source = "Resources.Images.survey2.png";
-            Ccd.Source = "Resources.Images.survey3.png";
-            Cce.Source = "Resources.Images.surveys5.png";
-        }
-
-        async void Da(System.Object sender, System.EventArgs e)
-        {
-            Dda.Source = "Resources.Images.surveys1.png";
-            Ddb.Source = "Resources.Images.survey1.png";
-            Ddc.Source = "Resources.Images.survey2.png";
-            Ddd.Source = "Resources.Images.survey3.png";
-            Dde.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Db(System.Object sender, System.EventArgs e)
-        {
-            Dda.Source = "Resources.Images.survey0.png";
-            Ddb.Source = "Resources.Images.surveys2.png";
-            Ddc.Source = "Resources.Images.survey2.png";
-            Ddd.Source = "Resources.Images.survey3.png";
-            Dde.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Dc(System.Object sender, System.EventArgs e)
-        {
-            Dda.Source = "Resources.Images.survey0.png";
-            Ddb.Source = "Resources.Images.survey1.png";
-            Ddc.Source = "Resources.Images.surveys3.png";
-            Ddd.Source = "Resources.Images.survey3.png";
-            Dde.Source = "Resources.Images.survey4.png";
-        }
-
-        async void Dd(System.Object sender, System.EventArgs e)
-        {
-            Dda.Source = "Resources.Images.survey0.png";
-            Ddb.Source = "Resources.Images.survey1.png";
-            Ddc.Source = "Resources.Images.survey2.png";
-            Ddd.Source = "Resources.Images.surveys4.png";
-            Dde.Source = "Resources.Images.survey4.png";
-        }
-        async void De(System.Object sender, System.EventArgs e)
-        {
-            Dda.Source = "Resources.Images.survey0.png";
-            Ddb.Source = "Resources.Images.survey1.png";
-            Ddc.Source = "Resources.Images.survey2.png";
-            Ddd.Source = "Resources.Images.survey3.png";
-            Dde.Source = "Resources.Images.surveys5.png";
         }
     }
 }

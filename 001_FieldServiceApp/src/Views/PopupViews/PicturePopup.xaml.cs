@@ -8,7 +8,7 @@ using FieldServiceApp.Helpers.Sqlite.SqlClasses;
 using FieldServiceApp.Helpers.Sqlite.SqlModels;
 using FieldServiceApp.Helpers.Swagger.Model;
 using FieldServiceApp.Models.Enum;
-using FieldServiceApp.Models.StaticData;
+using static FieldServiceApp.Models.StaticData;
 using FieldServiceApp.Models.ViewModels;
 using Plugin.Media;
 using Plugin.Media.Abstractions;

@@ -12,13 +12,13 @@ using FieldServiceApp.Helpers.Swagger.Model;
 using FieldServiceApp.Models;
 using FieldServiceApp.Models.Enum;
 using FieldServiceApp.Models.ViewModels;
-using FieldServiceApp.Models.XamlEnums;
 using SignaturePad.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Color = Xamarin.Forms.Color;
 using Constants = FieldServiceApp.Models.Constants;
+using Permissions = Xamarin.Essentials.Permissions;
 
 namespace FieldServiceApp.Views.PopupViews
 {
@@ -167,7 +167,7 @@ namespace FieldServiceApp.Views.PopupViews
 
                 // Create current date and set parameters
                 var now = DateTime.Now;
-                var filename = "SIGN_" + _readResponse.BusObPublicId + "_" + now.Year + now.Month + now.Day + now.Hour + now.Minute + now.Second + "_0_.jpg";
+                var filename = "SIGN_" + _readResponse.BusObPublicId + "_" + now.Year + now.Month + now.Day + now.Hour + now.Minute + now.Second + "_0_.png";
                 _readResponse.SetFieldInformation(now.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "Stat_DateTimeSigned", true);
                 _readResponse.SetFieldInformation(Name.Text, "SignName", true);
                 _readResponse.SetFieldInformation(Designation.Text, "SignDesignation", true);

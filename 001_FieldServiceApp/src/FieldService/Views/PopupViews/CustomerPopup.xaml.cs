@@ -134,6 +134,7 @@ namespace FieldServiceApp.Views.PopupViews
             if (!email.Any())
             {
                 Display.DisplayMessage("Attention!", "No mail addresses available", "OK");
+                return;
             }
 
             string jobNo = _readResponse.BusObPublicId + " " + CustomerRef;

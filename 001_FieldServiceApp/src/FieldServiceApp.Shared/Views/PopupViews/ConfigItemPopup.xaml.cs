@@ -6,7 +6,7 @@ using FieldServiceApp.Helpers;
 using FieldServiceApp.Helpers.LanneviaConnector;
 using FieldServiceApp.Helpers.Sqlite.SqlClasses;
 using FieldServiceApp.Helpers.Swagger.Model;
-using FieldServiceApp.Models.StaticData;
+using static FieldServiceApp.Models.StaticData;
 using FieldServiceApp.Models.ViewModels;
 using FieldServiceApp.Views.Assets;
 using Xamarin.Forms;

@@ -5,12 +5,11 @@ using FieldServiceApp.Helpers.Sqlite.SqlClasses;
 using FieldServiceApp.Helpers.Swagger.Model;
 using FieldServiceApp.Models.Journals;
 using FieldServiceApp.Views.Journal;
-using FieldServiceApp.Views.QuickLinks;
 using Xamarin.Forms;
 
 namespace FieldServiceApp.Models.ViewModels
 {
-    public class JournalsViewModel : ViewModelBase
+    public partial class JournalsViewModel : ViewModelBase
     {
         private readonly ReadResponse _parentReadResponse;
         private readonly RelatedBusinessResponse _readResponse;
@@ -67,6 +66,8 @@ namespace FieldServiceApp.Models.ViewModels
 
         public double HeaderFontSize => Device.Idiom != TargetIdiom.Phone ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label));
         public double ImageSize => Device.Idiom != TargetIdiom.Phone ? 35 : 30;
+        public double ColumnFontSize => Device.Idiom != TargetIdiom.Phone ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : 9.0;
+        public bool PhoneVisibility => Device.Idiom != TargetIdiom.Phone;
 
         public bool MarkedAsRead {
             get {

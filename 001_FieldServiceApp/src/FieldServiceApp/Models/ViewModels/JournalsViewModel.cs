@@ -10,7 +10,7 @@ using Xamarin.Forms;
 
 namespace FieldServiceApp.Models.ViewModels
 {
-    public class JournalsViewModel : ViewModelBase, INotifyPropertyChanged
+    public partial class JournalsViewModel : ViewModelBase, INotifyPropertyChanged
     {
         #region COMMANDS
         public Command HandleHistoryToggle
@@ -38,12 +38,6 @@ namespace FieldServiceApp.Models.ViewModels
             {
                 return _deleteFieldCommand;
             }
-        }
-
-        public Command TappedCloseCommand
-        {
-            set;
-            get;
         }
 
         #endregion
@@ -146,44 +140,6 @@ namespace FieldServiceApp.Models.ViewModels
         }
         #endregion
 
-
-        public JournalsViewModel(ReadResponse readResponse, ViewModelBase viewModelBase, string busObRecId)
-        {
-            string readOnlyState = readResponse.ReadList[0]["Foc_ServiceRequest.StatusValue"].ToString();
-
-            if (!IsEditable(readOnlyState))
-                if (!UserGroups.IsUserAdmin(readResponse.ReadList[0], readResponse.GroupRoleNames))
-                {
-                    ReadOnlyMessageVisible = true;
-                }
-
-            HandleHistoryToggle = new Command((recId) =>
-            {
-                ViewModelBase viewModelBase1 = viewModelBase;
-                viewModelBase1.BusyIndicatorJournal = true;
-
-
-                ChangeHistoryLayoutState("Over");
-                ToggleShowHistory();
-                ChangeHistoryLayoutState("Quick");
-
-                viewModelBase1.BusyIndicatorJournal = false;
-            });
-
-            ClosingHistory = new Command(() =>
-            {
-                ToggleShowHistory();
-            });
-
-            var getHistoryResponse = FieldServiceApp.Resources.ApiServices.ServiceRequestApiService.GetHistory(busObRecId, readResponse).Result;
-            JnlFieldDictionary = BuildHistoryList(getHistoryResponse.JnlFieldDictionary);
-            JnlHeaderCollection = JnlFieldDictionary[JnlFieldDictionary.Count - 1].Select(p => new JnlHeader() { Name = p.Key }).ToList();
-
-            TappedCloseCommand = new Command(() =>
-            {
-                ToggleShowHistory();
-            });
-        }
 
         private void ClickToDeleteRecord(string jnlRecId)
         {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using FieldServiceApp.Helpers;
 using FieldServiceApp.Models.MasterPageMenuItems;
-using FieldServiceApp.Views.Login;
 using FFImageLoading.Svg.Forms;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;

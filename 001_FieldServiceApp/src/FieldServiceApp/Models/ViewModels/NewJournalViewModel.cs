@@ -2,8 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using FieldServiceApp.Helpers;
-using FieldServiceApp.Helpers.Asyncs;
-using FieldServiceApp.Helpers.Extensions;
 using FieldServiceApp.Helpers.Sqlite.SqlClasses;
 using FieldServiceApp.Helpers.Swagger.Model;
 using FieldServiceApp.Views.Journal;

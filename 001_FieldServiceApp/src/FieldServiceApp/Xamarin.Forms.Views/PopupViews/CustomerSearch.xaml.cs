@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace FieldServiceApp.Views.PopupViews
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerSearch : ContentView
     {
         private class Customer
@@ -50,26 +49,6 @@ namespace FieldServiceApp.Views.PopupViews
                     Email = readResponse.ReadFieldInformation("Email")
                 };
             }
-        }
-
-        public CustomerSearch()
-        {
-            InitializeComponent();
-
-            GetCustomerTypes();
-        }
-
-        private void SearchOperation()
-        {
-            _page = 0;
-            GetCustomers();
-            ExecutePage();
-        }
-
-        private void GetCustomerTypes()
-        {
-            CustomerTypePicker.ItemsSource = LanneviaConfiguration.LookupService.GetBusinessObjectTypes();
-            CustomerTypePicker.SelectedIndex = 0;
         }
     }
 }

@@ -59,9 +59,9 @@ namespace FieldServiceApp.Views.PopupViews
             }
             finally
             {
+                SetActivityIndicator(false, string.Empty);
                 Models.ViewModels.RootPageViewModel.Instance.PopupScreen = null;
                 Models.ViewModels.RootPageViewModel.Instance.PopupVisible = false;
-                SetActivityIndicator(false, string.Empty);
             }
         }
 

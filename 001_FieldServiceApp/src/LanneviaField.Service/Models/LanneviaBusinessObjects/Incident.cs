@@ -12,7 +12,7 @@ using FieldServiceApp.Helpers.Sqlite.SqlModels;
 using FieldServiceApp.Helpers.Sqlite.SqlModels.BusinessObjects.Lookup;
 using FieldServiceApp.Models.LanneviaBusinessObjects.RelatedItems;
 using FieldServiceApp.Models.ViewModels;
-using FieldServiceApp.Views.MainScreen;
+using static FieldServiceApp.Views.MainScreen;
 using FieldServiceApp.Helpers.Swagger.Model;
 
 namespace FieldServiceApp.Models.LanneviaBusinessObjects

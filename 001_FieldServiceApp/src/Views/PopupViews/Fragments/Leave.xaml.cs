@@ -1,4 +1,3 @@
-using FieldServiceApp.ViewModels;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FieldServiceApp.Helpers.Database.SetupHelpers;
 using FieldServiceApp.Helpers.Sqlite.SqlClasses;
 using FieldServiceApp.Helpers.Sqlite.SqlModels.BusinessObjects;
 using FieldServiceApp.Helpers.Swagger.Client;

@@ -11,7 +11,7 @@ using FieldServiceApp.Helpers.Sqlite.SqlModels.BusinessObjects.Lookup;
 using FieldServiceApp.Models;
 using FieldServiceApp.Models.Enum;
 using FieldServiceApp.Models.Journals;
-using FieldServiceApp.Models.StaticData;
+using static FieldServiceApp.Models.StaticData;
 using FieldServiceApp.Models.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -120,10 +120,9 @@ namespace FieldServiceApp.Views.Journal
                         {
                             bo = new Helpers.Swagger.Model.ReadResponse()
                             {
-                                BusObId = _instance.ReadResponse.BusObId,
+                                BusObId = _instance.Journal.BusObId,
                                 BusObRecId = Guid.NewGuid().ToString(),
-                                Fields = new SqlTemplateResponse().GetTemplateResponseByBusObId(_instance.ReadResponse.BusObId)
-                                    .Fields
+                                Fields = _instance.Journal.Fields
                             };
                         }
                         else

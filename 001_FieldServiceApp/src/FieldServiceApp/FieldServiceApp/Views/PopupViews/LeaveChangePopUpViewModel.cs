@@ -42,8 +42,11 @@ namespace FieldServiceApp.Views.PopupViews
                 OnPropertyChanged(nameof(FullDay));
                 OnPropertyChanged(nameof(DayPart));
                 OnPropertyChanged(nameof(DayPartEnabled));
+                OnPropertyChanged(nameof(HalfDay));
             }
         }
+
+        public bool HalfDay => FullDay;
 
         public bool DayPart
         {

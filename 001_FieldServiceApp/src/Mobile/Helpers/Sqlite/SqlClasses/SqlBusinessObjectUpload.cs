@@ -44,7 +44,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
         {
             if (businessObjectUploadModel == null)
                 return 0;
-            return SqlDbBase.Instance.DatabaseConnection.Insert(businessObjectUploadModel, typeof(BusinessObjectUploadModel));
+            return SqlDbBase.Instance.DatabaseConnection.Update(businessObjectUploadModel, typeof(BusinessObjectUploadModel));
         }
 
         public int DeleteBusinessObjectUploads(BusinessObjectUploadModel businessObjectUploadModel)

@@ -40,8 +40,8 @@ namespace FieldServiceApp.Helpers.Database
             foreach (var item in uploads)
             {
                 item.BusObRecId = uploadResult.BusObRecId;
-                item.ParentBusObPublicId = uploadResult.BusObPublicId;
-                new SqlBusinessObjectUpload().UpdateBusinessObjectUploads(item);
+                item.BusObPublicId = uploadResult.BusObPublicId;
+                new SqlRelatedBusinessObjectUpload().UpdateRelatedBusinessObjectUploads(item);
             }
         }
 

@@ -238,7 +238,7 @@ namespace FieldServiceApp.Helpers.Database
                     {
                         var detected = DateTime.TryParse(
                             item.Fields
-                                .SingleOrDefault(x => x.Name == nameof(Idea.LastModDateTime))?.Value,
+                                .SingleOrDefault(x => x.Name == nameof(AutomatedTimesheet.LastModDateTime))?.Value,
                             CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture),
                             DateTimeStyles.RoundtripKind,
                             out var timestamp);

@@ -26,7 +26,7 @@ namespace FieldServiceApp.Helpers.LanneviaConnector
             if (!businessObjectApi.Configuration.DefaultHeader.Any() ||
                 serviceTokenResponse == ServiceTokenStatus.Renewed)
             {
-                businessObjectApi.Configuration.AddDefaultHeader(nameof(Authorization),
+                businessObjectApi.Configuration.AddDefaultHeader("Authorization",
                     "Bearer " + StaticData.ActiveToken.AccessToken);
             }
 

@@ -38,14 +38,14 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
         public List<RelatedBusinessObjectUploadModel> GeRelatedBusinessObjectUploadsByRecId(string busObRecId)
         {
             return SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessObjectUploadModel>()
-                .Where(x => x.BusObRecId != busObRecId)
+                .Where(x => x.BusObRecId == busObRecId)
                 .OrderBy(x => x.Id)
                 .ToList();
         }
         public List<RelatedBusinessObjectUploadModel> GeRelatedBusinessObjectUploadsByParentRecId(string parentBusObRecId)
         {
             return SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessObjectUploadModel>()
-                .Where(x => x.ParentBusObRecId != parentBusObRecId)
+                .Where(x => x.ParentBusObRecId == parentBusObRecId)
                 .OrderBy(x => x.Id)
                 .ToList();
         }

@@ -11,7 +11,8 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
     {
         public List<Team> GetAllLanneviaTeams(TeamType teamType)
         {
-            return SqlDbBase.Instance.DatabaseConnection.Table<Team>().Where(x => x.Type == teamType.ToString()).ToList();
+            var type = teamType.ToString();
+            return SqlDbBase.Instance.DatabaseConnection.Table<Team>().Where(x => x.Type == type).ToList();
         }
         public Team GetLanneviaTeamByTeamId(string teamId)
         {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace FieldServiceApp.Helpers.Sqlite.SqlModels.BusinessObjects.Lookup
 {

@@ -1,0 +1,11 @@
+namespace FieldServiceApp.Models.Enum
+{
+    /// <summary>
+    /// The kinds of Lannevia login id.
+    /// </summary>
+    public enum AuthModes
+    {
+        Internal,
+        Windows
+    }
+}

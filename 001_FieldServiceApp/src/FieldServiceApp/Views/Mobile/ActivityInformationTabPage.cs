@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace FieldServiceApp.Views.Mobile
+{
+    /// <summary>
+    /// Shell with tabs drawn without the navigation bar (Android ActivityInformationTabPageRenderer).
+    /// </summary>
+    public class ActivityInformationTabPage : Shell
+    {
+    }
+}

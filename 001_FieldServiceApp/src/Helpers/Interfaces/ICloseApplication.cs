@@ -1,0 +1,7 @@
+namespace FieldServiceApp.Helpers.Interfaces
+{
+    public interface ICloseApplication
+    {
+        void CloseApp();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Net;
+
+namespace FieldServiceApp.Helpers.Interfaces
+{
+    public interface IIpAddress
+    {
+        IPAddress GetIpAddress();
+    }
+}

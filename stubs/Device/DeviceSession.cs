@@ -1,0 +1,269 @@
+// Stand-in for the Android device: starts the MainLauncher activity, then plays the screen and the finger.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace FieldServiceApp.Device
+{
+    /// <summary>
+    /// One run of the app on the stand-in device: <see cref="Start"/> creates the activity and calls OnCreate,
+    /// <see cref="Execute"/> runs one command and returns the screen as text.
+    /// </summary>
+    public class DeviceSession
+    {
+        object _activity;
+
+        #region Start
+        public string Start()
+        {
+            var assembly = typeof(FieldServiceApp.Droid.MainActivity).Assembly;
+            var launcher = assembly.GetTypes().First(t => t.GetCustomAttributes().Any(a => a.GetType().Name == "ActivityAttribute"
+                                                                                       && Equals(a.GetType().GetProperty("MainLauncher")?.GetValue(a), true)));
+            DeviceHost.RunOnUi(() =>
+            {
+                _activity = Activator.CreateInstance(launcher);
+                ((Android.App.Activity)_activity).PerformCreate(null);
+            });
+            return Screen();
+        }
+        #endregion
+
+        #region Commands
+        public string Execute(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0) return Screen();
+            var space = line.IndexOf(' ');
+            var verb = space < 0 ? line : line.Substring(0, space);
+            var rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
+            string Arg(out string tail)
+            {
+                var s = rest.IndexOf(' ');
+                tail = s < 0 ? string.Empty : rest.Substring(s + 1);
+                return s < 0 ? rest : rest.Substring(0, s);
+            }
+            string error = null;
+            DeviceHost.RunOnUi(() =>
+            {
+                try
+                {
+                    switch (verb)
+                    {
+                        case "show": break;
+                        case "tap": Tap(Find(rest)); break;
+                        case "type": { var name = Arg(out var text); Find(name).GetType().GetProperty("Text")!.SetValue(Find(name), text); break; }
+                        case "pick": { var name = Arg(out var text); Pick((Picker)Find(name), text); break; }
+                        case "select": { var name = Arg(out var text); Select((ListView)Find(name), text); break; }
+                        case "toggle": Toggle(Find(rest)); break;
+                        case "date": { var name = Arg(out var text); ((DatePicker)Find(name)).Date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture); break; }
+                        case "swipe": { var name = Arg(out var dir); Swipe(Find(name), dir); break; }
+                        case "answer":
+                            var dialog = DeviceHost.Dialogs.FirstOrDefault() ?? throw new InvalidOperationException("no dialog is open");
+                            if (!dialog.Answer(rest)) throw new InvalidOperationException("no such answer: " + rest);
+                            break;
+                        case "back": ((Android.App.Activity)_activity).OnBackPressed(); break;
+                        default: DeviceHooks.Run(verb, rest); break;
+                    }
+                }
+                catch (Exception e)
+                {
+                    while (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
+                    error = e.Message;
+                }
+            });
+            return (error == null ? string.Empty : "! " + error + Environment.NewLine) + Screen();
+        }
+
+        void Tap(Element element)
+        {
+            switch (element)
+            {
+                case Button button: button.SendClicked(); return;
+                case ImageButton imageButton: imageButton.SendClicked(); return;
+            }
+            // The element itself or what it holds, then what holds it
+            var tap = Descendants(element).Select(e => (e, t: Taps(e).FirstOrDefault())).FirstOrDefault(x => x.t != null);
+            if (tap.t == null)
+                for (var parent = element.Parent; parent != null && tap.t == null; parent = parent.Parent)
+                    tap = (parent, Taps(parent).FirstOrDefault());
+            if (tap.t == null)
+            {
+                // project controls raise their own tap events
+                var send = element.GetType().GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+                if (send == null) throw new InvalidOperationException("nothing to tap on " + Describe(element));
+                send.Invoke(element, null);
+                return;
+            }
+            tap.t.SendTapped((View)tap.e);
+        }
+
+        static IEnumerable<TapGestureRecognizer> Taps(Element e) =>
+            e is View v ? v.GestureRecognizers.OfType<TapGestureRecognizer>() : Enumerable.Empty<TapGestureRecognizer>();
+
+        static void Pick(Picker picker, string text)
+        {
+            var items = picker.Items.ToList();
+            var index = items.FindIndex(i => string.Equals(i, text, StringComparison.OrdinalIgnoreCase));
+            if (index < 0) throw new InvalidOperationException("no item " + text + " in " + string.Join(", ", items));
+            picker.SelectedIndex = index;
+        }
+
+        static void Select(ListView list, string text)
+        {
+            var rows = Rows(list).ToList();
+            var row = int.TryParse(text, out var i) && i >= 0 && i < rows.Count ? rows[i]
+                : rows.FirstOrDefault(r => Texts(r.cell).Any(t => t.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
+            if (row.cell == null) throw new InvalidOperationException("no row " + text);
+            list.SelectedItem = row.item;
+            list.GetType().GetMethod("NotifyRowTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, new[] { typeof(object) })?.Invoke(list, new[] { row.item });
+        }
+
+        static void Toggle(Element element)
+        {
+            switch (element)
+            {
+                case Switch s: s.IsToggled = !s.IsToggled; return;
+                case Xamarin.Forms.CheckBox c: c.IsChecked = !c.IsChecked; return;
+            }
+            var property = element.GetType().GetProperty("IsChecked") ?? throw new InvalidOperationException("cannot toggle " + Describe(element));
+            property.SetValue(element, !(bool)property.GetValue(element)!);
+        }
+
+        static void Swipe(Element element, string direction)
+        {
+            var dir = direction.Equals("left", StringComparison.OrdinalIgnoreCase) ? SwipeDirection.Left : SwipeDirection.Right;
+            foreach (var e in Descendants(element).Concat(Ancestors(element)))
+                if (e is View v)
+                    foreach (var swipe in v.GestureRecognizers.OfType<SwipeGestureRecognizer>().Where(g => (g.Direction & dir) != 0))
+                    {
+                        swipe.SendSwiped(v, dir);
+                        return;
+                    }
+            throw new InvalidOperationException("nothing to swipe on " + Describe(element));
+        }
+        #endregion
+
+        #region Finding
+        /// <summary>The visible element with this x:Name, else the first whose text is this.</summary>
+        Element Find(string nameOrText)
+        {
+            var visible = Roots().SelectMany(Descendants).ToList();
+            return visible.FirstOrDefault(e => e.StyleId == nameOrText)
+                   ?? visible.FirstOrDefault(e => Own(e).Any(t => string.Equals(t, nameOrText, StringComparison.OrdinalIgnoreCase)))
+                   ?? visible.FirstOrDefault(e => e is not Layout && Own(e).Any(t => t != null && t.IndexOf(nameOrText, StringComparison.OrdinalIgnoreCase) >= 0))
+                   ?? throw new InvalidOperationException("not on screen: " + nameOrText);
+        }
+
+        /// <summary>What is shown: popups over the page, the side menu when open, else the page.</summary>
+        static IEnumerable<Element> Roots()
+        {
+            var popups = DeviceHooks.Popups().ToList();
+            if (popups.Count > 0) return new[] { popups.Last() };
+            var page = Application.Current?.MainPage;
+            return page == null ? Enumerable.Empty<Element>() : new Element[] { page };
+        }
+
+        static IEnumerable<Element> Descendants(Element root)
+        {
+            if (root is VisualElement ve && !ve.IsVisible) yield break;
+            yield return root;
+            foreach (var child in Children(root))
+                foreach (var d in Descendants(child))
+                    yield return d;
+        }
+
+        static IEnumerable<Element> Ancestors(Element e)
+        {
+            for (var p = e.Parent; p != null; p = p.Parent) yield return p;
+        }
+
+        static IEnumerable<Element> Children(Element e)
+        {
+            switch (e)
+            {
+                case MasterDetailPage md:
+                    return md.IsPresented ? new Element[] { md.Master } : new Element[] { md.Detail };
+                case NavigationPage nav:
+                    return nav.CurrentPage == null ? Enumerable.Empty<Element>() : new Element[] { nav.CurrentPage };
+                case ListView list:
+                    return Rows(list).Select(r => (Element)r.cell);
+            }
+            return VisualTree.GetChildren(e);
+        }
+
+        static IEnumerable<(object item, Element cell)> Rows(ListView list) =>
+            VisualTree.GetChildren(list).Select(c => (c.BindingContext, c));
+        #endregion
+
+        #region Screen
+        /// <summary>Lets the app settle, then prints the page, popups and open dialogs.</summary>
+        public string Screen()
+        {
+            DeviceHost.WaitIdle();
+            var sb = new StringBuilder();
+            DeviceHost.RunOnUi(() =>
+            {
+                foreach (var root in Roots())
+                    Print(root, 0, sb);
+                foreach (var d in DeviceHost.Dialogs)
+                    sb.AppendLine($"[{d.Kind}] {d.Title}: {d.Message} ({string.Join(" | ", d.Buttons)})");
+            });
+            return sb.ToString();
+        }
+
+        static void Print(Element e, int depth, StringBuilder sb)
+        {
+            if (e is VisualElement ve && !ve.IsVisible) return;
+            var texts = Own(e).Where(t => !string.IsNullOrEmpty(t)).ToList();
+            var named = !string.IsNullOrEmpty(e.StyleId);
+            var show = named || texts.Count > 0 || e is Page || e is ListView || e is Cell;
+            if (show)
+            {
+                sb.Append(new string(' ', depth * 2)).Append(e.GetType().Name);
+                if (named) sb.Append(" #").Append(e.StyleId);
+                if (texts.Count > 0) sb.Append(" \"").Append(string.Join("\" \"", texts)).Append('"');
+                sb.AppendLine();
+            }
+            foreach (var child in Children(e))
+                Print(child, show ? depth + 1 : depth, sb);
+        }
+
+        static IEnumerable<string> Texts(Element e) => Descendants(e).SelectMany(Own).Where(t => !string.IsNullOrEmpty(t));
+
+        /// <summary>The text, value or state that a person sees on the element itself.</summary>
+        static IEnumerable<string> Own(Element e)
+        {
+            switch (e)
+            {
+                case Page p: yield return p.Title; yield break;
+                case Entry entry:
+                    yield return string.IsNullOrEmpty(entry.Text) ? "(" + entry.Placeholder + ")" : entry.IsPassword ? new string('*', entry.Text.Length) : entry.Text;
+                    yield break;
+                case Editor editor: yield return string.IsNullOrEmpty(editor.Text) ? "(" + editor.Placeholder + ")" : editor.Text; yield break;
+                case Picker picker: yield return (picker.Title ?? "") + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "-"); yield break;
+                case DatePicker date: yield return date.Date.ToString("yyyy-MM-dd"); yield break;
+                case Switch s: yield return s.IsToggled ? "[on]" : "[off]"; yield break;
+                case Xamarin.Forms.CheckBox c: yield return c.IsChecked ? "[x]" : "[ ]"; yield break;
+                case Button b: yield return b.Text; yield break;
+            }
+            var type = e.GetType();
+            foreach (var name in new[] { "Text", "Title" })
+                if (type.GetProperty(name)?.GetValue(e) is string s && !(e is Layout))
+                {
+                    yield return s;
+                    yield break;
+                }
+            if (type.GetProperty("IsChecked")?.GetValue(e) is bool check) yield return check ? "[x]" : "[ ]";
+        }
+
+        static string Describe(Element e) => e.GetType().Name + (string.IsNullOrEmpty(e.StyleId) ? "" : " #" + e.StyleId);
+        #endregion
+    }
+}

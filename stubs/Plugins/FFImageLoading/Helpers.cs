@@ -1,0 +1,8 @@
+// Stand-in for FFImageLoading: the FFImageLoading.Helpers namespace (LanneviaUpload imports it)
+namespace FFImageLoading.Helpers
+{
+    public interface IMiniLogger
+    {
+        void Debug(string message);
+    }
+}
