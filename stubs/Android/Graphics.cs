@@ -21,7 +21,7 @@ namespace Android.Graphics
 
     public static class PorterDuff
     {
-        public enum Mode { Clear, Src, Dst, SrcOver, DstOver, SrcIn, DstIn, SrcOut, DstOut, SrcAtop, DstAtop, Xor, Darken, Lighten, Multiply, Screen, Add, Overlay }
+        public enum Mode { Clear, Src, Dst, SrcOver, SrcIn, SrcAtop, Multiply }
     }
 
     public class Paint

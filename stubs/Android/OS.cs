@@ -6,7 +6,7 @@ namespace Android.OS
 {
     public class Bundle { }
 
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29 }
+    public enum BuildVersionCodes { Lollipop = 21, O = 26, Q = 29 }
 
     public static class Build
     {

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -91,8 +92,8 @@ namespace FieldServiceApp.Device
             // The element itself or what it holds, then what holds it
             var tap = Descendants(element).Select(e => (e, t: Taps(e).FirstOrDefault())).FirstOrDefault(x => x.t != null);
             if (tap.t == null)
-                for (var parent = element.Parent; parent != null && tap.t == null; parent = parent.Parent)
-                    tap = (parent, Taps(parent).FirstOrDefault());
+                foreach (var parent in Ancestors(element))
+                    if ((tap = (parent, Taps(parent).FirstOrDefault())).t != null) break;
             if (tap.t == null)
             {
                 // project controls raise their own tap events
@@ -156,6 +157,7 @@ namespace FieldServiceApp.Device
         {
             var visible = Roots().SelectMany(Descendants).ToList();
             return visible.FirstOrDefault(e => e.StyleId == nameOrText)
+                   ?? visible.FirstOrDefault(e => Own(e).Any(t => t == nameOrText))
                    ?? visible.FirstOrDefault(e => Own(e).Any(t => string.Equals(t, nameOrText, StringComparison.OrdinalIgnoreCase)))
                    ?? visible.FirstOrDefault(e => e is not Layout && Own(e).Any(t => t != null && t.IndexOf(nameOrText, StringComparison.OrdinalIgnoreCase) >= 0))
                    ?? throw new InvalidOperationException("not on screen: " + nameOrText);
@@ -179,9 +181,21 @@ namespace FieldServiceApp.Device
                     yield return d;
         }
 
+        /// <summary>What holds the element on screen, nearest first.</summary>
         static IEnumerable<Element> Ancestors(Element e)
         {
-            for (var p = e.Parent; p != null; p = p.Parent) yield return p;
+            List<Element> Path(Element from)
+            {
+                if (from == e) return new List<Element>();
+                foreach (var child in Children(from))
+                    if (Path(child) is { } path)
+                    {
+                        path.Add(from);
+                        return path;
+                    }
+                return null;
+            }
+            return Roots().Select(Path).FirstOrDefault(p => p != null) ?? new List<Element>();
         }
 
         static IEnumerable<Element> Children(Element e)
@@ -206,7 +220,7 @@ namespace FieldServiceApp.Device
         /// <summary>Lets the app settle, then prints the page, popups and open dialogs.</summary>
         public string Screen()
         {
-            DeviceHost.WaitIdle();
+            Settle();
             var sb = new StringBuilder();
             DeviceHost.RunOnUi(() =>
             {
@@ -216,6 +230,22 @@ namespace FieldServiceApp.Device
                     sb.AppendLine($"[{d.Kind}] {d.Title}: {d.Message} ({string.Join(" | ", d.Buttons)})");
             });
             return sb.ToString();
+        }
+
+        /// <summary>Waits until the UI thread is idle and no background work runs (a call in progress keeps a worker busy).</summary>
+        static void Settle()
+        {
+            var deadline = DateTime.UtcNow.AddMinutes(3);
+            var quietSince = DateTime.UtcNow;
+            while (DateTime.UtcNow < deadline)
+            {
+                DeviceHost.WaitIdle(100);
+                ThreadPool.GetAvailableThreads(out var available, out _);
+                ThreadPool.GetMaxThreads(out var max, out _);
+                if (max - available > 0 || ThreadPool.PendingWorkItemCount > 0) quietSince = DateTime.UtcNow;
+                else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(500)) return;
+                Thread.Sleep(50);
+            }
         }
 
         static void Print(Element e, int depth, StringBuilder sb)

@@ -67,11 +67,6 @@ public sealed class BindableProperty
         CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
         => new BindablePropertyKey(new BindableProperty(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator, true));
 
-    public static BindablePropertyKey CreateAttachedReadOnly(string propertyName, Type returnType, Type declaringType, object defaultValue, BindingMode defaultBindingMode = BindingMode.OneWayToSource,
-        ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-        CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-        => CreateReadOnly(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator);
-
     /// <summary>Shorthand used by the stand-in's own controls.</summary>
     internal static BindableProperty C<TOwner, T>(string name, T defaultValue = default, BindingMode mode = BindingMode.OneWay, BindingPropertyChangedDelegate changed = null, CoerceValueDelegate coerce = null)
         => Create(name, typeof(T), typeof(TOwner), defaultValue, mode, propertyChanged: changed, coerceValue: coerce);

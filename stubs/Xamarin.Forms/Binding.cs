@@ -42,7 +42,6 @@ public abstract class BindingBase
 
 public sealed class Binding : BindingBase
 {
-    public const string SelfPath = ".";
     string _path;
     List<Part> _parts = new List<Part>();
     BindableObject _target;
@@ -62,7 +61,6 @@ public sealed class Binding : BindingBase
     public IValueConverter Converter { get; set; }
     public object ConverterParameter { get; set; }
     public object Source { get; set; }
-    public string UpdateSourceEventName { get; set; }
 
     internal override object GetSourceValue(object value, Type targetPropertyType)
     {

@@ -79,7 +79,6 @@ public class Label : View
     public static readonly BindableProperty LineBreakModeProperty = BindableProperty.C<Label, LineBreakMode>(nameof(LineBreakMode), LineBreakMode.WordWrap);
     public static readonly BindableProperty TextDecorationsProperty = BindableProperty.C<Label, TextDecorations>(nameof(TextDecorations));
     public static readonly BindableProperty PaddingProperty = BindableProperty.C<Label, Thickness>(nameof(Padding));
-    public static readonly BindableProperty TextTransformProperty = BindableProperty.C<Label, TextTransform>(nameof(TextTransform), TextTransform.Default);
     public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
     public FormattedString FormattedText { get => (FormattedString)GetValue(FormattedTextProperty); set => SetValue(FormattedTextProperty, value); }
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
@@ -96,7 +95,6 @@ public class Label : View
     [TypeConverter(typeof(TextDecorationConverter))]
     public TextDecorations TextDecorations { get => (TextDecorations)GetValue(TextDecorationsProperty); set => SetValue(TextDecorationsProperty, value); }
     public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-    public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
     internal override IEnumerable<BindableObject> ContextChildren => FormattedText == null ? base.ContextChildren : base.ContextChildren.Append(FormattedText);
 }
 
@@ -134,7 +132,6 @@ public class InputView : View
     public static readonly BindableProperty FontSizeProperty = FontElement.Size<InputView>();
     public static readonly BindableProperty FontFamilyProperty = FontElement.Family<InputView>();
     public static readonly BindableProperty FontAttributesProperty = FontElement.Attributes<InputView>();
-    public static readonly BindableProperty FontProperty = FontElement.Font<InputView>(v => (FontFamilyProperty, FontSizeProperty, FontAttributesProperty));
     public static readonly BindableProperty IsTextPredictionEnabledProperty = BindableProperty.C<InputView, bool>(nameof(IsTextPredictionEnabled), true);
     internal InputView() { }
     public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
@@ -150,7 +147,6 @@ public class InputView : View
     public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
     [TypeConverter(typeof(FontAttributesConverter))]
     public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
-    [Obsolete] public Font Font { get => (Font)GetValue(FontProperty); set => SetValue(FontProperty, value); }
     public bool IsTextPredictionEnabled { get => (bool)GetValue(IsTextPredictionEnabledProperty); set => SetValue(IsTextPredictionEnabledProperty, value); }
     public event EventHandler<TextChangedEventArgs> TextChanged;
     public event EventHandler Completed;
@@ -203,7 +199,6 @@ public class Button : View
     public static readonly BindableProperty FontSizeProperty = FontElement.Size<Button>();
     public static readonly BindableProperty FontFamilyProperty = FontElement.Family<Button>();
     public static readonly BindableProperty FontAttributesProperty = FontElement.Attributes<Button>();
-    public static readonly BindableProperty FontProperty = FontElement.Font<Button>(v => (FontFamilyProperty, FontSizeProperty, FontAttributesProperty));
     public static readonly BindableProperty BorderColorProperty = BindableProperty.C<Button, Color>(nameof(BorderColor), Color.Default);
     public static readonly BindableProperty BorderWidthProperty = BindableProperty.C<Button, double>(nameof(BorderWidth), -1d);
     public static readonly BindableProperty CornerRadiusProperty = BindableProperty.C<Button, int>(nameof(CornerRadius), -1);
@@ -217,7 +212,6 @@ public class Button : View
     public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
     [TypeConverter(typeof(FontAttributesConverter))]
     public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
-    [Obsolete] public Font Font { get => (Font)GetValue(FontProperty); set => SetValue(FontProperty, value); }
     public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
     public double BorderWidth { get => (double)GetValue(BorderWidthProperty); set => SetValue(BorderWidthProperty, value); }
     public int CornerRadius { get => (int)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
@@ -489,8 +483,6 @@ public sealed class UriImageSource : ImageSource
 {
     public static readonly BindableProperty UriProperty = BindableProperty.C<UriImageSource, Uri>(nameof(Uri));
     public Uri Uri { get => (Uri)GetValue(UriProperty); set => SetValue(UriProperty, value); }
-    public bool CachingEnabled { get; set; } = true;
-    public TimeSpan CacheValidity { get; set; } = TimeSpan.FromDays(1);
     public override bool IsEmpty => Uri == null;
     public override string ToString() => "uri:" + Uri;
 }

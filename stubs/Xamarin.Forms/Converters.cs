@@ -27,11 +27,6 @@ public abstract class TypeConverter
     internal static Exception Fail(string value, Type t) => new InvalidOperationException($"Cannot convert \"{value}\" into {t}");
 }
 
-public interface IExtendedTypeConverter
-{
-    object ConvertFromInvariantString(string value, IServiceProvider serviceProvider);
-}
-
 public class ColorTypeConverter : TypeConverter
 {
     public override object ConvertFromInvariantString(string value)
@@ -112,20 +107,14 @@ public class BoundsTypeConverter : TypeConverter
     }
 }
 
-public class FontSizeConverter : TypeConverter, IExtendedTypeConverter
+public class FontSizeConverter : TypeConverter
 {
-    public override object ConvertFromInvariantString(string value) => Convert(value, typeof(Label));
-    public object ConvertFromInvariantString(string value, IServiceProvider serviceProvider)
-    {
-        var target = (serviceProvider?.GetService(typeof(Xaml.IProvideValueTarget)) as Xaml.IProvideValueTarget)?.TargetObject;
-        return Convert(value, target?.GetType() ?? typeof(Label));
-    }
-    static object Convert(string value, Type elementType)
+    public override object ConvertFromInvariantString(string value)
     {
         var v = value?.Trim() ?? "";
         if (double.TryParse(v, NumberStyles.Number, CultureInfo.InvariantCulture, out var d)) return d;
         if (v.StartsWith("NamedSize.")) v = v.Substring(10);
-        if (Enum.TryParse(v, true, out NamedSize ns)) return Device.GetNamedSize(ns, elementType);
+        if (Enum.TryParse(v, true, out NamedSize ns)) return Device.GetNamedSize(ns, typeof(Label));
         throw Fail(value, typeof(double));
     }
 }

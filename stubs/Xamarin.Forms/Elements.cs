@@ -115,52 +115,34 @@ public class ElementCollection<T> : ObservableCollection<T> where T : Element
     protected override void ClearItems() { var old = this.ToList(); base.ClearItems(); foreach (var o in old) _owner.RemoveChild(o); }
 }
 
-public class ResourceDictionary : IDictionary<string, object>
+/// <summary>Keyed resources; lookups fall back to the merged dictionaries.</summary>
+public class ResourceDictionary : Dictionary<string, object>
 {
-    readonly Dictionary<string, object> _inner = new Dictionary<string, object>();
     public ICollection<ResourceDictionary> MergedDictionaries { get; } = new List<ResourceDictionary>();
 
-    public object this[string index]
+    public new object this[string index]
     {
-        get
-        {
-            if (TryGetValue(index, out var v)) return v;
-            throw new KeyNotFoundException($"The resource '{index}' is not present in the dictionary.");
-        }
-        set => _inner[index] = value;
+        get => TryGetValue(index, out var v) ? v : throw new KeyNotFoundException($"The resource '{index}' is not present in the dictionary.");
+        set => base[index] = value;
     }
 
-    public bool TryGetValue(string key, out object value)
+    public new bool TryGetValue(string key, out object value)
     {
-        if (_inner.TryGetValue(key, out value)) return true;
+        if (base.TryGetValue(key, out value)) return true;
         foreach (var d in MergedDictionaries.Reverse())
             if (d.TryGetValue(key, out value)) return true;
         return false;
     }
 
-    public void Add(string key, object value)
+    public new void Add(string key, object value)
     {
-        if (_inner.ContainsKey(key)) throw new ArgumentException($"A resource with the key '{key}' is already present in the ResourceDictionary.");
-        _inner.Add(key, value);
+        if (ContainsKey(key)) throw new ArgumentException($"A resource with the key '{key}' is already present in the ResourceDictionary.");
+        base.Add(key, value);
     }
 
     /// <summary>An implicit style, keyed by its TargetType's full name.</summary>
-    public void Add(Style style) => _inner[style.TargetType.FullName] = style;
+    public void Add(Style style) => base[style.TargetType.FullName] = style;
     public void Add(ResourceDictionary mergedResourceDictionary) => MergedDictionaries.Add(mergedResourceDictionary);
-
-    public ICollection<string> Keys => _inner.Keys;
-    public ICollection<object> Values => _inner.Values;
-    public int Count => _inner.Count;
-    public bool IsReadOnly => false;
-    public bool ContainsKey(string key) => _inner.ContainsKey(key);
-    public bool Remove(string key) => _inner.Remove(key);
-    public void Clear() => _inner.Clear();
-    public void Add(KeyValuePair<string, object> item) => Add(item.Key, item.Value);
-    public bool Contains(KeyValuePair<string, object> item) => ((ICollection<KeyValuePair<string, object>>)_inner).Contains(item);
-    public void CopyTo(KeyValuePair<string, object>[] array, int arrayIndex) => ((ICollection<KeyValuePair<string, object>>)_inner).CopyTo(array, arrayIndex);
-    public bool Remove(KeyValuePair<string, object> item) => _inner.Remove(item.Key);
-    public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _inner.GetEnumerator();
-    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 }
 
 [ContentProperty(nameof(Value))]
@@ -168,7 +150,6 @@ public sealed class Setter
 {
     public BindableProperty Property { get; set; }
     public object Value { get; set; }
-    public string TargetName { get; set; }
 }
 
 [ContentProperty(nameof(Setters))]
@@ -437,11 +418,9 @@ public sealed class SwipeGestureRecognizer : GestureRecognizer
     public static readonly BindableProperty CommandProperty = BindableProperty.C<SwipeGestureRecognizer, ICommand>(nameof(Command));
     public static readonly BindableProperty CommandParameterProperty = BindableProperty.C<SwipeGestureRecognizer, object>(nameof(CommandParameter));
     public static readonly BindableProperty DirectionProperty = BindableProperty.C<SwipeGestureRecognizer, SwipeDirection>(nameof(Direction));
-    public static readonly BindableProperty ThresholdProperty = BindableProperty.C<SwipeGestureRecognizer, uint>(nameof(Threshold), 100u);
     public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
     public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
     public SwipeDirection Direction { get => (SwipeDirection)GetValue(DirectionProperty); set => SetValue(DirectionProperty, value); }
-    public uint Threshold { get => (uint)GetValue(ThresholdProperty); set => SetValue(ThresholdProperty, value); }
     public event EventHandler<SwipedEventArgs> Swiped;
 
     /// <summary>A swipe in the given direction: if this recognizer listens for it, runs the command and raises Swiped.</summary>
@@ -487,10 +466,6 @@ public class Easing
     public Easing(Func<double, double> easingFunc) { _f = easingFunc; }
     public double Ease(double v) => _f(v);
     public static readonly Easing Linear = new Easing(x => x);
-    public static readonly Easing SinIn = new Easing(x => 1 - Math.Cos(x * Math.PI / 2));
-    public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI / 2));
-    public static readonly Easing CubicIn = new Easing(x => x * x * x);
-    public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1, 3) + 1);
     public static implicit operator Easing(Func<double, double> func) => new Easing(func);
 }
 

@@ -169,11 +169,9 @@ public class ScrollView : Layout
         self.AddChild((Element)n);
     });
     public static readonly BindableProperty OrientationProperty = BindableProperty.C<ScrollView, ScrollOrientation>(nameof(Orientation));
-    public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.C<ScrollView, ScrollBarVisibility>(nameof(HorizontalScrollBarVisibility));
     public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.C<ScrollView, ScrollBarVisibility>(nameof(VerticalScrollBarVisibility));
     public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
     public ScrollOrientation Orientation { get => (ScrollOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
-    public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
     public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
     internal override IEnumerable<Element> VisualChildren => Content == null ? Enumerable.Empty<Element>() : new Element[] { Content };
 }

@@ -5,7 +5,7 @@ using System.Globalization;
 namespace Xamarin.Forms;
 
 [TypeConverter(typeof(ColorTypeConverter))]
-public struct Color : IEquatable<Color>
+public readonly record struct Color
 {
     public double R { get; }
     public double G { get; }
@@ -40,13 +40,9 @@ public struct Color : IEquatable<Color>
         if (hex.Length != 8) return Default;
         return FromUint(uint.Parse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture));
     }
-    public string ToHex() => $"#{(int)(A * 255):X2}{(int)(R * 255):X2}{(int)(G * 255):X2}{(int)(B * 255):X2}";
+    public string ToHex() => $"#{B2(A):X2}{B2(R):X2}{B2(G):X2}{B2(B):X2}";
+    static int B2(double v) => (int)Math.Round(v * 255);
     public override string ToString() => IsDefault ? "[Color: Default]" : ToHex();
-    public bool Equals(Color o) => _isSet == o._isSet && R == o.R && G == o.G && B == o.B && A == o.A;
-    public override bool Equals(object obj) => obj is Color c && Equals(c);
-    public override int GetHashCode() => HashCode.Combine(_isSet, R, G, B, A);
-    public static bool operator ==(Color a, Color b) => a.Equals(b);
-    public static bool operator !=(Color a, Color b) => !a.Equals(b);
     public static readonly Color Transparent = FromRgba(255, 255, 255, 0);
     public static readonly Color AliceBlue = U(0xFFF0F8FF), AntiqueWhite = U(0xFFFAEBD7), Aqua = U(0xFF00FFFF), Aquamarine = U(0xFF7FFFD4), Azure = U(0xFFF0FFFF);
     public static readonly Color Beige = U(0xFFF5F5DC), Bisque = U(0xFFFFE4C4), Black = U(0xFF000000), BlanchedAlmond = U(0xFFFFEBCD), Blue = U(0xFF0000FF);
@@ -140,7 +136,6 @@ public readonly record struct Font(string FontFamily, double FontSize, NamedSize
 [Flags] public enum TextDecorations { None = 0, Underline = 1 << 0, Strikethrough = 1 << 1 }
 public enum NamedSize { Default = 0, Micro = 1, Small = 2, Medium = 3, Large = 4, Body, Header, Title, Subtitle, Caption }
 public enum TextAlignment { Start, Center, End }
-public enum TextTransform { None, Default, Lowercase, Uppercase }
 public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
 public enum StackOrientation { Vertical, Horizontal }
 public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }

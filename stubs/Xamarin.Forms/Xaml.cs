@@ -7,12 +7,6 @@ public interface IMarkupExtension { object ProvideValue(IServiceProvider service
 public interface IMarkupExtension<out T> : IMarkupExtension { new T ProvideValue(IServiceProvider serviceProvider); }
 public interface IProvideValueTarget { object TargetObject { get; } object TargetProperty { get; } }
 public interface IRootObjectProvider { object RootObject { get; } }
-public interface IXamlTypeResolver { Type Resolve(string qualifiedTypeName, IServiceProvider serviceProvider = null); bool TryResolve(string qualifiedTypeName, out Type type); }
-public interface IReferenceProvider { object FindByName(string name); }
-public interface IValueProvider { object ProvideValue(IServiceProvider serviceProvider); }
-
-[AttributeUsage(AttributeTargets.Class, Inherited = false)]
-public sealed class AcceptEmptyServiceProviderAttribute : Attribute { }
 
 [Flags] public enum XamlCompilationOptions { Skip = 1 << 0, Compile = 1 << 1 }
 

@@ -1,5 +1,5 @@
-#pragma warning disable 1591
 // Resource ids of 002_Droid/Resources that the code uses, as aapt would generate them (second part of Resource.Designer.cs)
+#pragma warning disable 1591
 namespace FieldServiceApp.Droid
 {
 	public partial class Resource

@@ -7,7 +7,6 @@ namespace Xamarin.Essentials
 {
     public class Location
     {
-        public Location() { }
         public Location(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; Timestamp = DateTimeOffset.UtcNow; }
 
         public double Latitude { get; set; }

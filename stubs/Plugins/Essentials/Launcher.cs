@@ -7,11 +7,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public class FeatureNotSupportedException : NotSupportedException
-    {
-        public FeatureNotSupportedException() { }
-        public FeatureNotSupportedException(string message) : base(message) { }
-    }
+    public class FeatureNotSupportedException : NotSupportedException { }
 
     public static class Launcher
     {
@@ -23,8 +19,6 @@ namespace Xamarin.Essentials
             lock (OpenedUris) OpenedUris.Add(uri);
             return Task.CompletedTask;
         }
-
-        public static Task OpenAsync(Uri uri) => OpenAsync(uri.AbsoluteUri);
     }
 
     public enum NavigationMode { None = 0, Default = 1, Bicycling = 2, Driving = 3, Transit = 4, Walking = 5 }

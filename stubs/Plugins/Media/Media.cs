@@ -14,7 +14,6 @@ namespace Plugin.Media.Abstractions
 
     public class StoreMediaOptions
     {
-        public string Directory { get; set; }
         public string Name { get; set; }
     }
 
@@ -33,7 +32,7 @@ namespace Plugin.Media.Abstractions
         public int? MaxWidthHeight { get; set; }
     }
 
-    public sealed class MediaFile : IDisposable
+    public sealed class MediaFile
     {
         readonly Func<Stream> _streamGetter;
 
@@ -46,14 +45,11 @@ namespace Plugin.Media.Abstractions
         public string Path { get; }
 
         public Stream GetStream() => _streamGetter();
-
-        public void Dispose() { }
     }
 
     public interface IMedia
     {
         Task<bool> Initialize();
-        bool IsCameraAvailable { get; }
         bool IsTakePhotoSupported { get; }
         bool IsPickPhotoSupported { get; }
         Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default);
@@ -77,16 +73,15 @@ namespace Plugin.Media
     class MediaImplementation : IMedia
     {
         public Task<bool> Initialize() => Task.FromResult(true);
-        public bool IsCameraAvailable => true;
         public bool IsTakePhotoSupported => true;
         public bool IsPickPhotoSupported => true;
 
-        /// <summary>Stores the shot as Pictures/[Directory/]Name in the data folder (a "_1"... suffix when the name is taken), as the plug-in does.</summary>
+        /// <summary>Stores the shot as Pictures/Name in the data folder (a "_1"... suffix when the name is taken), as the plug-in does.</summary>
         public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options, CancellationToken token = default)
         {
             var source = CrossMedia.TakeNextPhoto();
             if (source == null) return Task.FromResult<MediaFile>(null);
-            var folder = Path.Combine(FileSystem.AppDataDirectory, "Pictures", options.Directory ?? string.Empty);
+            var folder = Path.Combine(FileSystem.AppDataDirectory, "Pictures");
             Directory.CreateDirectory(folder);
             var name = Path.GetFileNameWithoutExtension(options.Name ?? "IMG_" + DateTime.Now.ToString("yyyyMMdd_HHmmss"));
             var path = Path.Combine(folder, name + ".jpg");

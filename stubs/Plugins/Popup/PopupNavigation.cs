@@ -1,4 +1,4 @@
-// Stand-in for Rg.Plugins.Popup: PopupNavigation.Instance keeping the stack of open popups (the device prints PopupStack) and the INavigation extensions
+// Stand-in for Rg.Plugins.Popup: PopupNavigation.Instance keeping the stack of open popups (the device prints PopupStack)
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -53,15 +53,5 @@ namespace Rg.Plugins.Popup.Services
             page.SendDisappearing();
             page.Parent = null;
         });
-    }
-}
-
-namespace Rg.Plugins.Popup.Extensions
-{
-    public static class NavigationExtensions
-    {
-        public static Task PushPopupAsync(this INavigation sender, PopupPage page, bool animate = true) => PopupNavigation.Instance.PushAsync(page, animate);
-
-        public static Task PopPopupAsync(this INavigation sender, bool animate = true) => PopupNavigation.Instance.PopAsync(animate);
     }
 }

@@ -7,24 +7,18 @@ using ZXing.Mobile;
 
 namespace ZXing
 {
-    public enum BarcodeFormat { AZTEC = 1, CODABAR = 2, CODE_39 = 4, CODE_93 = 8, CODE_128 = 16, DATA_MATRIX = 32, EAN_8 = 64, EAN_13 = 128, ITF = 256, MAXICODE = 512, PDF_417 = 1024, QR_CODE = 2048, RSS_14 = 4096, RSS_EXPANDED = 8192, UPC_A = 16384, UPC_E = 32768 }
+    public enum BarcodeFormat { CODE_39 = 4, CODE_128 = 16, EAN_8 = 64, EAN_13 = 128, QR_CODE = 2048, UPC_A = 16384 }
 
     public sealed class Result
     {
-        public Result(string text, byte[] rawBytes, BarcodeFormat format)
+        public Result(string text, BarcodeFormat format)
         {
             Text = text;
-            RawBytes = rawBytes;
             BarcodeFormat = format;
-            Timestamp = DateTime.Now.Ticks;
         }
 
         public string Text { get; }
-        public byte[] RawBytes { get; }
         public BarcodeFormat BarcodeFormat { get; }
-        public long Timestamp { get; }
-
-        public override string ToString() => Text;
     }
 }
 
@@ -72,7 +66,7 @@ namespace ZXing.Net.Mobile.Forms
                 Alive.RemoveAll(w => !w.TryGetTarget(out _));
                 views = Alive.Select(w => w.TryGetTarget(out var v) ? v : null).Where(v => v != null && v.IsScanning && v.IsAnalyzing).ToList();
             }
-            var result = new Result(code, System.Text.Encoding.UTF8.GetBytes(code), format);
+            var result = new Result(code, format);
             foreach (var view in views) view.OnScanResult?.Invoke(result);
             return views.Count;
         }
