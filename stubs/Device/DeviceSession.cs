@@ -66,7 +66,7 @@ namespace FieldServiceApp.Device
                         case "date": { var name = Arg(out var text); ((DatePicker)Find(name)).Date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture); break; }
                         case "swipe": { var name = Arg(out var dir); Swipe(Find(name), dir); break; }
                         case "answer":
-                            var dialog = DeviceHost.Dialogs.FirstOrDefault() ?? throw new InvalidOperationException("no dialog is open");
+                            var dialog = DeviceHost.Dialogs.LastOrDefault() ?? throw new InvalidOperationException("no dialog is open");
                             if (!dialog.Answer(rest)) throw new InvalidOperationException("no such answer: " + rest);
                             break;
                         case "back": ((Android.App.Activity)_activity).OnBackPressed(); break;
@@ -123,11 +123,15 @@ namespace FieldServiceApp.Device
                 : rows.FirstOrDefault(r => Texts(r.cell).Any(t => t.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
             if (row.cell == null) throw new InvalidOperationException("no row " + text);
             list.SelectedItem = row.item;
-            list.GetType().GetMethod("NotifyRowTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, new[] { typeof(object) })?.Invoke(list, new[] { row.item });
+            list.NotifyRowTapped((Cell)row.cell);
         }
 
         static void Toggle(Element element)
         {
+            // a label names the box beside it
+            static bool Toggles(Element e) => e is Switch || e.GetType().GetProperty("IsChecked")?.PropertyType == typeof(bool);
+            if (!Toggles(element))
+                element = Ancestors(element).Select(a => Descendants(a).FirstOrDefault(Toggles)).FirstOrDefault(e => e != null) ?? element;
             switch (element)
             {
                 case Switch s: s.IsToggled = !s.IsToggled; return;
@@ -156,10 +160,14 @@ namespace FieldServiceApp.Device
         Element Find(string nameOrText)
         {
             var visible = Roots().SelectMany(Descendants).ToList();
+            // an entry is known by its placeholder, also once it is filled in
+            IEnumerable<string> Own(Element e) => e is InputView input && input.GetType().GetProperty("Placeholder")?.GetValue(input) is string p
+                ? DeviceSession.Own(e).Append("(" + p + ")") : DeviceSession.Own(e);
             return visible.FirstOrDefault(e => e.StyleId == nameOrText)
                    ?? visible.FirstOrDefault(e => Own(e).Any(t => t == nameOrText))
                    ?? visible.FirstOrDefault(e => Own(e).Any(t => string.Equals(t, nameOrText, StringComparison.OrdinalIgnoreCase)))
                    ?? visible.FirstOrDefault(e => e is not Layout && Own(e).Any(t => t != null && t.IndexOf(nameOrText, StringComparison.OrdinalIgnoreCase) >= 0))
+                   ?? visible.FirstOrDefault(e => e.GetType().Name == nameOrText)
                    ?? throw new InvalidOperationException("not on screen: " + nameOrText);
         }
 
@@ -213,7 +221,7 @@ namespace FieldServiceApp.Device
         }
 
         static IEnumerable<(object item, Element cell)> Rows(ListView list) =>
-            VisualTree.GetChildren(list).Select(c => (c.BindingContext, c));
+            VisualTree.GetChildren(list).OfType<Cell>().Select(c => (c.BindingContext, (Element)c));
         #endregion
 
         #region Screen
@@ -291,6 +299,9 @@ namespace FieldServiceApp.Device
                     yield break;
                 }
             if (type.GetProperty("IsChecked")?.GetValue(e) is bool check) yield return check ? "[x]" : "[ ]";
+            // a picture is known by its source
+            if (type.GetProperty("Source")?.GetValue(e) is ImageSource source)
+                yield return "img:" + source.ToString().Substring(source.ToString().IndexOf(':') + 1).Replace("FieldServiceApp.Resources.Images.", "");
         }
 
         static string Describe(Element e) => e.GetType().Name + (string.IsNullOrEmpty(e.StyleId) ? "" : " #" + e.StyleId);

@@ -300,7 +300,7 @@ namespace Xamarin.Forms.Xaml
                 throw Fail($"No property, bindable property, or event found for '{name}' on {type.Name}", node);
             try
             {
-                if (value is BindingBase binding && bp != null && !(prop != null && prop.PropertyType.IsInstanceOfType(binding)))
+                if (value is BindingBase binding && bp != null && !(prop != null && typeof(BindingBase).IsAssignableFrom(prop.PropertyType)))
                 {
                     ((BindableObject)o).SetBinding(bp, binding);
                     return;

@@ -240,8 +240,6 @@ public abstract class BindableObject : INotifyPropertyChanged
         s.Binding = null;
     }
 
-    internal BindingBase GetBinding(BindableProperty p) => GetSlot(p, false)?.Binding;
-
     /// <summary>The binding on BindingContext itself reads the inherited (parent's) context.</summary>
     object ContextFor(BindableProperty p) => p == BindingContextProperty ? GetSlot(p, true).Inherited : BindingContext;
 

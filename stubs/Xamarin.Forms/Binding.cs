@@ -226,11 +226,13 @@ public sealed class Binding : BindingBase
         _target = null; _context = null;
     }
 
+    /// <summary>A fresh binding with the same settings (a style applies one per element).</summary>
+    internal Binding Clone() => new Binding { Path = Path, Mode = Mode, Converter = Converter, ConverterParameter = ConverterParameter, StringFormat = StringFormat, Source = Source, TargetNullValue = TargetNullValue, FallbackValue = FallbackValue };
+
     /// <summary>Evaluates the binding once against a source, as Picker.ItemDisplayBinding and ListView.GroupDisplayBinding do.</summary>
     internal object Evaluate(object source, Type targetType)
     {
-        object context = Source ?? source;
-        object owner = context, value = context;
+        object value = Source ?? source;
         for (int i = 0; i < _parts.Count; i++)
             if (!TryGet(value, _parts[i], out value)) return FallbackValue;
         return GetSourceValue(value, targetType);

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: controls (Label/Span, Entry, Editor, Button, ImageButton, Image, Picker, DatePicker, TimePicker, Switch, CheckBox, WebView) and ImageSource
+// Stand-in for Xamarin.Forms: controls (Label/Span, Entry, Editor, Button, ImageButton, Image, Picker, DatePicker, Switch, CheckBox, WebView) and ImageSource
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,18 +46,8 @@ public class DateChangedEventArgs : EventArgs
 static class FontElement
 {
     public static BindableProperty Size<T>() => BindableProperty.C<T, double>("FontSize", -1d);
-    public static BindableProperty Family<T>() => BindableProperty.C<T, string>("FontFamily");
     public static BindableProperty Attributes<T>() => BindableProperty.C<T, FontAttributes>("FontAttributes");
     public static BindableProperty TextColor<T>() => BindableProperty.C<T, Color>("TextColor", Color.Default);
-    /// <summary>The obsolete Font property: sets family, size and attributes.</summary>
-    public static BindableProperty Font<T>(Func<T, (BindableProperty family, BindableProperty size, BindableProperty attributes)> props) where T : BindableObject
-        => BindableProperty.C<T, Font>("Font", default, changed: (b, o, n) =>
-        {
-            var f = (Font)n; var (family, size, attributes) = props((T)b);
-            b.SetValue(family, f.FontFamily);
-            b.SetValue(size, f.FontSize > 0 ? f.FontSize : Device.GetNamedSize(f.NamedSize, b.GetType()));
-            b.SetValue(attributes, f.FontAttributes);
-        });
 }
 
 [ContentProperty(nameof(Text))]
@@ -71,9 +61,15 @@ public class Label : View
     });
     public static readonly BindableProperty TextColorProperty = FontElement.TextColor<Label>();
     public static readonly BindableProperty FontSizeProperty = FontElement.Size<Label>();
-    public static readonly BindableProperty FontFamilyProperty = FontElement.Family<Label>();
+    public static readonly BindableProperty FontFamilyProperty = BindableProperty.C<Label, string>(nameof(FontFamily));
     public static readonly BindableProperty FontAttributesProperty = FontElement.Attributes<Label>();
-    public static readonly BindableProperty FontProperty = FontElement.Font<Label>(l => (FontFamilyProperty, FontSizeProperty, FontAttributesProperty));
+    public static readonly BindableProperty FontProperty = BindableProperty.C<Label, Font>(nameof(Font), default, changed: (b, o, n) =>
+    {
+        var (f, l) = ((Font)n, (Label)b);
+        l.FontFamily = f.FontFamily;
+        l.FontSize = f.FontSize > 0 ? f.FontSize : Device.GetNamedSize(f.NamedSize, typeof(Label));
+        l.FontAttributes = f.FontAttributes;
+    });
     public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.C<Label, TextAlignment>(nameof(HorizontalTextAlignment));
     public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.C<Label, TextAlignment>(nameof(VerticalTextAlignment));
     public static readonly BindableProperty LineBreakModeProperty = BindableProperty.C<Label, LineBreakMode>(nameof(LineBreakMode), LineBreakMode.WordWrap);
@@ -130,7 +126,6 @@ public class InputView : View
     public static readonly BindableProperty PlaceholderColorProperty = BindableProperty.C<InputView, Color>(nameof(PlaceholderColor), Color.Default);
     public static readonly BindableProperty TextColorProperty = FontElement.TextColor<InputView>();
     public static readonly BindableProperty FontSizeProperty = FontElement.Size<InputView>();
-    public static readonly BindableProperty FontFamilyProperty = FontElement.Family<InputView>();
     public static readonly BindableProperty FontAttributesProperty = FontElement.Attributes<InputView>();
     public static readonly BindableProperty IsTextPredictionEnabledProperty = BindableProperty.C<InputView, bool>(nameof(IsTextPredictionEnabled), true);
     internal InputView() { }
@@ -144,7 +139,6 @@ public class InputView : View
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     [TypeConverter(typeof(FontSizeConverter))]
     public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-    public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
     [TypeConverter(typeof(FontAttributesConverter))]
     public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
     public bool IsTextPredictionEnabled { get => (bool)GetValue(IsTextPredictionEnabledProperty); set => SetValue(IsTextPredictionEnabledProperty, value); }
@@ -197,7 +191,6 @@ public class Button : View
     public static readonly BindableProperty CommandParameterProperty = CommandElement.Parameter<Button>();
     public static readonly BindableProperty TextColorProperty = FontElement.TextColor<Button>();
     public static readonly BindableProperty FontSizeProperty = FontElement.Size<Button>();
-    public static readonly BindableProperty FontFamilyProperty = FontElement.Family<Button>();
     public static readonly BindableProperty FontAttributesProperty = FontElement.Attributes<Button>();
     public static readonly BindableProperty BorderColorProperty = BindableProperty.C<Button, Color>(nameof(BorderColor), Color.Default);
     public static readonly BindableProperty BorderWidthProperty = BindableProperty.C<Button, double>(nameof(BorderWidth), -1d);
@@ -209,7 +202,6 @@ public class Button : View
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     [TypeConverter(typeof(FontSizeConverter))]
     public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-    public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
     [TypeConverter(typeof(FontAttributesConverter))]
     public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
     public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
@@ -275,7 +267,6 @@ public class Picker : View
     public static readonly BindableProperty TitleColorProperty = BindableProperty.C<Picker, Color>(nameof(TitleColor), Color.Default);
     public static readonly BindableProperty TextColorProperty = FontElement.TextColor<Picker>();
     public static readonly BindableProperty FontSizeProperty = FontElement.Size<Picker>();
-    public static readonly BindableProperty FontFamilyProperty = FontElement.Family<Picker>();
     public static readonly BindableProperty FontAttributesProperty = FontElement.Attributes<Picker>();
     public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.C<Picker, TextAlignment>(nameof(HorizontalTextAlignment));
     public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.C<Picker, TextAlignment>(nameof(VerticalTextAlignment), TextAlignment.Center);
@@ -297,7 +288,6 @@ public class Picker : View
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     [TypeConverter(typeof(FontSizeConverter))]
     public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-    public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
     [TypeConverter(typeof(FontAttributesConverter))]
     public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
     public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
@@ -375,7 +365,6 @@ public class DatePicker : View
     public static readonly BindableProperty FormatProperty = BindableProperty.C<DatePicker, string>(nameof(Format), "d");
     public static readonly BindableProperty TextColorProperty = FontElement.TextColor<DatePicker>();
     public static readonly BindableProperty FontSizeProperty = FontElement.Size<DatePicker>();
-    public static readonly BindableProperty FontFamilyProperty = FontElement.Family<DatePicker>();
     public static readonly BindableProperty FontAttributesProperty = FontElement.Attributes<DatePicker>();
     public DateTime Date { get => (DateTime)GetValue(DateProperty); set => SetValue(DateProperty, value); }
     public DateTime MinimumDate { get => (DateTime)GetValue(MinimumDateProperty); set => SetValue(MinimumDateProperty, value); }
@@ -384,7 +373,6 @@ public class DatePicker : View
     public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
     [TypeConverter(typeof(FontSizeConverter))]
     public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
-    public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
     [TypeConverter(typeof(FontAttributesConverter))]
     public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
     public event EventHandler<DateChangedEventArgs> DateSelected;

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: type converters, XAML-facing attributes and interfaces (Xamarin.Forms.Xaml)
+// Stand-in for Xamarin.Forms: type converters and the ContentProperty, ExportRenderer and Dependency attributes
 using System;
 using System.Globalization;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: Device, the single UI thread and the host API (DeviceHost, PendingDialog, VisualTree), MessagingCenter, DependencyService
+// Stand-in for Xamarin.Forms: Device (platform, UI thread, timers, named sizes), DependencyService, MessagingCenter
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -24,18 +24,11 @@ public static class Device
 
     public static void BeginInvokeOnMainThread(Action action) => DeviceHost.Post(action);
 
-    public static Task InvokeOnMainThreadAsync(Action action) => InvokeOnMainThreadAsync(() => { action(); return true; });
-    public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func)
+    public static Task InvokeOnMainThreadAsync(Action action) => InvokeOnMainThreadAsync(() => { action(); return Task.CompletedTask; });
+    public static Task InvokeOnMainThreadAsync(Func<Task> funcTask)
     {
-        var tcs = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-        BeginInvokeOnMainThread(() => { try { tcs.SetResult(func()); } catch (Exception e) { tcs.SetException(e); } });
-        return tcs.Task;
-    }
-    public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => InvokeOnMainThreadAsync<object>(async () => { await funcTask().ConfigureAwait(false); return null; });
-    public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask)
-    {
-        var tcs = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-        BeginInvokeOnMainThread(async () => { try { tcs.SetResult(await funcTask()); } catch (Exception e) { tcs.SetException(e); } });
+        var tcs = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+        BeginInvokeOnMainThread(async () => { try { await funcTask(); tcs.SetResult(true); } catch (Exception e) { tcs.SetException(e); } });
         return tcs.Task;
     }
 

@@ -10,12 +10,6 @@ using System.Windows.Input;
 
 namespace Xamarin.Forms;
 
-public class ElementEventArgs : EventArgs
-{
-    public ElementEventArgs(Element element) { Element = element ?? throw new ArgumentNullException(nameof(element)); }
-    public Element Element { get; }
-}
-
 public abstract class Element : BindableObject
 {
     Element _parent;
@@ -37,7 +31,6 @@ public abstract class Element : BindableObject
             OnPropertyChanged();
         }
     }
-
 
     /// <summary>The elements below this one (Content, Children, cells, pages...); see Internals.VisualTree.</summary>
     internal virtual IEnumerable<Element> VisualChildren => Enumerable.Empty<Element>();
@@ -73,7 +66,6 @@ public abstract class Element : BindableObject
         base.OnBindingContextChanged();
     }
 
-    internal ResourceDictionary OwnResources => _resources;
     internal ResourceDictionary ResourcesCore
     {
         get => _resources ??= new ResourceDictionary();
@@ -169,7 +161,7 @@ public sealed class Style
         foreach (var s in AllSetters())
         {
             if (s.Property == null) continue;
-            if (s.Value is BindingBase b) { if (!target.IsSetLocally(s.Property)) target.SetBinding(s.Property, b); }
+            if (s.Value is Binding b) { if (!target.IsSetLocally(s.Property)) target.SetBinding(s.Property, b.Clone()); }
             else target.SetStyleValue(s.Property, ConvertSetterValue(s));
         }
     }
@@ -177,7 +169,7 @@ public sealed class Style
     internal void UnApplyFrom(BindableObject target)
     {
         foreach (var s in AllSetters())
-            if (s.Property != null && !(s.Value is BindingBase)) target.ClearStyleValue(s.Property);
+            if (s.Property != null && !(s.Value is Binding)) target.ClearStyleValue(s.Property);
     }
 
     static object ConvertSetterValue(Setter s)
@@ -256,8 +248,6 @@ public class VisualElement : Element
     public static readonly BindableProperty HeightRequestProperty = BindableProperty.C<VisualElement, double>(nameof(HeightRequest), -1d);
     public static readonly BindableProperty MinimumWidthRequestProperty = BindableProperty.C<VisualElement, double>(nameof(MinimumWidthRequest), -1d);
     public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.C<VisualElement, double>(nameof(MinimumHeightRequest), -1d);
-    public static readonly BindableProperty TranslationXProperty = BindableProperty.C<VisualElement, double>(nameof(TranslationX));
-    public static readonly BindableProperty TranslationYProperty = BindableProperty.C<VisualElement, double>(nameof(TranslationY));
     public static readonly BindableProperty ScaleProperty = BindableProperty.C<VisualElement, double>(nameof(Scale), 1d);
     public static readonly BindableProperty RotationProperty = BindableProperty.C<VisualElement, double>(nameof(Rotation));
     public static readonly BindableProperty RotationYProperty = BindableProperty.C<VisualElement, double>(nameof(RotationY));
@@ -290,8 +280,6 @@ public class VisualElement : Element
     public double HeightRequest { get => (double)GetValue(HeightRequestProperty); set => SetValue(HeightRequestProperty, value); }
     public double MinimumWidthRequest { get => (double)GetValue(MinimumWidthRequestProperty); set => SetValue(MinimumWidthRequestProperty, value); }
     public double MinimumHeightRequest { get => (double)GetValue(MinimumHeightRequestProperty); set => SetValue(MinimumHeightRequestProperty, value); }
-    public double TranslationX { get => (double)GetValue(TranslationXProperty); set => SetValue(TranslationXProperty, value); }
-    public double TranslationY { get => (double)GetValue(TranslationYProperty); set => SetValue(TranslationYProperty, value); }
     public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
     public double Rotation { get => (double)GetValue(RotationProperty); set => SetValue(RotationProperty, value); }
     public double RotationY { get => (double)GetValue(RotationYProperty); set => SetValue(RotationYProperty, value); }
@@ -476,7 +464,6 @@ public static class ViewExtensions
     public static Task<bool> FadeTo(this VisualElement view, double opacity, uint length = 250, Easing easing = null) => Done(view, () => view.Opacity = opacity);
     public static Task<bool> ScaleTo(this VisualElement view, double scale, uint length = 250, Easing easing = null) => Done(view, () => view.Scale = scale);
     public static Task<bool> RotateTo(this VisualElement view, double rotation, uint length = 250, Easing easing = null) => Done(view, () => view.Rotation = rotation);
-    public static Task<bool> TranslateTo(this VisualElement view, double x, double y, uint length = 250, Easing easing = null) => Done(view, () => { view.TranslationX = x; view.TranslationY = y; });
     public static Task<bool> LayoutTo(this VisualElement view, Rectangle bounds, uint length = 250, Easing easing = null) => Done(view, () => view.Layout(bounds));
     public static void CancelAnimations(this VisualElement view) { }
 }

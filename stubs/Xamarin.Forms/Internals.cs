@@ -135,7 +135,7 @@ public static class DeviceHost
         error?.Throw();
     }
 
-    /// <summary>Returns once the UI queue is empty and the thread pool has done nothing for quietMs (or after timeoutMs).</summary>
+    /// <summary>Returns once the UI queue is empty and the thread pool has had nothing running or queued for quietMs (or after timeoutMs).</summary>
     public static void WaitIdle(int quietMs = 300, int timeoutMs = 60000)
     {
         EnsureStarted();
@@ -145,12 +145,20 @@ public static class DeviceHost
         {
             Thread.Sleep(10);
             long c = ThreadPool.CompletedWorkItemCount, x = Interlocked.Read(ref s_executed);
-            if (s_queue.Count > 0 || s_busy || ThreadPool.PendingWorkItemCount > 0 || c != completed || x != executed)
+            if (s_queue.Count > 0 || s_busy || ThreadPool.PendingWorkItemCount > 0 || BusyWorkers() > 0 || c != completed || x != executed)
             {
                 completed = c; executed = x; quietSince = sw.ElapsedMilliseconds;
             }
             else if (sw.ElapsedMilliseconds - quietSince >= quietMs) return;
         }
+    }
+
+    /// <summary>Thread-pool threads running (or blocked in) work items, e.g. a synchronous wait on a web call.</summary>
+    static int BusyWorkers()
+    {
+        ThreadPool.GetMaxThreads(out var max, out _);
+        ThreadPool.GetAvailableThreads(out var available, out _);
+        return max - available - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
     }
 
     /// <summary>What Android's back button does to the forms app: the top modal page or the main page handles it; false = not handled.</summary>
@@ -207,7 +215,6 @@ public class PendingDialog
     public string InitialValue { get; private set; }
     public int MaxLength { get; private set; } = -1;
     public Keyboard Keyboard { get; private set; }
-    public bool IsAnswered => _result.Task.IsCompleted;
 
     internal static Task<string> Open(string kind, string title, string message, string accept, string cancel, string destruction, IEnumerable<string> buttons)
     {
@@ -272,7 +279,6 @@ public interface INameScope
 {
     object FindByName(string name);
     void RegisterName(string name, object scopedElement);
-    void UnregisterName(string name);
 }
 
 /// <summary>x:Name scope of a XAML root (the loader registers names here).</summary>
@@ -286,7 +292,6 @@ public class NameScope : INameScope
         if (_names.ContainsKey(name)) throw new ArgumentException($"An element with the name \"{name}\" already exists in this NameScope");
         _names[name] = scopedElement;
     }
-    public void UnregisterName(string name) => _names.Remove(name);
     public static INameScope GetNameScope(BindableObject bindable) => (INameScope)bindable.GetValue(NameScopeProperty);
     public static void SetNameScope(BindableObject bindable, INameScope value) { if (bindable.GetValue(NameScopeProperty) == null) bindable.SetValue(NameScopeProperty, value); }
 }

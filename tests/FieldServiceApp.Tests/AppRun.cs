@@ -71,6 +71,6 @@ namespace FieldServiceApp.Tests
 
         /// <summary>The commands that log the seed user in from the Login screen.</summary>
         public static string[] Login(string password = "Contoso#2024") =>
-            new[] { "type Company Code " + CompanyCode, "type Username scarter", "type Password " + password, "tap Login" };
+            new[] { "type Company " + CompanyCode, "type Username scarter", "type Password " + password, "tap Login" };
     }
 }
