@@ -59,11 +59,11 @@ namespace FieldServiceApp.Device
                     {
                         case "show": break;
                         case "tap": Tap(Find(rest)); break;
-                        case "type": { var name = Arg(out var text); Find(name).GetType().GetProperty("Text")!.SetValue(Find(name), text); break; }
-                        case "pick": { var name = Arg(out var text); Pick((Picker)Find(name), text); break; }
-                        case "select": { var name = Arg(out var text); Select((ListView)Find(name), text); break; }
+                        case "type": { var name = Arg(out var text); Find<InputView>(name).GetType().GetProperty("Text")!.SetValue(Find<InputView>(name), text); break; }
+                        case "pick": { var name = Arg(out var text); Pick(Find<Picker>(name), text); break; }
+                        case "select": { var name = Arg(out var text); Select(Find<ListView>(name), text); break; }
                         case "toggle": Toggle(Find(rest)); break;
-                        case "date": { var name = Arg(out var text); ((DatePicker)Find(name)).Date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture); break; }
+                        case "date": { var name = Arg(out var text); Find<DatePicker>(name).Date = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture); break; }
                         case "swipe": { var name = Arg(out var dir); Swipe(Find(name), dir); break; }
                         case "answer":
                             var dialog = DeviceHost.Dialogs.LastOrDefault() ?? throw new InvalidOperationException("no dialog is open");
@@ -156,6 +156,13 @@ namespace FieldServiceApp.Device
         #endregion
 
         #region Finding
+        /// <summary>The element of this kind that is named, or that the named control holds.</summary>
+        T Find<T>(string nameOrText) where T : Element
+        {
+            var found = Find(nameOrText);
+            return found as T ?? Descendants(found).OfType<T>().FirstOrDefault() ?? throw new InvalidOperationException(Describe(found) + " is no " + typeof(T).Name);
+        }
+
         /// <summary>The visible element with this x:Name, else the first whose text is this.</summary>
         Element Find(string nameOrText)
         {

@@ -19,7 +19,8 @@ public static class Device
     public const string UWP = "UWP";
 
     public static string RuntimePlatform => Android;
-    public static TargetIdiom Idiom => TargetIdiom.Phone;
+    /// <summary>A phone, unless the device stand-in is started as another (env FSA_IDIOM, e.g. Tablet).</summary>
+    public static TargetIdiom Idiom => System.Enum.TryParse<TargetIdiom>(System.Environment.GetEnvironmentVariable("FSA_IDIOM"), out var idiom) ? idiom : TargetIdiom.Phone;
     public static bool IsInvokeRequired => !DeviceHost.IsUiThread;
 
     public static void BeginInvokeOnMainThread(Action action) => DeviceHost.Post(action);

@@ -41,8 +41,20 @@ namespace FieldServiceApp.Tests
             return dir;
         }
 
+        /// <summary>A copy of a device's data folder (databases and preferences).</summary>
+        public static string CopyDevice(string device)
+        {
+            var copy = NewDevice();
+            foreach (var file in Directory.GetFiles(device))
+                File.Copy(file, Path.Combine(copy, Path.GetFileName(file)));
+            return copy;
+        }
+
         /// <summary>Starts the app on the device with this data folder, plays the commands, quits; returns all it printed.</summary>
-        public static string Run(string device, params string[] commands)
+        public static string Run(string device, params string[] commands) => RunAs("Phone", device, commands);
+
+        /// <summary>As <see cref="Run"/>, on a device of another idiom (Phone, Tablet).</summary>
+        public static string RunAs(string idiom, string device, params string[] commands)
         {
             var start = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\"")
             {
@@ -52,6 +64,7 @@ namespace FieldServiceApp.Tests
                 WorkingDirectory = device,
             };
             start.Environment["FSA_DATA_DIR"] = device;
+            start.Environment["FSA_IDIOM"] = idiom;
             using var process = Process.Start(start)!;
             var error = process.StandardError.ReadToEndAsync();
             foreach (var command in commands.Append("quit"))
