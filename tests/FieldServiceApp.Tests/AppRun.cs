@@ -19,6 +19,7 @@ namespace FieldServiceApp.Tests
     public static class AppRun
     {
         static WebApplication _server;
+        static readonly System.Collections.Generic.List<string> Devices = new System.Collections.Generic.List<string>();
 
         public static string BaseUrl { get; private set; }
 
@@ -31,13 +32,19 @@ namespace FieldServiceApp.Tests
         public static void StartServer(TestContext context) => (_server, BaseUrl) = Program.Start("http://127.0.0.1:0");
 
         [AssemblyCleanup]
-        public static void StopServer() => _server.StopAsync().Wait();
+        public static void StopServer()
+        {
+            _server.StopAsync().Wait();
+            foreach (var device in Devices)
+                try { Directory.Delete(device, true); } catch (IOException) { }
+        }
 
         /// <summary>A new, empty data folder (a clean device).</summary>
         public static string NewDevice()
         {
             var dir = Path.Combine(Path.GetTempPath(), "fsa-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
+            Devices.Add(dir);
             return dir;
         }
 

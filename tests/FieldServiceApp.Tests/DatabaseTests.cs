@@ -78,11 +78,13 @@ namespace FieldServiceApp.Tests
         {
             var output = Run(Downloaded(), "tap Login", "tap Menu.menu.svg", "select MenuListView Events", "select EventsList Pharmacy label");
             var events = output.Substring(output.IndexOf("> select MenuListView Events"));
+            events = events.Substring(0, events.IndexOf("> select EventsList"));
 
             var today = events.IndexOf("\"Today \"");
             var tomorrow = events.IndexOf("\"Tomorrow \"");
             Assert.IsTrue(today >= 0 && today < events.IndexOf("Pharmacy label printer") && events.IndexOf("Pharmacy label printer") < tomorrow);
             Assert.IsTrue(tomorrow < events.IndexOf("Receipt printer at till 3"));
+            StringAssert.Contains(events, "\"Tailspin Pharmacy\"");
             StringAssert.Contains(Last(output), "#IncidentIdLabel \"40103\"");
         }
 
