@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Threading;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -94,14 +93,7 @@ namespace FieldServiceApp.Device
             if (tap.t == null)
                 foreach (var parent in Ancestors(element))
                     if ((tap = (parent, Taps(parent).FirstOrDefault())).t != null) break;
-            if (tap.t == null)
-            {
-                // project controls raise their own tap events
-                var send = element.GetType().GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
-                if (send == null) throw new InvalidOperationException("nothing to tap on " + Describe(element));
-                send.Invoke(element, null);
-                return;
-            }
+            if (tap.t == null) throw new InvalidOperationException("nothing to tap on " + Describe(element));
             tap.t.SendTapped((View)tap.e);
         }
 
@@ -235,7 +227,7 @@ namespace FieldServiceApp.Device
         /// <summary>Lets the app settle, then prints the page, popups and open dialogs.</summary>
         public string Screen()
         {
-            Settle();
+            DeviceHost.WaitIdle(500, 180000);
             var sb = new StringBuilder();
             DeviceHost.RunOnUi(() =>
             {
@@ -245,22 +237,6 @@ namespace FieldServiceApp.Device
                     sb.AppendLine($"[{d.Kind}] {d.Title}: {d.Message} ({string.Join(" | ", d.Buttons)})");
             });
             return sb.ToString();
-        }
-
-        /// <summary>Waits until the UI thread is idle and no background work runs (a call in progress keeps a worker busy).</summary>
-        static void Settle()
-        {
-            var deadline = DateTime.UtcNow.AddMinutes(3);
-            var quietSince = DateTime.UtcNow;
-            while (DateTime.UtcNow < deadline)
-            {
-                DeviceHost.WaitIdle(100);
-                ThreadPool.GetAvailableThreads(out var available, out _);
-                ThreadPool.GetMaxThreads(out var max, out _);
-                if (max - available > 0 || ThreadPool.PendingWorkItemCount > 0) quietSince = DateTime.UtcNow;
-                else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(500)) return;
-                Thread.Sleep(50);
-            }
         }
 
         static void Print(Element e, int depth, StringBuilder sb)

@@ -20,7 +20,7 @@ public static class Device
 
     public static string RuntimePlatform => Android;
     /// <summary>A phone, unless the device stand-in is started as another (env FSA_IDIOM, e.g. Tablet).</summary>
-    public static TargetIdiom Idiom => System.Enum.TryParse<TargetIdiom>(System.Environment.GetEnvironmentVariable("FSA_IDIOM"), out var idiom) ? idiom : TargetIdiom.Phone;
+    public static TargetIdiom Idiom { get; } = System.Enum.TryParse<TargetIdiom>(System.Environment.GetEnvironmentVariable("FSA_IDIOM"), out var idiom) ? idiom : TargetIdiom.Phone;
     public static bool IsInvokeRequired => !DeviceHost.IsUiThread;
 
     public static void BeginInvokeOnMainThread(Action action) => DeviceHost.Post(action);
