@@ -14,6 +14,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
 
         public static List<AttachmentsModel> GetAllAttachmentsByBusObRecId(string busObRecId)
         {
+            SqlDbBase.Instance.DatabaseConnection.CreateTable<AttachmentsModel>();
             return SqlDbBase.Instance.DatabaseConnection.Table<AttachmentsModel>().Where(x => x.BusObRecId == busObRecId)
                 .OrderBy(x => x.Id).ToList();
         }
