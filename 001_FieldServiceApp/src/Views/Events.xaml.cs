@@ -151,7 +151,7 @@ namespace FieldServiceApp.Views
 
         void Handle_ItemSelected(object sender, EventArgs eventArgs)
         {
-            ContentView result = SelectedObject.Instance.LanneviaObject.SetUpMainScreen((EventsList.SelectedItem as EventsModel)?.BusObRecId);
+            ContentView result = new Incident().SetUpMainScreen((EventsList.SelectedItem as EventsModel)?.BusObRecId);
             if (result != null)
             {
                 RootPageViewModel.Instance.ParentPage = result;

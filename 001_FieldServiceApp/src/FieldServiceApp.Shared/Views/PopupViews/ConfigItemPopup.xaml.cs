@@ -164,9 +164,7 @@ namespace FieldServiceApp.Views.PopupViews
 
 						if (saveResponse != null)
 						{
-							var item = SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>().SingleOrDefault(x => x.BusObRecId == saveResponse?.BusObRecId);
-
-							if (item != null)
+							foreach (var item in SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>().Where(x => x.BusObRecId == saveResponse.BusObRecId).ToList())
 							{
 								item.Fields = _instance.ConfigItem.Fields;
 
