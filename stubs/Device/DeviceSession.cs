@@ -214,7 +214,8 @@ namespace FieldServiceApp.Device
                 case NavigationPage nav:
                     return nav.CurrentPage == null ? Enumerable.Empty<Element>() : new Element[] { nav.CurrentPage };
                 case ListView list:
-                    return Rows(list).Select(r => (Element)r.cell);
+                    // the header (e.g. sort columns) above the rows
+                    return (list.Header is Element header ? new[] { header } : Enumerable.Empty<Element>()).Concat(Rows(list).Select(r => (Element)r.cell));
             }
             return VisualTree.GetChildren(e);
         }

@@ -149,9 +149,9 @@ namespace FieldServiceApp.Views.PopupViews
 				{
 					var h = _totalItems % PageSize;
 					var x2 = _totalItems - h;
-					_pages = h == 0 ? _totalItems / PageSize : x2 / PageSize;
+					_pages = h == 0 ? _totalItems / PageSize - 1 : x2 / PageSize;
 				}
-				else if(_totalItems < PageSize)
+				else if(_totalItems <= PageSize)
 				{
 					_pages = 0;
 				}
@@ -292,7 +292,7 @@ namespace FieldServiceApp.Views.PopupViews
 
 		void First_OnTapped(object sender, EventArgs e)
 		{
-			if (_pages == 1) return;
+			if (_pages == 0) return;
 			if(_page == 0) return;
 			_page = 0;
 			_resetPage = true;
@@ -301,7 +301,7 @@ namespace FieldServiceApp.Views.PopupViews
 
 		void Previous_OnTapped(object sender, EventArgs e)
 		{
-			if (_pages == 1) return;
+			if (_pages == 0) return;
 			if (_page == 0) return;
 			_page--;
 			_resetPage = true;
@@ -310,7 +310,7 @@ namespace FieldServiceApp.Views.PopupViews
 
 		void Next_OnTapped(object sender, EventArgs e)
 		{
-			if (_pages == 1) return;
+			if (_pages == 0) return;
 			if (_page >= _pages) return;
 			_page++;
 			_resetPage = true;
@@ -319,7 +319,7 @@ namespace FieldServiceApp.Views.PopupViews
 
 		void Last_OnTapped(object sender, EventArgs e)
 		{
-			if (_pages == 1) return;
+			if (_pages == 0) return;
 			if (_page == _pages) return;
 			_page = (int)_pages;
 			_resetPage = true;
