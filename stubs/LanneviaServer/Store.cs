@@ -184,6 +184,29 @@ namespace LanneviaServer
                 Links.Add(new Link { Parent = p, Child = child, Rel = p.Bo.Top.Rels.First(x => x.Target == child.Bo || x.Target == child.Bo.Group) });
             }
 
+            // further field values of seed records (e.g. the status time stamps of completed calls)
+            foreach (var r in seed["values"]?.AsObject() ?? new JsonObject())
+                foreach (var f in r.Value.AsObject()) RecById(_ids[r.Key]).V[f.Key] = Resolve((string)f.Value);
+            // customers enough to page through: every first name with every last name
+            if (seed["customers"] is JsonObject c)
+            {
+                var departments = c["departments"].AsArray().Select(x => (string)x).ToList();
+                foreach (var first in c["firstNames"].AsArray().Select(x => (string)x))
+                    foreach (var last in c["lastNames"].AsArray().Select(x => (string)x))
+                    {
+                        var r = Create(BoByName((string)c["type"]));
+                        var n = r.Bo.Top.NextPid;
+                        r.V["FirstName"] = first;
+                        r.V["LastName"] = last;
+                        r.V["FullName"] = first + " " + last;
+                        r.V["Email"] = (first + "." + last + "@" + c["domain"]).ToLowerInvariant();
+                        r.V["Phone"] = "+27 11 555 " + (4000 + n % 1000).ToString(CultureInfo.InvariantCulture);
+                        r.V["Department"] = departments[(first.Length + last.Length) % departments.Count];
+                        r.V["Company"] = (string)c["company"];
+                        r.V["LastModifiedDateTime"] = r.V["CreatedDateTime"];
+                    }
+            }
+
             foreach (var u in seed["users"].AsArray())
                 Users.Add(new User { LoginId = (string)u["loginId"], Password = (string)u["password"], Rec = RecById(_ids[(string)u["record"]]) });
             foreach (var t in seed["teams"].AsArray())
