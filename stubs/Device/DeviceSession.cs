@@ -273,6 +273,7 @@ namespace FieldServiceApp.Device
                 case Switch s: yield return s.IsToggled ? "[on]" : "[off]"; yield break;
                 case Xamarin.Forms.CheckBox c: yield return c.IsChecked ? "[x]" : "[ ]"; yield break;
                 case Button b: yield return b.Text; yield break;
+                case Label { Text: null, FormattedText: { } formatted }: yield return formatted.ToString(); yield break;
             }
             var type = e.GetType();
             foreach (var name in new[] { "Text", "Title" })
