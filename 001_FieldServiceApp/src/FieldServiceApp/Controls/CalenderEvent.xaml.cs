@@ -60,8 +60,6 @@ namespace FieldServiceApp.Controls
                 return;
             }
 
-            s.Date = DateTime.Today;
-
             RootPageViewModel.Instance.PopupVisible = true;
 
             if (eventModel.Name == "Training")

@@ -419,7 +419,7 @@ namespace FieldServiceApp.Views.PopupViews
             saveRequest.SetFieldInformation(_instance.Notes, "Notes");
             saveRequest.SetFieldInformation(_instance.StartDate.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "Date");
             saveRequest.SetFieldInformation(_instance.ItemName, "ItemName");
-            saveRequest.SetFieldInformation(_instance.AutomatedTimesheet.ItemName, "DeviceEvent");
+            saveRequest.SetFieldInformation(_instance.ItemName, "DeviceEvent");
             saveRequest.SetFieldInformation(DateTime.Now.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "LastModDateTime");
             saveRequest.SetFieldInformation(StaticData.ActiveUser.ReadFieldInformation("FullName"), "LastModBy");
             saveRequest.SetFieldInformation(StaticData.ActiveUser.RecordId, "LastModByID");

@@ -69,12 +69,13 @@ namespace FieldServiceApp.Views.PopupViews
 
 		private void Editor_TextChanged(object sender, TextChangedEventArgs e)
 		{
-			_automatedTimesheet.Notes = Notes.Text;
+			_automatedTimesheet.Notes = Notes.Editor.Text;
 		}
 
 		private void DatePicker_DateSelected(object sender, DateChangedEventArgs e)
 		{
 			_automatedTimesheet.Date = TrainingDate.DatePicker.Date;
+			Picker_SelectedIndexChanged(sender, e);
 		}
 
 		private void Close_OnClicked(object sender, EventArgs e)
@@ -103,7 +104,7 @@ namespace FieldServiceApp.Views.PopupViews
 					if (existing == null)
 						return;
 
-					if (existing.StartTime == _automatedTimesheet.StartTime && existing.EndTime == _automatedTimesheet.EndTime)
+					if (existing.StartTime == _automatedTimesheet.StartTime && existing.EndTime == _automatedTimesheet.EndTime && existing.Notes == _automatedTimesheet.Notes)
 					{
 						Display.DisplayMessage("Update not required", "Start-Time and End-Time the same. No change required", "OK");
 						return;
@@ -145,7 +146,8 @@ namespace FieldServiceApp.Views.PopupViews
 						template.Fields.SingleOrDefault(x => x.Name == "LastModByID"),
 						template.Fields.SingleOrDefault(x => x.Name == "StartTime"),
 						template.Fields.SingleOrDefault(x => x.Name == "EndTime"),
-						template.Fields.SingleOrDefault(x => x.Name == "Date")
+						template.Fields.SingleOrDefault(x => x.Name == "Date"),
+						template.Fields.SingleOrDefault(x => x.Name == "Notes")
 					};
 
 					fields.SingleOrDefault(x => x.Name == "LastModDateTime").Value = DateTime.Now.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture));
@@ -163,8 +165,11 @@ namespace FieldServiceApp.Views.PopupViews
 					fields.SingleOrDefault(x => x.Name == "EndTime").Value = _automatedTimesheet.EndTime.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture));
 					fields.SingleOrDefault(x => x.Name == "EndTime").Dirty = true;
 
-					fields.SingleOrDefault(x => x.Name == "Date").Value = _automatedTimesheet.EndTime.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture));
+					fields.SingleOrDefault(x => x.Name == "Date").Value = _automatedTimesheet.Date.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture));
 					fields.SingleOrDefault(x => x.Name == "Date").Dirty = true;
+
+					fields.SingleOrDefault(x => x.Name == "Notes").Value = _automatedTimesheet.Notes;
+					fields.SingleOrDefault(x => x.Name == "Notes").Dirty = true;
 
 					var result = new Helpers.Swagger.Model.SaveRequest
 					{

@@ -13,17 +13,18 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
         {
             InitializeComponent();
             BindingContext = _instance = newTimeSheetEntryViewModel;
-            TrainingDate.DatePicker.DateSelected += DatePicker_DateSelected;
-            StartTime.HourPicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
-            StartTime.MinutePicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
-            EndTime.HourPicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
-            EndTime.MinutePicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
             TrainingDate.DatePicker.Date = DateTime.Today;
             TrainingDate.DatePicker.MinimumDate = DateTime.Today.AddMonths(-3);
             StartTime.HourPicker.SelectedItem = 12;
             StartTime.MinutePicker.SelectedItem = "00";
             EndTime.HourPicker.SelectedItem = 12;
             EndTime.MinutePicker.SelectedItem = "00";
+            TrainingDate.DatePicker.DateSelected += DatePicker_DateSelected;
+            StartTime.HourPicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
+            StartTime.MinutePicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
+            EndTime.HourPicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
+            EndTime.MinutePicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
+            _instance.AutomatedTimesheet.Date = TrainingDate.DatePicker.Date;
             _instance.AutomatedTimesheet.StartTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int) StartTime.HourPicker.SelectedItem, int.Parse(StartTime.MinutePicker.SelectedItem.ToString()), 0);
             _instance.AutomatedTimesheet.EndTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int) EndTime.HourPicker.SelectedItem, int.Parse(EndTime.MinutePicker.SelectedItem.ToString()), 0);
             _instance.AutomatedTimesheet.ItemName = "Training";
@@ -62,6 +63,7 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
             try
             {
                 _instance.AutomatedTimesheet.Date = TrainingDate.DatePicker.Date;
+                Picker_SelectedIndexChanged(sender, e);
             }
             catch (Exception exception)
             {
