@@ -114,7 +114,6 @@ namespace FieldServiceApp.Device
             var row = int.TryParse(text, out var i) && i >= 0 && i < rows.Count ? rows[i]
                 : rows.FirstOrDefault(r => Texts(r.cell).Any(t => t.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
             if (row.cell == null) throw new InvalidOperationException("no row " + text);
-            list.SelectedItem = row.item;
             list.NotifyRowTapped((Cell)row.cell);
         }
 
