@@ -144,17 +144,13 @@ namespace Xamarin.Plugin.Calendar.Controls
             switch (name)
             {
                 case nameof(MonthYear):
-                case nameof(Culture):
-                    MonthText = Culture.TextInfo.ToTitleCase(Culture.DateTimeFormat.MonthNames[MonthYear.Month - 1]);
-                    Year = MonthYear.Year;
-                    ShowDays();
-                    break;
                 case nameof(SelectedDate):
-                    SelectedDateText = SelectedDate?.ToString(SelectedDateTextFormat, Culture);
-                    ShowDays();
-                    ShowEvents();
-                    break;
                 case nameof(Events):
+                case nameof(Culture):
+                    var culture = Culture ?? CultureInfo.InvariantCulture;
+                    MonthText = culture.TextInfo.ToTitleCase(culture.DateTimeFormat.MonthNames[MonthYear.Month - 1]);
+                    Year = MonthYear.Year;
+                    SelectedDateText = SelectedDate?.ToString(SelectedDateTextFormat, culture);
                     ShowDays();
                     ShowEvents();
                     break;
