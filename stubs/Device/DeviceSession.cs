@@ -114,7 +114,6 @@ namespace FieldServiceApp.Device
             var row = int.TryParse(text, out var i) && i >= 0 && i < rows.Count ? rows[i]
                 : rows.FirstOrDefault(r => Texts(r.cell).Any(t => t.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0));
             if (row.cell == null) throw new InvalidOperationException("no row " + text);
-            list.SelectedItem = row.item;
             list.NotifyRowTapped((Cell)row.cell);
         }
 
@@ -274,6 +273,7 @@ namespace FieldServiceApp.Device
                 case Switch s: yield return s.IsToggled ? "[on]" : "[off]"; yield break;
                 case Xamarin.Forms.CheckBox c: yield return c.IsChecked ? "[x]" : "[ ]"; yield break;
                 case Button b: yield return b.Text; yield break;
+                case Label { Text: null, FormattedText: { } formatted }: yield return formatted.ToString(); yield break;
             }
             var type = e.GetType();
             foreach (var name in new[] { "Text", "Title" })
