@@ -210,10 +210,10 @@ public class Button : View
     public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
     protected override bool IsEnabledCore => CommandElement.CanExecute(Command, CommandParameter);
     public event EventHandler Clicked;
-    /// <summary>A tap: runs the command and raises Clicked (only when enabled).</summary>
+    /// <summary>A tap: runs the command and raises Clicked (only when it and its parents are enabled).</summary>
     public void SendClicked()
     {
-        if (!IsEnabled) return;
+        if (!VisualElement.TakesTaps(this)) return;
         CommandElement.Execute(Command, CommandParameter);
         Clicked?.Invoke(this, EventArgs.Empty);
     }
@@ -242,7 +242,7 @@ public class ImageButton : View
     public event EventHandler Clicked;
     public void SendClicked()
     {
-        if (!IsEnabled) return;
+        if (!VisualElement.TakesTaps(this)) return;
         CommandElement.Execute(Command, CommandParameter);
         Clicked?.Invoke(this, EventArgs.Empty);
     }

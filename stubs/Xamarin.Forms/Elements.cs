@@ -273,6 +273,13 @@ public class VisualElement : Element
     /// <summary>False while a Command says it can't execute (Button, ImageButton).</summary>
     protected virtual bool IsEnabledCore => true;
     protected void RefreshIsEnabledProperty() => CoerceValue(IsEnabledProperty);
+    /// <summary>Whether a tap reaches the element: it and every element that holds it are enabled.</summary>
+    internal static bool TakesTaps(Element e)
+    {
+        for (; e != null; e = e.Parent)
+            if (e is VisualElement { IsEnabled: false } || e is Cell { IsEnabled: false }) return false;
+        return true;
+    }
     public double Opacity { get => (double)GetValue(OpacityProperty); set => SetValue(OpacityProperty, value); }
     public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
     public Brush Background { get => (Brush)GetValue(BackgroundProperty); set => SetValue(BackgroundProperty, value); }
@@ -385,9 +392,10 @@ public sealed class TapGestureRecognizer : GestureRecognizer
     public int NumberOfTapsRequired { get => (int)GetValue(NumberOfTapsRequiredProperty); set => SetValue(NumberOfTapsRequiredProperty, value); }
     public event EventHandler Tapped;
 
-    /// <summary>What the platform does on a tap: runs the command (if it can execute) and raises Tapped.</summary>
+    /// <summary>What the platform does on a tap: runs the command (if it can execute) and raises Tapped; nothing on a disabled element or inside a disabled parent.</summary>
     public void SendTapped(View sender)
     {
+        if (!VisualElement.TakesTaps(sender)) return;
         var cmd = Command;
         if (cmd != null && cmd.CanExecute(CommandParameter)) cmd.Execute(CommandParameter);
         Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter));
