@@ -19,6 +19,7 @@ namespace FieldServiceApp.Device
     public class DeviceSession
     {
         object _activity;
+        int _opened;
 
         #region Start
         public string Start()
@@ -235,6 +236,10 @@ namespace FieldServiceApp.Device
                     Print(root, 0, sb);
                 foreach (var d in DeviceHost.Dialogs)
                     sb.AppendLine($"[{d.Kind}] {d.Title}: {d.Message} ({string.Join(" | ", d.Buttons)})");
+                // what the app handed to other apps (mail, dialler, map, browser) since the last screen
+                lock (Xamarin.Essentials.Launcher.OpenedUris)
+                    for (; _opened < Xamarin.Essentials.Launcher.OpenedUris.Count; _opened++)
+                        sb.AppendLine("[opened] " + Uri.UnescapeDataString(Xamarin.Essentials.Launcher.OpenedUris[_opened]).Replace("\n", "\\n"));
             });
             return sb.ToString();
         }
