@@ -24,6 +24,7 @@ namespace FieldServiceApp.Views
         {
             InitializeComponent();
             BindingContext = ToolBarBindingModel = new ToolBarBindingModel();
+            if (Instance != null) Connectivity.ConnectivityChanged -= Instance.Connectivity_ConnectivityChanged;
             Instance = this;
 
             Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;

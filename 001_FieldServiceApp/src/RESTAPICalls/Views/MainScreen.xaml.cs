@@ -346,6 +346,7 @@ namespace FieldServiceApp.Views
         private void TimeEvents_Tapped(object mainScreenSender, EventArgs e)
         {
             //Create a new time event
+            MessagingCenter.Unsubscribe<string>(this, "NewTimeEvent");
             MessagingCenter.Subscribe<string>(this, "NewTimeEvent", async messageSender =>
             {
                 await TimeEvent_Changed(messageSender);

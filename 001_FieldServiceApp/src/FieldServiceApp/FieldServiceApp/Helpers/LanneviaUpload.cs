@@ -254,7 +254,6 @@ namespace FieldServiceApp.Helpers
         relatedSaveRequest.BusObRecId = string.Empty;
         var relatedSaveResponse =
             LanneviaBusinessObjectApi.Instance.BusinessObjectSaveRelatedBusinessObjectV1(relatedSaveRequest);
-        new SqlRelatedBusinessObjectUpload().DeleteRelatedBusinessObjectUploads(relatedBusinessObjectUploadModel);
         if (relatedSaveResponse == null || (relatedSaveResponse.HasError != null && relatedSaveResponse.HasError.Value))
         {
             return null;
@@ -322,11 +321,11 @@ namespace FieldServiceApp.Helpers
         foreach (var storedItem in newRelatedBusinessObjectModel)
         {
             var relatedSaveResponse = UploadStoredNewRelatedUploads(storedItem);
-            new SqlRelatedBusinessObjectUpload().DeleteRelatedBusinessObjectUploads(storedItem);
             if (relatedSaveResponse == null)
             {
                 continue;
             }
+            new SqlRelatedBusinessObjectUpload().DeleteRelatedBusinessObjectUploads(storedItem);
             if (relatedSaveRequest != null && storedItem.BusObRecId == relatedSaveRequest.BusObRecId)
             {
                 uploadResult = relatedSaveResponse;
@@ -344,11 +343,11 @@ namespace FieldServiceApp.Helpers
         foreach (var storedItem in newBusinessObjectModel)
         {
             var saveResponse = UploadStoredNewUploads(storedItem);
-            new SqlBusinessObjectUpload().DeleteBusinessObjectUploads(storedItem);
             if (saveResponse == null)
             {
                 continue;
             }
+            new SqlBusinessObjectUpload().DeleteBusinessObjectUploads(storedItem);
             UpdateDatabaseObject(storedItem.BusObRecId, saveResponse.BusObRecId,
                 saveResponse.BusObPublicId);
             if (saveRequest != null && storedItem.BusObRecId == saveRequest.BusObRecId)

@@ -78,6 +78,7 @@ namespace FieldServiceApp.Views
             LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
 			SelectedObject.Instance = null;
 			AutoLogin = false;
+			if (!RememberPassword) Password = string.Empty;
             StaticData.ActiveUser = null;
             SqlDbBase.Instance = null;
             RootPageViewModel.Instance.ParentPage = null;

@@ -253,8 +253,11 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
 
             _businessObject.StoreOrUpdateLanneviaObject(new BusinessObjectUpdate { BusObId = summary.BusObId, LastUpdated = updateDateTime });
 
-            StaticMainScreen.CatPicker_On_IndexChanged(true);
-            StaticMainScreen.Instance.IsRefreshing = false;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                StaticMainScreen.CatPicker_On_IndexChanged(true);
+                StaticMainScreen.Instance.IsRefreshing = false;
+            });
         }
         
         private void GetUpdatedBusinessObjects(IReadOnlyCollection<ReadResponse> searchResult, SearchResultsResponse searchResultResponse)

@@ -98,7 +98,7 @@ namespace FieldServiceApp.Views.Journal
                 {
                     BusObRecID = readResponse.BusObRecId,
                     CreatedBy = readResponse.ReadFieldInformation("Username"),
-                    CreatedDateTime = DateTime.TryParseExact($"{readResponse.ReadFieldInformation("ActivityDate")}:{readResponse.ReadFieldInformation("ActivityTime")}", "yyyy/MM/dd:hhmm", null, System.Globalization.DateTimeStyles.None, out var date) ? date : default(DateTime),
+                    CreatedDateTime = DateTime.TryParseExact($"{readResponse.ReadFieldInformation("ActivityDate")}:{readResponse.ReadFieldInformation("ActivityTime")}", "yyyy/MM/dd:HHmm", null, System.Globalization.DateTimeStyles.None, out var date) ? date : default(DateTime),
                     Details = readResponse.ReadFieldInformation("Notes"),
                     JournalTypeName = "Service Call Activity"
                 });
