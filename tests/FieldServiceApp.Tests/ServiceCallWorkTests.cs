@@ -1,0 +1,349 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using Attachment = LanneviaServer.Attachment;
+using Link = LanneviaServer.Link;
+using Rec = LanneviaServer.Rec;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using static FieldServiceApp.Tests.AppRun;
+
+namespace FieldServiceApp.Tests
+{
+    /// <summary>
+    /// The work on a service call: sync, time events, status tiles, initial save, pend, resolve, survey, signature, photo,
+    /// customer popup, journals and notes; then the rules of the upload queue. Each test puts the server back as it was.
+    /// </summary>
+    [TestClass]
+    public class ServiceCallWorkTests
+    {
+        static string _downloaded;
+        List<Rec> _recs;
+        List<(Rec rec, Dictionary<string, string> values)> _values;
+        List<Link> _links;
+        List<Attachment> _attachments;
+
+        #region Helpers
+        /// <summary>A device on which the seed user has logged in (password not remembered) and downloaded the database.</summary>
+        static string Downloaded() => CopyDevice(_downloaded ??= Prepare());
+
+        static string Prepare()
+        {
+            var device = NewDevice();
+            Run(device, Login().Append("answer YES").ToArray());
+            return device;
+        }
+
+        /// <summary>Log in, then open the service call whose row holds this text, then the commands.</summary>
+        static string[] On(string row, params string[] commands) => Login().Append("select ListView " + row).Concat(commands).ToArray();
+
+        static Rec Incident(string id) => Store.Recs.First(r => r.Bo.Name == "Incident" && r.PublicId == id);
+
+        static Rec UserRecord => Store.Users.First(u => u.LoginId == "scarter").Rec;
+
+        /// <summary>Changes a call at the server as someone else would; its new modification time makes the device fetch it again.</summary>
+        static void Change(string id, string field, string value)
+        {
+            Incident(id).V[field] = value;
+            Incident(id).V["LastModifiedDateTime"] = Store.Now;
+        }
+
+        static List<Rec> Journals(string id, string details) =>
+            Store.Links.Where(l => l.Parent == Incident(id) && l.Child.Bo.Top.Name == "Journal" && l.Child["Details"] == details).Select(l => l.Child).ToList();
+
+        static string[] NewNote(string quickJournal) =>
+            new[] { "tap Journals", "tap General.add.svg", "pick Priority High", "pick QuickEntry " + quickJournal, "tap Save" };
+
+        /// <summary>
+        /// As <see cref="AppRun.Run"/>, but a step that is an <see cref="Action"/> runs (at the server) once the device has
+        /// done the commands before it.
+        /// </summary>
+        static string RunWith(string device, params object[] steps)
+        {
+            var start = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\"")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = device,
+            };
+            start.Environment["FSA_DATA_DIR"] = device;
+            start.Environment["FSA_IDIOM"] = "Phone";
+            var output = new StringBuilder();
+            using var process = Process.Start(start)!;
+            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            foreach (var step in steps.Append("quit"))
+            {
+                if (step is string command)
+                {
+                    process.StandardInput.WriteLine(command);
+                    continue;
+                }
+                // the device echoes a command once it has done the ones before it
+                var mark = "show " + Guid.NewGuid().ToString("N");
+                process.StandardInput.WriteLine(mark);
+                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromMinutes(3); Thread.Sleep(100))
+                    lock (output) if (output.ToString().Contains("> " + mark)) break;
+                ((Action)step)();
+            }
+            process.StandardInput.Close();
+            if (!process.WaitForExit(180000)) process.Kill(true);
+            process.WaitForExit();
+            lock (output) return output.ToString();
+        }
+
+        [TestInitialize]
+        public void KeepServer()
+        {
+            _recs = Store.Recs.ToList();
+            _values = Store.Recs.Select(r => (r, new Dictionary<string, string>(r.V))).ToList();
+            _links = Store.Links.ToList();
+            _attachments = Store.Attachments.ToList();
+        }
+
+        /// <summary>Puts the server's records back, for the other tests that share it.</summary>
+        [TestCleanup]
+        public void RestoreServer()
+        {
+            foreach (var (rec, values) in _values) rec.V = values;
+            Store.Recs.Clear();
+            Store.Recs.AddRange(_recs);
+            Store.Links.Clear();
+            Store.Links.AddRange(_links);
+            Store.Attachments.Clear();
+            Store.Attachments.AddRange(_attachments);
+        }
+        #endregion
+
+        #region Jobs
+        [TestMethod]
+        public void RefreshShowsChangesMadeAtTheServerAndOfflineSaysSo()
+        {
+            var output = RunWith(Downloaded(), Login().Cast<object>().Append((Action)(() =>
+            {
+                Change("40101", "Description", "Receipt printer at till 3 prints blank slips.");
+                Change("40102", "Description", "Install three new POS terminals.");
+            })).Concat(new object[] { "tap General.refresh.svg", "offline", "tap General.refresh.svg" }).ToArray());
+
+            var refreshed = output.Substring(output.IndexOf("> tap General.refresh.svg", StringComparison.Ordinal));
+            StringAssert.Contains(refreshed, "prints blank slips.");
+            StringAssert.Contains(refreshed, "Install three new POS terminals.");
+            StringAssert.Contains(Last(output), "[alert] Off-line Mode: Once you go back on-line the app will synchronize everything");
+        }
+
+        [TestMethod]
+        public void TimeEventsStartAndEndWithACommentAtTheServerOnceEvenAfterAPopupClosedWithoutAChoice()
+        {
+            var output = Run(Downloaded(), Login().Concat(new[]
+            {
+                "tap TimeEvent", "select TimeEventListView Start Break", "answer OK",
+                "tap TimeEvent", "select TimeEventListView Start Break on Call",
+                "tap TimeEvent", "tap General.menu_close.svg", "tap TimeEvent", "select TimeEventListView End Break on Call", "answer Tea with the customer",
+            }).ToArray());
+
+            StringAssert.Contains(output, "[alert] Attention!!!: Service Call (40103) is already progress");   // a call in progress refuses a break
+            Assert.IsFalse(Last(output).Contains("[prompt]"));   // one comment prompt
+            StringAssert.Contains(Last(output), "#TimeEvent \"Select TimeEvent...\"");
+            Assert.AreEqual("Start Break on Call", UserRecord["StartEvent"]);
+            Assert.AreEqual("End Break on Call", UserRecord["EndEvent"]);
+            Assert.AreEqual("Tea with the customer", UserRecord["EventComment"]);
+        }
+
+        [TestMethod]
+        public void StatusTilesStepACallForwardAndAGreyedTileOrASecondCallIsRefused()
+        {
+            Change("40103", "Status", "Pending");
+
+            var output = Run(Downloaded(), On("Northwind", "tap Incident.accept_site.svg", "tap Incident.drive_to_site.svg", "answer No",
+                "tap Incident.arrived_on_site.svg", "tap Incident.in_progress.svg", "tap Incident.accept_site_selected.svg",
+                "tap Menu.menu.svg", "select MenuListView Service Calls", "select ListView Fontaine", "tap Incident.accept_site.svg"));
+
+            Assert.AreEqual("In Progress", Incident("40102")["Status"]);   // the greyed accept tile did nothing
+            Assert.AreNotEqual("", Incident("40102")["Stat_DateTimeAcceptOnSite"]);
+            Assert.AreNotEqual("", Incident("40102")["Stat_DateTimeDriveToSite"]);
+            Assert.AreNotEqual("", Incident("40102")["Stat_DateTimeArriveOnSite"]);
+            StringAssert.Contains(Last(output), "[alert] Attention!!!: Incident (40102) is already progress");
+            Assert.AreEqual("Assigned", Incident("40101")["Status"]);
+        }
+
+        [TestMethod]
+        public void TheInitialPanelSavesBillableWhenLeftWithUnsavedChanges()
+        {
+            var output = Run(Downloaded(), On("Northwind", "toggle BillableCheck", "tap btnForward", "answer YES"));
+
+            StringAssert.Contains(output, "[alert] Unsaved Changes!");
+            StringAssert.Contains(Last(output), "PEND TASK");
+            Assert.AreEqual("True", Incident("40102")["Billable"]);
+        }
+
+        [TestMethod]
+        public void PendAsksForAReasonAndUploadsReasonAndDescription()
+        {
+            var output = Run(Downloaded(), On("Tailspin", "tap Incident.pend_call.svg", "tap PEND", "answer OK", "tap PendingReason",
+                "select ResolutionListView Awaiting Parts", "type PendingDescription Waiting for a new platen roller", "tap PEND"));
+
+            StringAssert.Contains(output, "[alert] Missing Pending reason");
+            StringAssert.Contains(Last(output), "[alert] Pending: The call has been successfully suspended");
+            StringAssert.Contains(Last(output), "#StatusValue \"Pending\"");
+            Assert.AreEqual("Pending", Incident("40103")["Status"]);
+            Assert.AreEqual("Awaiting Parts", Incident("40103")["PendingReason"]);
+            Assert.AreEqual("Waiting for a new platen roller", Incident("40103")["PendingDescription"]);
+        }
+
+        [TestMethod]
+        public void ResolveAsksForCodesJobCardAndPartsOfABillableCall()
+        {
+            var output = Run(Downloaded(), On("Tailspin", "tap Incident.resolve_call.svg", "tap COMPLETE", "answer OK",
+                "tap Resolution1", "select ResolutionListView Hardware", "tap Resolution2", "select ResolutionListView Replaced",
+                "tap Resolution3", "select ResolutionListView Printer", "tap Resolution4", "select ResolutionListView Under Warranty",
+                "tap Resolution5", "select ResolutionListView First Visit Fix", "type CloseDescription Platen roller replaced",
+                "tap COMPLETE", "answer OK", "type Jobcard JC-5501", "toggle Parts used?", "tap COMPLETE", "answer OK",
+                "type Parts.... Platen roller", "tap COMPLETE"));
+
+            foreach (var alert in new[] { "Resolution code 1 missing", "Job-card Nr. missing", "Parts missing" })
+                StringAssert.Contains(output, "[alert] " + alert);
+            StringAssert.Contains(Last(output), "[alert] Resolved: The call has been successfully Resolved");
+            var call = Incident("40103");
+            CollectionAssert.AreEqual(new[] { "Resolved", "Hardware", "First Visit Fix", "Platen roller replaced", "JC-5501", "Platen roller" },
+                new[] { call["Status"], call["ResolutionCode01"], call["ResolutionCode05"], call["CloseDescription"], call["JobcardNumber"], call["Parts"] });
+        }
+
+        [TestMethod]
+        public void TheSurveyAfterResolveMailsTheResults()
+        {
+            Change("40102", "Status", "In Progress");
+            Change("40103", "Status", "Pending");   // one call in progress at a time
+
+            var output = Run(Downloaded(), On("Northwind", "tap Incident.resolve_call.svg",
+                "tap Resolution1", "select ResolutionListView Software", "tap Resolution2", "select ResolutionListView Reinstalled",
+                "tap Resolution3", "select ResolutionListView POS Terminal", "tap Resolution4", "select ResolutionListView Service Contract",
+                "tap Resolution5", "select ResolutionListView First Visit Fix", "tap COMPLETE", "answer OK",
+                "tap img:survey4.png", "tap img:survey4.png", "tap img:survey4.png", "tap Submit", "answer No"));
+
+            StringAssert.Contains(output, "[alert] Your Surveying Results: Question 1 = 5\nQuestion 2 = 5\nQuestion 3 = 5\nQuestion 4 = 0");   // the last not answered
+            StringAssert.Contains(Last(output), "[opened] mailto:support@survey-desk.example?subject=Client Surveying Results&body=Sam Carter's Surveying Results: Question 1 = 5\\nQuestion 2 = 5\\nQuestion 3 = 5\\nQuestion 4 = 0");
+            StringAssert.Contains(Last(output), "Thank you for taking the survey");
+            Assert.AreEqual("Resolved", Incident("40102")["Status"]);
+        }
+
+        [TestMethod]
+        public void TheSignatureNeedsAStrokeAndIsUploadedWithTheSignatory()
+        {
+            var output = Run(Downloaded(), On("Tailspin", "tap Incident.pend_call.svg", "tap SIGNATURE", "tap Save", "answer OK",
+                "sign", "type Name Maria Santos", "type Designation Pharmacist", "tap Save"));
+
+            StringAssert.Contains(output, "[alert] Missing Signature...");
+            StringAssert.Contains(Last(output), "[alert] Attachment uploaded...");
+            Assert.AreEqual("Maria Santos", Incident("40103")["SignName"]);
+            Assert.AreEqual("Pharmacist", Incident("40103")["SignDesignation"]);
+            Assert.IsTrue(Store.Attachments.Skip(_attachments.Count).Single().FileName.StartsWith("SIGN_40103_"));
+        }
+
+        [TestMethod]
+        public void APhotoFromTheCameraIsUploadedAsTheChosenType()
+        {
+            var device = Downloaded();
+            var photo = Path.Combine(device, "till3.jpg");
+            File.WriteAllBytes(photo, Encoding.ASCII.GetBytes("a photo of till 3"));
+
+            var output = Run(device, On("Fontaine", "tap btnForward", "tap ADD IMAGE",
+                "tap Use Camera", "answer Cancel", "photo " + photo, "tap Use Camera", "answer Photo"));
+
+            StringAssert.Contains(Last(output), "[alert] Attachment uploaded...");
+            var attachment = Store.Attachments.Skip(_attachments.Count).Single();
+            StringAssert.StartsWith(attachment.FileName, "Photo_40101_");
+            Assert.AreEqual("a photo of till 3", Encoding.ASCII.GetString(attachment.Data));
+            Assert.AreNotEqual("", Incident("40101")["Stat_DateTimePhoto"]);
+        }
+
+        [TestMethod]
+        public void TheCustomerPopupHandsMailAndPhoneToThePhone()
+        {
+            var output = Run(Downloaded(), On("Tailspin", "tap Customer", "tap Mail", "tap Phone", "answer +27 12 555 2003"));
+
+            StringAssert.Contains(output, "[opened] mailto:maria@tailspin.example?subject=40103 TP-0042&body=Dear Tailspin Pharmacy/Maria Santos");
+            StringAssert.Contains(output, "[actionsheet] Select a number:  (+27 82 555 3021 | +27 12 555 2003 | Cancel)");
+            StringAssert.Contains(Last(output), "[opened] tel:+27 12 555 2003");
+        }
+
+        [TestMethod]
+        public void JournalDetailsHaveTheirOwnTitleAndActivitiesTheirTime()
+        {
+            Store.Recs.First(r => r.Bo.Name == "ServiceCallActivity" && r["Notes"].StartsWith("Inspected")).V["ActivityTime"] = "1450";
+            Incident("40103").V["LastModifiedDateTime"] = Store.Now;   // the device fetches the call and its activities again
+
+            var output = Run(Downloaded(), On("Tailspin", "tap Journals", "select JournalListView Queue History", "tap General.menu_close.svg",
+                "select JournalListView SLM History", "tap General.menu_close.svg", "select JournalListView Inspected"));
+
+            StringAssert.Contains(output, "Label \"JOURNAL - QUEUE HISTORY\"");
+            StringAssert.Contains(output, "Label \"JOURNAL - SLM HISTORY\"");
+            StringAssert.Contains(Last(output), "Label \"SERVICE CALL ACTIVITY\"");
+            StringAssert.Contains(Last(output), "02:50 PM");
+        }
+
+        [TestMethod]
+        public void ANewNoteNeedsPriorityAndDetailsAndIsUploadedStoredAndListed()
+        {
+            var output = Run(Downloaded(), On("Tailspin", "tap Journals", "tap General.add.svg", "tap Save", "answer OK", "pick Priority High",
+                "tap Save", "answer OK", "pick QuickEntry Parts Ordered", "tap Save", "answer OK", "tap Customer", "tap Journals"));
+
+            StringAssert.Contains(output, "[alert] Priority missing");
+            StringAssert.Contains(output, "[alert] Details missing");
+            StringAssert.Contains(output, "[alert] New JournalNote uploaded...");
+            StringAssert.Contains(Last(output), "Label \"Parts have been ordered from the central warehouse.\"");
+            Assert.AreEqual("High", Journals("40103", "Parts have been ordered from the central warehouse.").Single()["Priority"]);
+        }
+        #endregion
+
+        #region Upload queue
+        [TestMethod]
+        public void WorkDoneOfflineReachesTheServerOnceAlsoAfterALogOutAndANewLogin()
+        {
+            Change("40103", "Status", "Pending");
+
+            var output = Run(Downloaded(), Login().Concat(new[] { "tap Menu.menu.svg", "tap Log Out", "answer YES" })
+                .Concat(On("Northwind", "offline", "tap Incident.accept_site.svg")).Concat(NewNote("Follow Up"))
+                .Concat(new[] { "answer OK", "tap Menu.menu.svg", "select MenuListView Service Calls", "tap TimeEvent", "select TimeEventListView Start Break on Call", "online" }).ToArray());
+
+            var loggedOut = output.Substring(output.IndexOf("> answer YES", StringComparison.Ordinal));
+            StringAssert.Contains(loggedOut.Substring(0, loggedOut.IndexOf("\n> ", 1, StringComparison.Ordinal)), "(Password...)");   // not remembered
+            StringAssert.Contains(output, "[alert] New JournalNote stored...");
+            Assert.AreEqual(1, Journals("40102", "A follow-up visit is needed.").Count);
+            Assert.AreEqual("Accept on Site", Incident("40102")["Status"]);
+            Assert.AreEqual("Start Break on Call", UserRecord["StartEvent"]);
+        }
+
+        [TestMethod]
+        public void AFailedUploadKeepsTheQueuedNoteUntilTheServerTakesIt()
+        {
+            var user = Store.Users.First(u => u.LoginId == "scarter");
+            try
+            {
+                RunWith(Downloaded(), On("Tailspin", "offline").Concat(NewNote("Follow Up")).Append("answer OK").Cast<object>()
+                    .Append((Action)(() =>
+                    {
+                        // the server refuses the device from now on
+                        user.Password = "Changed#1";
+                        Store.Tokens.ForEach(t => t.Revoked = true);
+                    }))
+                    .Concat(new object[] { "online", "tap Menu.menu.svg", "select MenuListView Service Calls" })
+                    .Append((Action)(() =>
+                    {
+                        Assert.AreEqual(0, Journals("40103", "A follow-up visit is needed.").Count);
+                        user.Password = "Contoso#2024";
+                    }))
+                    .Append("tap General.refresh.svg").ToArray());
+            }
+            finally
+            {
+                user.Password = "Contoso#2024";
+            }
+
+            Assert.AreEqual(1, Journals("40103", "A follow-up visit is needed.").Count);
+        }
+        #endregion
+    }
+}
