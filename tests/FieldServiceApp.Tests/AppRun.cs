@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
+using System.Threading;
 using LanneviaServer;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
@@ -57,11 +60,14 @@ namespace FieldServiceApp.Tests
             return copy;
         }
 
-        /// <summary>Starts the app on the device with this data folder, plays the commands, quits; returns all it printed.</summary>
-        public static string Run(string device, params string[] commands) => RunAs("Phone", device, commands);
+        /// <summary>
+        /// Starts the app on the device with this data folder, plays the steps, quits; returns all it printed.
+        /// A step is a command, or an <see cref="Action"/> that runs (at the server) once the device has done the commands before it.
+        /// </summary>
+        public static string Run(string device, params object[] steps) => RunAs("Phone", device, steps);
 
         /// <summary>As <see cref="Run"/>, on a device of another idiom (Phone, Tablet).</summary>
-        public static string RunAs(string idiom, string device, params string[] commands)
+        public static string RunAs(string idiom, string device, params object[] steps)
         {
             var start = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\"")
             {
@@ -72,14 +78,71 @@ namespace FieldServiceApp.Tests
             };
             start.Environment["FSA_DATA_DIR"] = device;
             start.Environment["FSA_IDIOM"] = idiom;
+            var output = new StringBuilder();
             using var process = Process.Start(start)!;
-            var error = process.StandardError.ReadToEndAsync();
-            foreach (var command in commands.Append("quit"))
-                process.StandardInput.WriteLine(command);
+            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            foreach (var step in steps.Append("quit"))
+            {
+                if (step is string command)
+                {
+                    process.StandardInput.WriteLine(command);
+                    continue;
+                }
+                // the device echoes a command once it has done the ones before it
+                var mark = "show " + Guid.NewGuid().ToString("N");
+                process.StandardInput.WriteLine(mark);
+                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromMinutes(3); Thread.Sleep(100))
+                    lock (output) if (output.ToString().Contains("> " + mark)) break;
+                ((Action)step)();
+            }
             process.StandardInput.Close();
-            var output = process.StandardOutput.ReadToEndAsync();
             if (!process.WaitForExit(180000)) process.Kill(true);
-            return output.Result + error.Result;
+            process.WaitForExit();
+            lock (output) return output.ToString();
+        }
+
+        /// <summary>Notes the server's records, links, attachments and passwords; the action returned puts them back, for the other tests that share the server.</summary>
+        public static Action KeepServer()
+        {
+            var recs = Store.Recs.ToList();
+            var values = recs.Select(r => (r, new Dictionary<string, string>(r.V))).ToList();
+            var links = Store.Links.ToList();
+            var attachments = Store.Attachments.ToList();
+            var passwords = Store.Users.Select(u => (u, u.Password)).ToList();
+            return () =>
+            {
+                foreach (var (rec, v) in values) rec.V = v;
+                Store.Recs.Clear();
+                Store.Recs.AddRange(recs);
+                Store.Links.Clear();
+                Store.Links.AddRange(links);
+                Store.Attachments.Clear();
+                Store.Attachments.AddRange(attachments);
+                foreach (var (user, password) in passwords) user.Password = password;
+            };
+        }
+
+        /// <summary>Runs the test, then puts the server back (<see cref="KeepServer"/>).</summary>
+        public static void Restoring(Action test)
+        {
+            var restore = KeepServer();
+            try { test(); }
+            finally { restore(); }
+        }
+
+        static string _downloaded;
+
+        /// <summary>A device on which the seed user has logged in (password remembered) and downloaded the database.</summary>
+        public static string Downloaded() => CopyDevice(_downloaded ??= Prepare());
+
+        static string Prepare()
+        {
+            var device = NewDevice();
+            Run(device, Login().Take(3).Append("toggle Remember password").Concat(Login().Skip(3)).Append("answer YES").ToArray());
+            return device;
         }
 
         /// <summary>What was printed after the last command (the screen at the end).</summary>

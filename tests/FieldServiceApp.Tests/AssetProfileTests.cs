@@ -12,40 +12,11 @@ namespace FieldServiceApp.Tests
     [TestClass]
     public class AssetProfileTests
     {
-        static string _downloaded;
-
-        /// <summary>A device on which the seed user has logged in (password remembered) and downloaded the database.</summary>
-        static string Downloaded() => CopyDevice(_downloaded ??= Prepare());
-
-        static string Prepare()
-        {
-            var device = NewDevice();
-            Run(device, Login().Take(3).Append("toggle Remember password").Concat(Login().Skip(3)).Append("answer YES").ToArray());
-            return device;
-        }
-
         static LanneviaServer.Rec Asset(string tag) => Store.Recs.First(r => r["AssetTag"] == tag);
 
         static string Id(string name) => Store.Recs.First(r => r["FullName"] == name).RecId;
 
         static string[] LinkedTo(LanneviaServer.Rec asset) => Store.Links.Where(l => l.Child == asset).Select(l => l.Parent.PublicId).OrderBy(x => x).ToArray();
-
-        /// <summary>Runs the test and puts the server's records, links, passwords and gallery back as they were.</summary>
-        static void Restoring(Action test)
-        {
-            var values = Store.Recs.ToDictionary(r => r, r => new Dictionary<string, string>(r.V));
-            var links = Store.Links.ToList();
-            var passwords = Store.Users.ToDictionary(u => u, u => u.Password);
-            try { test(); }
-            finally
-            {
-                foreach (var r in values) r.Key.V = r.Value;
-                Store.Recs.RemoveAll(r => !values.ContainsKey(r));
-                Store.Links.Clear();
-                Store.Links.AddRange(links);
-                foreach (var u in passwords) u.Key.Password = u.Value;
-            }
-        }
 
         static int CustomerRows(string screen) => Regex.Matches(screen.Substring(screen.IndexOf("#CustomerList")), @"\n\s+ViewCell\n").Count;
 

@@ -10,18 +10,6 @@ namespace FieldServiceApp.Tests
     [TestClass]
     public class DatabaseTests
     {
-        static string _downloaded;
-
-        /// <summary>A device on which the seed user has logged in (password remembered) and downloaded the database.</summary>
-        static string Downloaded() => CopyDevice(_downloaded ??= Prepare());
-
-        static string Prepare()
-        {
-            var device = NewDevice();
-            Run(device, Login().Take(3).Append("toggle Remember password").Concat(Login().Skip(3)).Append("answer YES").ToArray());
-            return device;
-        }
-
         /// <summary>The incident ids of the list rows, top to bottom.</summary>
         static string[] Rows(string screen) => Regex.Matches(screen, "\"(401\\d\\d)\\n").Select(m => m.Groups[1].Value).ToArray();
 

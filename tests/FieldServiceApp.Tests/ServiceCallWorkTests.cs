@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Threading;
-using Attachment = LanneviaServer.Attachment;
-using Link = LanneviaServer.Link;
 using Rec = LanneviaServer.Rec;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using static FieldServiceApp.Tests.AppRun;
@@ -21,10 +17,7 @@ namespace FieldServiceApp.Tests
     public class ServiceCallWorkTests
     {
         static string _downloaded;
-        List<Rec> _recs;
-        List<(Rec rec, Dictionary<string, string> values)> _values;
-        List<Link> _links;
-        List<Attachment> _attachments;
+        Action _restoreServer;
 
         #region Helpers
         /// <summary>A device on which the seed user has logged in (password not remembered) and downloaded the database.</summary>
@@ -57,72 +50,18 @@ namespace FieldServiceApp.Tests
         static string[] NewNote(string quickJournal) =>
             new[] { "tap Journals", "tap General.add.svg", "pick Priority High", "pick QuickEntry " + quickJournal, "tap Save" };
 
-        /// <summary>
-        /// As <see cref="AppRun.Run"/>, but a step that is an <see cref="Action"/> runs (at the server) once the device has
-        /// done the commands before it.
-        /// </summary>
-        static string RunWith(string device, params object[] steps)
-        {
-            var start = new ProcessStartInfo("dotnet", "exec \"" + Path.Combine(AppContext.BaseDirectory, "Device.dll") + "\"")
-            {
-                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = device,
-            };
-            start.Environment["FSA_DATA_DIR"] = device;
-            start.Environment["FSA_IDIOM"] = "Phone";
-            var output = new StringBuilder();
-            using var process = Process.Start(start)!;
-            process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            process.ErrorDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
-            process.BeginOutputReadLine();
-            process.BeginErrorReadLine();
-            foreach (var step in steps.Append("quit"))
-            {
-                if (step is string command)
-                {
-                    process.StandardInput.WriteLine(command);
-                    continue;
-                }
-                // the device echoes a command once it has done the ones before it
-                var mark = "show " + Guid.NewGuid().ToString("N");
-                process.StandardInput.WriteLine(mark);
-                for (var wait = Stopwatch.StartNew(); wait.Elapsed < TimeSpan.FromMinutes(3); Thread.Sleep(100))
-                    lock (output) if (output.ToString().Contains("> " + mark)) break;
-                ((Action)step)();
-            }
-            process.StandardInput.Close();
-            if (!process.WaitForExit(180000)) process.Kill(true);
-            process.WaitForExit();
-            lock (output) return output.ToString();
-        }
-
         [TestInitialize]
-        public void KeepServer()
-        {
-            _recs = Store.Recs.ToList();
-            _values = Store.Recs.Select(r => (r, new Dictionary<string, string>(r.V))).ToList();
-            _links = Store.Links.ToList();
-            _attachments = Store.Attachments.ToList();
-        }
+        public void KeepServer() => _restoreServer = AppRun.KeepServer();
 
-        /// <summary>Puts the server's records back, for the other tests that share it.</summary>
         [TestCleanup]
-        public void RestoreServer()
-        {
-            foreach (var (rec, values) in _values) rec.V = values;
-            Store.Recs.Clear();
-            Store.Recs.AddRange(_recs);
-            Store.Links.Clear();
-            Store.Links.AddRange(_links);
-            Store.Attachments.Clear();
-            Store.Attachments.AddRange(_attachments);
-        }
+        public void RestoreServer() => _restoreServer();
         #endregion
 
         #region Jobs
         [TestMethod]
         public void RefreshShowsChangesMadeAtTheServerAndOfflineSaysSo()
         {
-            var output = RunWith(Downloaded(), Login().Cast<object>().Append((Action)(() =>
+            var output = Run(Downloaded(), Login().Cast<object>().Append((Action)(() =>
             {
                 Change("40101", "Description", "Receipt printer at till 3 prints blank slips.");
                 Change("40102", "Description", "Install three new POS terminals.");
@@ -232,6 +171,7 @@ namespace FieldServiceApp.Tests
         [TestMethod]
         public void TheSignatureNeedsAStrokeAndIsUploadedWithTheSignatory()
         {
+            var attachments = Store.Attachments.Count;
             var output = Run(Downloaded(), On("Tailspin", "tap Incident.pend_call.svg", "tap SIGNATURE", "tap Save", "answer OK",
                 "sign", "type Name Maria Santos", "type Designation Pharmacist", "tap Save"));
 
@@ -239,12 +179,13 @@ namespace FieldServiceApp.Tests
             StringAssert.Contains(Last(output), "[alert] Attachment uploaded...");
             Assert.AreEqual("Maria Santos", Incident("40103")["SignName"]);
             Assert.AreEqual("Pharmacist", Incident("40103")["SignDesignation"]);
-            Assert.IsTrue(Store.Attachments.Skip(_attachments.Count).Single().FileName.StartsWith("SIGN_40103_"));
+            Assert.IsTrue(Store.Attachments.Skip(attachments).Single().FileName.StartsWith("SIGN_40103_"));
         }
 
         [TestMethod]
         public void APhotoFromTheCameraIsUploadedAsTheChosenType()
         {
+            var attachments = Store.Attachments.Count;
             var device = Downloaded();
             var photo = Path.Combine(device, "till3.jpg");
             File.WriteAllBytes(photo, Encoding.ASCII.GetBytes("a photo of till 3"));
@@ -253,7 +194,7 @@ namespace FieldServiceApp.Tests
                 "tap Use Camera", "answer Cancel", "photo " + photo, "tap Use Camera", "answer Photo"));
 
             StringAssert.Contains(Last(output), "[alert] Attachment uploaded...");
-            var attachment = Store.Attachments.Skip(_attachments.Count).Single();
+            var attachment = Store.Attachments.Skip(attachments).Single();
             StringAssert.StartsWith(attachment.FileName, "Photo_40101_");
             Assert.AreEqual("a photo of till 3", Encoding.ASCII.GetString(attachment.Data));
             Assert.AreNotEqual("", Incident("40101")["Stat_DateTimePhoto"]);
@@ -322,7 +263,7 @@ namespace FieldServiceApp.Tests
             var user = Store.Users.First(u => u.LoginId == "scarter");
             try
             {
-                RunWith(Downloaded(), On("Tailspin", "offline").Concat(NewNote("Follow Up")).Append("answer OK").Cast<object>()
+                Run(Downloaded(), On("Tailspin", "offline").Concat(NewNote("Follow Up")).Append("answer OK").Cast<object>()
                     .Append((Action)(() =>
                     {
                         // the server refuses the device from now on
