@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Rec = LanneviaServer.Rec;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using static FieldServiceApp.Tests.AppRun;
@@ -41,6 +42,13 @@ namespace FieldServiceApp.Tests
         static void Change(string id, string field, string value)
         {
             Incident(id).V[field] = value;
+            Touch(id);
+        }
+
+        /// <summary>A new modification time, a second after the device's last update: the app asks for what changed after it, to the second.</summary>
+        static void Touch(string id)
+        {
+            Thread.Sleep(1000);
             Incident(id).V["LastModifiedDateTime"] = Store.Now;
         }
 
@@ -214,7 +222,7 @@ namespace FieldServiceApp.Tests
         public void JournalDetailsHaveTheirOwnTitleAndActivitiesTheirTime()
         {
             Store.Recs.First(r => r.Bo.Name == "ServiceCallActivity" && r["Notes"].StartsWith("Inspected")).V["ActivityTime"] = "1450";
-            Incident("40103").V["LastModifiedDateTime"] = Store.Now;   // the device fetches the call and its activities again
+            Touch("40103");   // the device fetches the call and its activities again
 
             var output = Run(Downloaded(), On("Tailspin", "tap Journals", "select JournalListView Queue History", "tap General.menu_close.svg",
                 "select JournalListView SLM History", "tap General.menu_close.svg", "select JournalListView Inspected"));
