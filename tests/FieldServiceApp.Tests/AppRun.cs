@@ -133,16 +133,18 @@ namespace FieldServiceApp.Tests
             finally { restore(); }
         }
 
-        static string _downloaded;
+        static readonly Dictionary<bool, string> Prepared = new Dictionary<bool, string>();
 
-        /// <summary>A device on which the seed user has logged in (password remembered) and downloaded the database.</summary>
-        public static string Downloaded() => CopyDevice(_downloaded ??= Prepare());
-
-        static string Prepare()
+        /// <summary>A device on which the seed user has logged in (password remembered or not) and downloaded the database.</summary>
+        public static string Downloaded(bool rememberPassword = true)
         {
-            var device = NewDevice();
-            Run(device, Login().Take(3).Append("toggle Remember password").Concat(Login().Skip(3)).Append("answer YES").ToArray());
-            return device;
+            if (!Prepared.TryGetValue(rememberPassword, out var device))
+            {
+                Prepared[rememberPassword] = device = NewDevice();
+                var remember = rememberPassword ? new[] { "toggle Remember password" } : new string[0];
+                Run(device, Login().Take(3).Concat(remember).Concat(Login().Skip(3)).Append("answer YES").ToArray());
+            }
+            return CopyDevice(device);
         }
 
         /// <summary>What was printed after the last command (the screen at the end).</summary>

@@ -17,19 +17,11 @@ namespace FieldServiceApp.Tests
     [TestClass]
     public class ServiceCallWorkTests
     {
-        static string _downloaded;
         Action _restoreServer;
 
         #region Helpers
         /// <summary>A device on which the seed user has logged in (password not remembered) and downloaded the database.</summary>
-        static string Downloaded() => CopyDevice(_downloaded ??= Prepare());
-
-        static string Prepare()
-        {
-            var device = NewDevice();
-            Run(device, Login().Append("answer YES").ToArray());
-            return device;
-        }
+        static string Downloaded() => AppRun.Downloaded(rememberPassword: false);
 
         /// <summary>Log in, then open the service call whose row holds this text, then the commands.</summary>
         static string[] On(string row, params string[] commands) => Login().Append("select ListView " + row).Concat(commands).ToArray();
