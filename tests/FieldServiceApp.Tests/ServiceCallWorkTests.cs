@@ -104,6 +104,8 @@ namespace FieldServiceApp.Tests
             Assert.AreNotEqual("", Incident("40102")["Stat_DateTimeAcceptOnSite"]);
             Assert.AreNotEqual("", Incident("40102")["Stat_DateTimeDriveToSite"]);
             Assert.AreNotEqual("", Incident("40102")["Stat_DateTimeArriveOnSite"]);
+            Assert.AreNotEqual("", Incident("40102")["Stat_DateTimeArrived"]);
+            Assert.AreNotEqual("", Incident("40102")["Stat_DateTimeInProgress"]);
             StringAssert.Contains(Last(output), "[alert] Attention!!!: Incident (40102) is already progress");
             Assert.AreEqual("Assigned", Incident("40101")["Status"]);
         }

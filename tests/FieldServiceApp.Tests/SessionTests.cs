@@ -57,12 +57,26 @@ namespace FieldServiceApp.Tests
         public void ARememberedPasswordIsShownOnTheNextStart()
         {
             var device = NewDevice();
-            Run(device, Login().Take(3).Append("toggle Remember password").Append("toggle Auto Login").Concat(Login().Skip(3)).Append("answer NO").ToArray());
+            Run(device, Login().Take(3).Append("toggle Remember password").Concat(Login().Skip(3)).Append("answer NO").ToArray());
 
             var screen = Run(device, "tap ShowPassword");
 
             StringAssert.Contains(Last(screen), "\"Contoso#2024\"");
-            Assert.AreEqual(2, Last(screen).Split('\n').Count(l => l.Contains("CheckBox \"[x]\"")));
+            Assert.AreEqual(1, Last(screen).Split('\n').Count(l => l.Contains("CheckBox \"[x]\"")));
+        }
+
+        [TestMethod]
+        public void AutoLoginLogsInAtStartUntilLogOut()
+        {
+            var device = Downloaded();
+            Run(device, "toggle Auto Login");
+
+            var output = Run(device, "tap Menu.menu.svg", "tap Log Out", "answer YES");
+            var start = output.Substring(0, output.IndexOf("> tap Menu.menu.svg"));
+
+            StringAssert.Contains(start, "RootPage");
+            StringAssert.Contains(start, "MainScreenListViewCell");
+            StringAssert.Contains(Run(device), "Terms And Conditions");
         }
 
         [TestMethod]

@@ -27,6 +27,7 @@ namespace FieldServiceApp.Views.SignIn
              InitializeComponent();
 			BindingContext = new LoginViewModel();
 			OnCheckCompatibility();
+			if (Settings.AutoLogin) BtnLogin_OnClicked(this, EventArgs.Empty);
         }
         #endregion
 
