@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using static FieldServiceApp.Tests.AppRun;
@@ -63,6 +64,7 @@ namespace FieldServiceApp.Tests
 
             StringAssert.Contains(Last(screen), "\"Contoso#2024\"");
             Assert.AreEqual(1, Last(screen).Split('\n').Count(l => l.Contains("CheckBox \"[x]\"")));
+            Assert.IsFalse(File.ReadAllText(Path.Combine(device, "preferences.json")).Contains("Contoso#2024"));   // kept in the secure storage
         }
 
         [TestMethod]

@@ -28,9 +28,9 @@ namespace FieldServiceApp.Helpers
 			{
 				if (Connectivity.NetworkAccess != NetworkAccess.Internet && Application.Current.MainPage.Navigation.NavigationStack.Count != 0 && !StaticData.HasConnection)
                 {   // if not connected and on that screen display no connection message
+					StaticData.HasConnection = true;
 					Device.BeginInvokeOnMainThread(async () =>
 					{
-						StaticData.HasConnection = true;
 						await Application.Current.MainPage.Navigation.PushAsync(new ConnectivityPage());
 					});
 				}

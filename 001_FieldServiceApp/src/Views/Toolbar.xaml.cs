@@ -40,6 +40,7 @@ namespace FieldServiceApp.Views
                     if (!await CheckNewInstallation())
                     {
                         Device.BeginInvokeOnMainThread(() => { Application.Current.MainPage = new Login(); });
+                        return;
                     }
 
                     RootPageViewModel.Instance.ParentPage = new MainScreen();

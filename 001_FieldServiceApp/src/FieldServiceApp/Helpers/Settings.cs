@@ -31,15 +31,15 @@ namespace FieldServiceApp.Helpers
         }
 
         /// <summary>
-        /// The password of the user. It is kept for the session and stored only when <see cref="RememberPassword"/> is set.
+        /// The password of the user. It is kept for the session and stored (in the secure storage) only when <see cref="RememberPassword"/> is set.
         /// </summary>
         public static string Password
         {
-            get => _password ??= Preferences.Get(nameof(Password), string.Empty);
+            get => _password ??= SecureStorage.GetAsync(nameof(Password)).Result ?? string.Empty;
             set
             {
                 _password = value;
-                Preferences.Set(nameof(Password), RememberPassword ? value : string.Empty);
+                StorePassword(RememberPassword ? value : string.Empty);
             }
         }
 
@@ -52,8 +52,14 @@ namespace FieldServiceApp.Helpers
             set
             {
                 Preferences.Set(nameof(RememberPassword), value);
-                Preferences.Set(nameof(Password), value ? Password : string.Empty);
+                StorePassword(value ? Password : string.Empty);
             }
+        }
+
+        private static void StorePassword(string value)
+        {
+            if (string.IsNullOrEmpty(value)) SecureStorage.Remove(nameof(Password));
+            else SecureStorage.SetAsync(nameof(Password), value).Wait();
         }
 
         public static bool AutoLogin

@@ -43,7 +43,7 @@ namespace FieldServiceApp.Views.SignIn
 				return;
 			}
 
-			await Task.Delay(5000).ConfigureAwait(false);
+			await Task.Delay(5000);
 			((LoginViewModel)BindingContext).IsPassword = true;
 			ShowPassword.Source = SvgImageSource.FromResource("FieldServiceApp.Resources.Images.Logon.password_visibility.svg");
 		}
@@ -69,7 +69,10 @@ namespace FieldServiceApp.Views.SignIn
 				}, tokenSource.Token);
 				Task completedTask = await Task.WhenAny(task).ConfigureAwait(false);
 				if (completedTask == task)
+				{
+					await task;
 					return;
+				}
 				tokenSource.Cancel();
 				task.Wait(tokenSource.Token);
 			}
