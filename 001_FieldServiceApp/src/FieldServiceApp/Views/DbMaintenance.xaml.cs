@@ -68,7 +68,7 @@ namespace FieldServiceApp.Views
                                 "If this keep reoccurring please contact your Lannevia Support", "OK");
                         }
                     }, tokenSource.Token);
-                    if (await Task.WhenAny(task).ConfigureAwait(false) == task) return;
+                    if (await Task.WhenAny(task).ConfigureAwait(false) == task) { await task; return; }
                     tokenSource.Cancel();
                     task.Wait(tokenSource.Token);
                 }
@@ -80,7 +80,7 @@ namespace FieldServiceApp.Views
             }
             finally
             {
-                SetActivityIndicator(false, string.Empty);
+                Device.BeginInvokeOnMainThread(() => SetActivityIndicator(false, string.Empty));
                 LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
             }
         }
@@ -138,7 +138,7 @@ namespace FieldServiceApp.Views
                     {
                         new BusinessLookUpObjects().GetLookupObjects(LookupObjects.AllLookupObjects, 100);
                     }, tokenSource.Token);
-                    if (await Task.WhenAny(task).ConfigureAwait(false) == task) return;
+                    if (await Task.WhenAny(task).ConfigureAwait(false) == task) { await task; return; }
                     tokenSource.Cancel();
                     task.Wait(tokenSource.Token);
                 }
@@ -150,7 +150,7 @@ namespace FieldServiceApp.Views
             }
             finally
             {
-                SetActivityIndicator(false, string.Empty);
+                Device.BeginInvokeOnMainThread(() => SetActivityIndicator(false, string.Empty));
                 LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
             }
         }
@@ -222,7 +222,7 @@ namespace FieldServiceApp.Views
                         new BusinessObjects().GetBusinessObjects(new Incident(), 100);
                     }, tokenSource.Token);
                     
-                    if (await Task.WhenAny(task).ConfigureAwait(false) == task) return;
+                    if (await Task.WhenAny(task).ConfigureAwait(false) == task) { await task; return; }
                     tokenSource.Cancel();
                     task.Wait(tokenSource.Token);
                 }
@@ -234,7 +234,7 @@ namespace FieldServiceApp.Views
             }
             finally
             {
-                SetActivityIndicator(false, string.Empty);
+                Device.BeginInvokeOnMainThread(() => SetActivityIndicator(false, string.Empty));
                 LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
             }
         }

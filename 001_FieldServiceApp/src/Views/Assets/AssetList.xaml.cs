@@ -55,7 +55,7 @@ namespace FieldServiceApp.Views.Assets
                     }, tokenSource.Token);
                     if (await Task.WhenAny(task).ConfigureAwait(false) == task)
                     {
-                        _instance.Assets = new System.Collections.ObjectModel.ObservableCollection<AssetListItem>(assetList);
+                        Device.BeginInvokeOnMainThread(() => _instance.Assets = new System.Collections.ObjectModel.ObservableCollection<AssetListItem>(assetList));
                     }
                     tokenSource.Cancel();
                     task.Wait(tokenSource.Token);
