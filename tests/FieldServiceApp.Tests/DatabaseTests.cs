@@ -43,6 +43,15 @@ namespace FieldServiceApp.Tests
         }
 
         [TestMethod]
+        public void SearchingOrSortingBeforeTheListIsLoadedDoesNotFail()
+        {
+            var output = RunAs("Tablet", NewDevice(), Login().Concat(new[] { "type Search... fontaine", "tap Incident ID" }).ToArray());
+
+            Assert.IsFalse(output.Contains("Unhandled exception") || output.Contains("\n! "));   // neither crashes
+            StringAssert.Contains(Last(output), "[alert] New Installation/User detected...");
+        }
+
+        [TestMethod]
         public void AColumnHeaderSortsTheList()
         {
             var output = Run(Downloaded(), "tap Login", "tap Incident ID", "tap Deadline");

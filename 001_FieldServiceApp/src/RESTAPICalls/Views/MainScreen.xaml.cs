@@ -176,6 +176,8 @@ namespace FieldServiceApp.Views
                 return;
             }
 
+            if (_mainScreenItemModels == null) return;
+
             var sortedList = new ObservableCollection<MainScreenItemModel>();
             await Task.Run(() =>
             {
@@ -212,6 +214,7 @@ namespace FieldServiceApp.Views
         /// </summary>
         private async void Handle_ItemSelected(object sender, EventArgs eventArgs)
         {
+            if (((ListView)sender).SelectedItem == null) return;
             SetMessages(true, $"Fetching {SelectedObject.Instance.LanneviaObject.GetType().Name}");
             await Task.Delay(200);
             try
@@ -236,7 +239,10 @@ namespace FieldServiceApp.Views
                     }, tokenSource.Token);
 
                     if (await Task.WhenAny(task) == task)
+                    {
+                        await task;
                         return;
+                    }
 
                     tokenSource.Cancel();
                     task.Wait(tokenSource.Token);
@@ -336,6 +342,8 @@ namespace FieldServiceApp.Views
                 SortedItemList = temp;
                 Descending = false;
             }
+
+            if (Instance.ItemsListView == null) return;
 
             var list = (from object item in Instance.ItemsListView select (MainScreenItemModel)item).ToList();
 
