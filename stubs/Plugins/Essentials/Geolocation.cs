@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Essentials: Location, Placemark and Geolocation (the device's position from env FSA_LOCATION "lat,lon", default 0,0)
+// Stand-in for Xamarin.Essentials: Location, Placemark and Geolocation (the device's position from env FSA_LOCATION "lat,lon", default 0,0;
+// "off" is location services switched off: a new position fails with FeatureNotEnabledException, as on a phone)
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
@@ -31,11 +32,15 @@ namespace Xamarin.Essentials
         public GeolocationAccuracy DesiredAccuracy { get; set; }
     }
 
+    public class FeatureNotEnabledException : InvalidOperationException { }
+
     public static class Geolocation
     {
-        public static Task<Location> GetLocationAsync() => Task.FromResult(Current());
-        public static Task<Location> GetLocationAsync(GeolocationRequest request) => Task.FromResult(Current());
+        public static Task<Location> GetLocationAsync() => Off ? Task.FromException<Location>(new FeatureNotEnabledException()) : Task.FromResult(Current());
+        public static Task<Location> GetLocationAsync(GeolocationRequest request) => GetLocationAsync();
         public static Task<Location> GetLastKnownLocationAsync() => Task.FromResult(Current());
+
+        static bool Off => Environment.GetEnvironmentVariable("FSA_LOCATION") == "off";
 
         static Location Current()
         {
