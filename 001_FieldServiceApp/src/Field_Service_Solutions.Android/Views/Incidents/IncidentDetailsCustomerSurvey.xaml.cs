@@ -66,10 +66,10 @@ namespace FieldServiceApp.Views.Incidents
                                                                                           "You Want To Retake A Survey?",
                                                                                           "No", "Yes"))
             {
-                SendEmail().GetAwaiter();
-            }
+                await SendEmail();
 
-            RootPageViewModel.Instance.ParentPage = new MainScreen();
+                RootPageViewModel.Instance.ParentPage = new MainScreen();
+            }
         }
 
         public async Task SendEmail()
@@ -98,9 +98,9 @@ namespace FieldServiceApp.Views.Incidents
             {
                 Display.DisplayMessage("Email Error", "Email is not supported on this device", "Ok");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                Display.DisplayMessage("Email Error", "Email is not supported on this device", "Ok");
+                Display.DisplayMessage("Email Error", ex.Message, "Ok");
             }
         }
 
