@@ -185,6 +185,28 @@ namespace FieldServiceApp.Tests
         }
 
         [TestMethod]
+        public void TheSignatureWithLocationServicesOffAsksToTurnThemOnAndIsNotUploaded()
+        {
+            var attachments = Store.Attachments.Count;
+            var device = Downloaded();
+            Environment.SetEnvironmentVariable("FSA_LOCATION", "off");
+            string output;
+            try
+            {
+                output = Run(device, On("Tailspin", "tap btnForward", "tap SIGNATURE",
+                    "sign", "type Name Maria Santos", "type Designation Pharmacist", "tap Save"));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("FSA_LOCATION", null);
+            }
+
+            Assert.IsFalse(output.Contains("Unhandled exception"), "the app crashed");
+            StringAssert.Contains(Last(output), "Turn on location service");
+            Assert.AreEqual(attachments, Store.Attachments.Count);
+        }
+
+        [TestMethod]
         public void APhotoFromTheCameraIsUploadedAsTheChosenType()
         {
             var attachments = Store.Attachments.Count;

@@ -141,34 +141,47 @@ namespace FieldServiceApp.Views.PopupViews
 
         public void UploadAttachments(AttachmentsModel attachment, SaveRequest saveRequest, ReadResponse readResponse)
         {
-            //Hide Popup
-            RootPageViewModel.Instance.PopupVisible = false;
-            Task.Delay(100);
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                //Hide Popup
+                RootPageViewModel.Instance.PopupVisible = false;
+                Task.Delay(100);
 
-            //Show updating overlay
-            RootPageViewModel.Instance.OverlayVisible = true;
-            RootPageViewModel.Instance.ActivityVisible = true;
-            RootPageViewModel.Instance.ProgressVisible = true;
-            RootPageViewModel.Instance.ProgressValue = "Uploading attachment...";
+                //Show updating overlay
+                RootPageViewModel.Instance.OverlayVisible = true;
+                RootPageViewModel.Instance.ActivityVisible = true;
+                RootPageViewModel.Instance.ProgressVisible = true;
+                RootPageViewModel.Instance.ProgressValue = "Uploading attachment...";
+            });
 
-            new LanneviaUpload().ManualAttachmentUpload(attachment);
-            new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, saveRequest);
+            try
+            {
+                new LanneviaUpload().ManualAttachmentUpload(attachment);
+                new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, saveRequest);
 
-            var saveBusinessObject = new SqlBusinessObject();
-            saveBusinessObject.StoreOrUpdateLanneviaObject(readResponse);
+                var saveBusinessObject = new SqlBusinessObject();
+                saveBusinessObject.StoreOrUpdateLanneviaObject(readResponse);
 
-            Helpers.LanneviaConnector.LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
+                Helpers.LanneviaConnector.LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
+            }
+            catch (Exception e)
+            {
+                Display.DisplayMessage("Upload error...", e.Message, "OK");
+            }
 
-            //hide overlay
-            RootPageViewModel.Instance.OverlayVisible = false;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                //hide overlay
+                RootPageViewModel.Instance.OverlayVisible = false;
 
-            //Show popup
-            RootPageViewModel.Instance.PopupVisible = true;
+                //Show popup
+                RootPageViewModel.Instance.PopupVisible = true;
 
-            //Hide progress
-            RootPageViewModel.Instance.ActivityVisible = false;
-            RootPageViewModel.Instance.ProgressVisible = false;
-            RootPageViewModel.Instance.ProgressValue = string.Empty;
+                //Hide progress
+                RootPageViewModel.Instance.ActivityVisible = false;
+                RootPageViewModel.Instance.ProgressVisible = false;
+                RootPageViewModel.Instance.ProgressValue = string.Empty;
+            });
         }
 
         private async void ChooseAttachment_OnClicked(object sender, EventArgs e)

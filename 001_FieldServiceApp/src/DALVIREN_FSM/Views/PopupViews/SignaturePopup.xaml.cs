@@ -58,7 +58,7 @@ namespace FieldServiceApp.Views.PopupViews
             var status = await CheckAndRequestPermissionAsync(new Permissions.LocationWhenInUse()).ConfigureAwait(false);
 
             if (status == PermissionStatus.Granted)
-                await Geolocation.GetLocationAsync();
+                await GeoLocations.GetGeoLocation(true);
             else
             {
                 Display.DisplayMessage(string.Empty, "Turn on location service\nfor security verification of\nsignature captures as well\nas route to site capabilities", "OK");
@@ -123,18 +123,23 @@ namespace FieldServiceApp.Views.PopupViews
             if (!CheckDetails())
                 return;
 
-            var status = await CheckAndRequestPermissionAsync(new Permissions.LocationWhenInUse()).ConfigureAwait(false);
+            var status = await CheckAndRequestPermissionAsync(new Permissions.LocationWhenInUse());
             // Check if you have permission
             if (status == PermissionStatus.Granted)
             {
                 // Get GPS coordinates for location of capture
-                var location = await GeoLocations.GetGeoLocation(true).ConfigureAwait(false);
+                var location = await GeoLocations.GetGeoLocation(true);
+                if (location == null)
+                {
+                    Display.DisplayMessage(string.Empty, "Turn on location service\nfor security verification of\nsignature captures as well\nas route to site capabilities", "OK");
+                    return;
+                }
 
-                await Task.Delay(500).ConfigureAwait(false);
+                await Task.Delay(500);
 
                 // Get stream of signature
                 var signatureStream = await PadView.GetImageStreamAsync(SignatureImageFormat.Png, Color.Black
-                                , Color.White, keepAspect: true, trim: true).ConfigureAwait(false);
+                                , Color.White, keepAspect: true, trim: true);
 
                 // Convert stream to byte array for the attachment upload
                 switch (Device.RuntimePlatform)
@@ -142,7 +147,7 @@ namespace FieldServiceApp.Views.PopupViews
                     case Device.iOS:
                         {
                             // Due to the lib limitation, on iOS sometimes returns MemoryStream and sometimes returns UnmanagedMemoryStream.
-                            signatureStream = await PadView.GetImageStreamAsync(SignatureImageFormat.Png, Color.Black, Color.White, keepAspect: true, trim: true).ConfigureAwait(false);
+                            signatureStream = await PadView.GetImageStreamAsync(SignatureImageFormat.Png, Color.Black, Color.White, keepAspect: true, trim: true);
 
                             var ms = signatureStream as MemoryStream;
                             if (ms is not null)
@@ -200,7 +205,7 @@ namespace FieldServiceApp.Views.PopupViews
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        if (outcome)
+                        if (outcome && !task.IsFaulted)
                         {
                             ScreenMessage(false, string.Empty);
                             RootPageViewModel.Instance.InformationScreen = null;
@@ -220,6 +225,7 @@ namespace FieldServiceApp.Views.PopupViews
                             Altitude.IsVisible = false;
                         });
                     });
+                    return;
                 }
 
                 _tokenSource.Cancel();
