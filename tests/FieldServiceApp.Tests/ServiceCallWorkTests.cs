@@ -228,6 +228,26 @@ namespace FieldServiceApp.Tests
         }
 
         [TestMethod]
+        public void JournalTimesAreReadInTheServerFormatsOnADeviceInAnotherCulture()
+        {
+            var thai = System.Globalization.CultureInfo.GetCultureInfo("th-TH");   // day first, Buddhist years
+            var activity = Store.Recs.First(r => r.Bo.Name == "ServiceCallActivity" && r["Notes"].StartsWith("Inspected"));
+            var activityTime = DateTime.ParseExact(activity["ActivityDate"] + activity["ActivityTime"], "yyyy/MM/ddHHmm", System.Globalization.CultureInfo.InvariantCulture);
+            var journalTime = DateTime.Parse(Journals("40103", "Label roll changed; jam persists after 5 labels.").Single()["CreatedDateTime"], Store.Culture);
+            var device = Downloaded();
+            var culture = Environment.GetEnvironmentVariable("LC_ALL");
+            string output;
+            Environment.SetEnvironmentVariable("LC_ALL", "th_TH.UTF-8");   // the device's culture
+            try { output = Run(device, On("Tailspin", "tap Journals", "select JournalListView Inspected", "tap General.menu_close.svg", "tap General.add.svg")); }
+            finally { Environment.SetEnvironmentVariable("LC_ALL", culture); }
+
+            StringAssert.Contains(output, "Label \"" + activityTime.ToString("hh:mm tt\ndd/MM/yy", thai) + "\"");   // the list, in the device's culture
+            StringAssert.Contains(output, "Label \"" + journalTime.ToString("hh:mm tt\ndd/MM/yy", thai) + "\"");
+            StringAssert.Contains(output, "Label \"" + activityTime.ToString("hh:mm tt dd/MM/yyyy", Store.Culture) + "\"");   // the activity, in the server's culture
+            StringAssert.Contains(Last(output), "Label \"" + DateTime.Now.ToString("d", thai) + " ");   // the new note's time
+        }
+
+        [TestMethod]
         public void ANewNoteNeedsPriorityAndDetailsAndIsUploadedStoredAndListed()
         {
             var output = Run(Downloaded(), On("Tailspin", "tap Journals", "tap General.add.svg", "tap Save", "answer OK", "pick Priority High",
@@ -286,6 +306,44 @@ namespace FieldServiceApp.Tests
             }
 
             Assert.AreEqual(1, Journals("40103", "A follow-up visit is needed.").Count);
+        }
+
+        [TestMethod]
+        public void APhotoAndANoteTheServerRefusesAreNotShownAsUploadedAndGoUpWithTheNextSync()
+        {
+            var user = Store.Users.First(u => u.LoginId == "scarter");
+            var attachments = Store.Attachments.Count;
+            var device = Downloaded();
+            var photo = Path.Combine(device, "till3.jpg");
+            File.WriteAllBytes(photo, Encoding.ASCII.GetBytes("a photo of till 3"));
+            string output;
+            try
+            {
+                output = Run(device, On("Fontaine").Cast<object>()
+                    .Append((Action)(() =>
+                    {
+                        // the server refuses the device from now on
+                        user.Password = "Changed#1";
+                        Store.Tokens.ForEach(t => t.Revoked = true);
+                    }))
+                    .Concat(new object[] { "tap btnForward", "tap ADD IMAGE", "photo " + photo, "tap Use Camera", "answer Photo",
+                        "tap Menu.menu.svg", "select MenuListView Service Calls", "select ListView Tailspin" }).Concat(NewNote("Follow Up"))
+                    .Append((Action)(() =>
+                    {
+                        Assert.AreEqual(attachments, Store.Attachments.Count);
+                        user.Password = "Contoso#2024";
+                    }))
+                    .Concat(new object[] { "tap Menu.menu.svg", "select MenuListView Service Calls", "tap General.refresh.svg" }).ToArray());
+            }
+            finally
+            {
+                user.Password = "Contoso#2024";
+            }
+
+            Assert.AreEqual("a photo of till 3", Encoding.ASCII.GetString(Store.Attachments.Skip(attachments).Single(a => a.FileName.StartsWith("Photo_40101_")).Data));
+            Assert.AreEqual(1, Journals("40103", "A follow-up visit is needed.").Count);
+            Assert.IsFalse(output.Contains("[alert] Attachment uploaded..."));
+            Assert.IsFalse(output.Contains("[alert] New JournalNote uploaded..."));
         }
         #endregion
     }

@@ -42,10 +42,13 @@ namespace FieldServiceApp.Helpers
         UploadStoredUploads();
         UploadStoredAttachments();
         UploadStoredRelatedUploads();
-        Device.BeginInvokeOnMainThread(async () =>
+        if (!new SqlAttachments().GetAllAttachments().Any(x => x.Id == attachmentsModel.Id))
         {
-            await Application.Current.MainPage.DisplayAlert("Attachment uploaded...", "Your attachment has successfully been uploaded to Lannevia.", "OK").ConfigureAwait(false);
-        });
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                await Application.Current.MainPage.DisplayAlert("Attachment uploaded...", "Your attachment has successfully been uploaded to Lannevia.", "OK").ConfigureAwait(false);
+            });
+        }
         LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
         return true;
     }
@@ -123,7 +126,7 @@ namespace FieldServiceApp.Helpers
         UploadStoredUploads();
         UploadStoredAttachments();
         UploadStoredRelatedUploads();
-        if (uploadType == UploadType.NewRecord)
+        if (uploadResult != null && uploadType == UploadType.NewRecord)
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
@@ -242,7 +245,12 @@ namespace FieldServiceApp.Helpers
         var attachments = new SqlAttachments().GetAllAttachments();
         foreach (var attachment in attachments)
         {
-            LanneviaBusinessObjectApi.Instance.BusinessObjectUploadBusinessObjectAttachmentByIdAndRecIdV1(attachment.Body, attachment.FileName, attachment.BusObId, attachment.BusObRecId, attachment.Offset, attachment.TotalSize);
+            var uploadResult = LanneviaBusinessObjectApi.Instance.BusinessObjectUploadBusinessObjectAttachmentByIdAndRecIdV1(attachment.Body, attachment.FileName, attachment.BusObId, attachment.BusObRecId, attachment.Offset, attachment.TotalSize);
+            if (uploadResult == null)
+            {
+                continue;
+            }
+
             new SqlAttachments().DeleteAttachment(attachment);
         }
     }

@@ -81,7 +81,7 @@ namespace FieldServiceApp.Models.ViewModels
         {
             get
             {
-                if (!DateTime.TryParseExact(_readResponse.ReadFieldInformation("ActivityDate") + ":" +_readResponse.ReadFieldInformation("ActivityTime"), "yyyy/MM/dd:HHmm", null, DateTimeStyles.RoundtripKind, out var createdDateTime))
+                if (!DateTime.TryParseExact(_readResponse.ReadFieldInformation("ActivityDate") + ":" +_readResponse.ReadFieldInformation("ActivityTime"), "yyyy/MM/dd:HHmm", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var createdDateTime))
                 {
                     var date = new DateTime();
                     return date.ToString("hh:mm tt dd/MM/yyyy", CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture));

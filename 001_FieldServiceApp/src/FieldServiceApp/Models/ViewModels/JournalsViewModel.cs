@@ -50,6 +50,8 @@ namespace FieldServiceApp.Models.ViewModels
         private string _readOnlyFcmMessage;
         private bool _readOnlyMessageVisible;
         private string _deleteFieldCommand;
+        private List<Dictionary<string, string>> _jnlFieldRows; // the rows before any filter, header last
+        private List<Dictionary<string, string>> _jnlFilteredRows; // the list the last filter made
 
         #endregion
 
@@ -147,6 +149,9 @@ namespace FieldServiceApp.Models.ViewModels
 
         private void BindHistory(string filterText)
         {
+            if (JnlFieldDictionary != _jnlFilteredRows)
+                _jnlFieldRows = new List<Dictionary<string, string>>(JnlFieldDictionary);
+            JnlFieldDictionary = _jnlFilteredRows = new List<Dictionary<string, string>>(_jnlFieldRows); // filter all rows, not the last filter's
             JnlFieldDictionary.RemoveAt(JnlFieldDictionary.Count - 1); // remove header
 
             JnlFieldDictionary.RemoveAll(p =>

@@ -54,7 +54,7 @@ namespace FieldServiceApp.Models.ViewModels
             {
                 string createdDateTime = Journal.ReadFieldInformation("CreatedDateTime");
 
-                return !string.IsNullOrEmpty(createdDateTime) ? DateTime.Parse(createdDateTime) : DateTime.Now;
+                return !string.IsNullOrEmpty(createdDateTime) ? DateTime.Parse(createdDateTime, CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)) : DateTime.Now;
             }
             set
             {

@@ -44,6 +44,7 @@ namespace FieldServiceApp.Views.Journal
                     }, ctSource.Token);
                     if (await Task.WhenAny(task).ConfigureAwait(false) == task)
                     {
+                        await task;
                         Device.BeginInvokeOnMainThread(() =>
                         {
                             QuickEntry.Title = "Select Quick Journal";
@@ -143,6 +144,7 @@ namespace FieldServiceApp.Views.Journal
                         ctSource.Cancel();
                         task.Wait(ctSource.Token);
                     }
+                    await task;
                 }
             }
             catch (Exception)
@@ -154,7 +156,7 @@ namespace FieldServiceApp.Views.Journal
                 //stop activity indicator
                 SetActivityIndicator(false, string.Empty);
                 LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
-                _instance.CloseTapped();
+                Device.BeginInvokeOnMainThread(_instance.CloseTapped);
             }
 
         }

@@ -26,7 +26,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
             if (lanneviaInt == 1)
                 return lanneviaInt;
 
-            SqlDbBase.Instance.DatabaseConnection.Insert(lanneviaAttachmentsModel, typeof(AttachmentsModel));
+            lanneviaInt = SqlDbBase.Instance.DatabaseConnection.Insert(lanneviaAttachmentsModel, typeof(AttachmentsModel));
 
             return lanneviaInt;
 

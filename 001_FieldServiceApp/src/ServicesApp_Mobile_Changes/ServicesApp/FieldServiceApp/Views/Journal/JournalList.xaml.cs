@@ -60,7 +60,7 @@ namespace FieldServiceApp.Views.Journal
                             journalsList.AddRange(CreateActivityListItem(relatedActivityResponses));
                         }
                     }, tokenSource.Token);
-                    if (await Task.WhenAny(task).ConfigureAwait(false) == task)
+                    if (await Task.WhenAny(task) == task)
                     {
                         _instance.Journals = new ObservableCollection<JournalListItem>(journalsList);
                     }
@@ -82,7 +82,7 @@ namespace FieldServiceApp.Views.Journal
                 {
                     BusObRecID = readResponse.BusObRecId,
                     CreatedBy = readResponse.ReadFieldInformation("CreatedBy"),
-                    CreatedDateTime = DateTime.TryParse(readResponse.ReadFieldInformation("CreatedDateTime"), out var date) ? date : default(DateTime),
+                    CreatedDateTime = DateTime.TryParse(readResponse.ReadFieldInformation("CreatedDateTime"), System.Globalization.CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture), System.Globalization.DateTimeStyles.None, out var date) ? date : default(DateTime),
                     Details = readResponse.ReadFieldInformation("Details"),
                     JournalTypeName = readResponse.ReadFieldInformation("JournalTypeName")
                 })
@@ -98,7 +98,7 @@ namespace FieldServiceApp.Views.Journal
                 {
                     BusObRecID = readResponse.BusObRecId,
                     CreatedBy = readResponse.ReadFieldInformation("Username"),
-                    CreatedDateTime = DateTime.TryParseExact($"{readResponse.ReadFieldInformation("ActivityDate")}:{readResponse.ReadFieldInformation("ActivityTime")}", "yyyy/MM/dd:HHmm", null, System.Globalization.DateTimeStyles.None, out var date) ? date : default(DateTime),
+                    CreatedDateTime = DateTime.TryParseExact($"{readResponse.ReadFieldInformation("ActivityDate")}:{readResponse.ReadFieldInformation("ActivityTime")}", "yyyy/MM/dd:HHmm", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out var date) ? date : default(DateTime),
                     Details = readResponse.ReadFieldInformation("Notes"),
                     JournalTypeName = "Service Call Activity"
                 });
