@@ -74,6 +74,29 @@ namespace FieldServiceApp.Tests
         }
 
         [TestMethod]
+        public void ARefreshEndsWhenTheServerRefusesTheSearchOrACallIsGoneWhenFetched()
+        {
+            var user = Store.Users.First(u => u.LoginId == "scarter");
+            var output = Run(Downloaded(), Login().Cast<object>().Append((Action)(() =>
+            {
+                user.Password = "Changed#1";
+                Store.Tokens.ForEach(t => t.Revoked = true);
+            })).Append("tap General.refresh.svg").Append((Action)(() =>
+            {
+                user.Password = "Contoso#2024";
+                Change("40101", "Description", "Receipt printer at till 3 prints blank slips.");
+                Change("40102", "Description", "Install three new POS terminals.");
+                // 40102 is gone when the device fetches it: the server finds another record under its id
+                Store.Recs.Insert(0, new Rec { Bo = Store.BoByName("Journal"), RecId = Incident("40102").RecId });
+            })).Append("tap General.refresh.svg").ToArray());
+
+            var refused = output.Substring(output.IndexOf("> tap General.refresh.svg", StringComparison.Ordinal));
+            Assert.IsFalse(refused.Substring(0, refused.IndexOf("\n> ", 1, StringComparison.Ordinal)).Contains("img:General.spinner.gif"));
+            StringAssert.Contains(Last(output), "prints blank slips.");
+            Assert.IsFalse(Last(output).Contains("img:General.spinner.gif"));
+        }
+
+        [TestMethod]
         public void TimeEventsStartAndEndWithACommentAtTheServerOnceEvenAfterAPopupClosedWithoutAChoice()
         {
             var output = Run(Downloaded(), Login().Concat(new[]

@@ -134,6 +134,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
         {
             // Get BusObId for Incidents
             var summary = new SqlSummaries().GetLanneviaSummaryByName("Incident");
+            if (summary == null) return new List<MainScreenItemModel>();
             var query = SqlDbBase.Instance.DatabaseConnection.Table<ReadResponse>().Where(x => x.BusObId == summary.BusObId).ToList();
             return query == null || !query.Any() ? new List<MainScreenItemModel>() : CreateIncidentList(query, selectedIndex == 0);
         }
@@ -237,6 +238,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
             var businessObjectUpdate = new SqlBusinessObjectUpdate().GetLastUpdateDateTimeByBusObId(summary.BusObId);
             if (businessObjectUpdate == null) return;
             var searchResult = UpdateCreateSearchResult(summary, businessObjectUpdate);
+            if (searchResult == null) return;
 
             var updateDateTime = DateTime.Now;
             var searchResultResponse = ProcessSearchedItems(searchResult, businessObjectUpdate);
@@ -271,8 +273,11 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
                 DatabaseSetup.ProgressValue += _dbBasicsNumber / (double)searchResultResponse.BusinessObjects.Count;
                 RootPageViewModel.Instance.ProgressValue = $"Total Progress: {DatabaseSetup.ProgressValue:0.00}%";
 
-                _businessObject.StoreOrUpdateLanneviaObject(fullBusinessObject);
-                GetRelatedBusinessObjects(fullBusinessObject);
+                if (fullBusinessObject != null)
+                {
+                    _businessObject.StoreOrUpdateLanneviaObject(fullBusinessObject);
+                    GetRelatedBusinessObjects(fullBusinessObject);
+                }
             }
         }
 
