@@ -67,6 +67,8 @@ namespace FieldServiceApp.Views.Incidents
 
             if (await Task.WhenAny(generateImageTask).ConfigureAwait(false) == generateImageTask)
             {
+                if (generateImageTask.IsFaulted)
+                    Helpers.Display.DisplayMessage("Saving failed..", $"Something has gone wrong while saving the incident.\n\nError:\n{generateImageTask.Exception.InnerException}", "OK");
                 return;
             }
 

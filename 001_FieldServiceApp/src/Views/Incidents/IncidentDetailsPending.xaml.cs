@@ -85,7 +85,7 @@ namespace FieldServiceApp.Views.Incidents
                 SetActivityIndicator(true, "Pending th Incident...");
 
                 //Set Geo Location
-                var location = await GeoLocations.GetGeoLocation().ConfigureAwait(false);
+                var location = await GeoLocations.GetGeoLocation();
 
                 _incident.Incident.SetFieldInformation(location?.Longitude.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "ActivityLongitude");
                 _incident.Incident.SetFieldInformation(location?.Latitude.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "ActivityLatitude");
@@ -100,10 +100,11 @@ namespace FieldServiceApp.Views.Incidents
 
                 }, tokenSource.Token);
                 
-                var ret = await Task.WhenAny(task).ConfigureAwait(false);
+                var ret = await Task.WhenAny(task);
 
                 if (ret == task)
                 {
+                    task.Wait();
                     Helpers.Display.DisplayMessage("Pending", $"The call has been successfully suspended", "OK");
                 }
 

@@ -220,19 +220,20 @@ namespace FieldServiceApp.Views.Incidents
 
                 SetActivityIndicator(true, "Resolving incident...");
                         
-                var location = await GeoLocations.GetGeoLocation(true).ConfigureAwait(false);
+                var location = await GeoLocations.GetGeoLocation(true);
                 _incident.Incident.SetFieldInformation(location?.Longitude.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "ActivityLongitude", true);
                 _incident.Incident.SetFieldInformation(location?.Latitude.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "ActivityLatitude", true);
 
                 // run in a separate thread
                 var cts = new CancellationTokenSource();
                 var saveTask = Task.Run(() => { _incident.StoreAndUploadIncident(); }, cts.Token);
-                var timedOut = await Task.WhenAny(new []{ saveTask }).ConfigureAwait(false);
+                var timedOut = await Task.WhenAny(new []{ saveTask });
                 if (timedOut == saveTask)
                 {
+                    saveTask.Wait();
                     Device.BeginInvokeOnMainThread(async () =>
                     {
-                        await Application.Current.MainPage.DisplayAlert("Resolved", "The call has been successfully Resolved", "OK").ConfigureAwait(false);
+                        await Application.Current.MainPage.DisplayAlert("Resolved", "The call has been successfully Resolved", "OK");
 
                         OpenCustomerSurvey();
                     });

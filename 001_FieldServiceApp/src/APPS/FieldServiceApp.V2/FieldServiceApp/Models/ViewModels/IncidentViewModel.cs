@@ -514,7 +514,7 @@ namespace FieldServiceApp.Models.ViewModels
                 var value = Incident.ReadFieldInformation("SLAResolveByDeadline");
                 if (!string.IsNullOrEmpty(value))
                 {
-                    if (DateTime.TryParse(value, out DateTime resolveByDeadline))
+                    if (DateTime.TryParse(value, CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture), DateTimeStyles.None, out DateTime resolveByDeadline))
                         return resolveByDeadline;
                     else
                         return DateTime.MinValue;
@@ -737,10 +737,10 @@ namespace FieldServiceApp.Models.ViewModels
                 var location = await GeoLocations.GetGeoLocation(true).ConfigureAwait(false);
 
                 Incident.SetFieldInformation(
-                    location.Longitude.ToString(CultureInfo.GetCultureInfo(
+                    location?.Longitude.ToString(CultureInfo.GetCultureInfo(
                                                     StaticData.ActiveServiceInfo.CsmCulture)),
                     "ActivityLongitude", true);
-                Incident.SetFieldInformation(location.Latitude.ToString(CultureInfo.GetCultureInfo(
+                Incident.SetFieldInformation(location?.Latitude.ToString(CultureInfo.GetCultureInfo(
                                                                             StaticData.ActiveServiceInfo.CsmCulture))
                                              , "ActivityLatitude", true);
 
@@ -786,17 +786,17 @@ namespace FieldServiceApp.Models.ViewModels
                             break;
 
                         case "pending":
-                            PrePend();
+                            Device.BeginInvokeOnMainThread(PrePend);
                             return;
 
                         case "resolved":
-                            PreResolve();
+                            Device.BeginInvokeOnMainThread(PreResolve);
                             return;
 
                         default:
                             return;
                     }
-                    SetStatus();
+                    Device.InvokeOnMainThreadAsync(SetStatus).Wait();
                     StoreAndUploadIncident();
                 }, tokenSource.Token);
 
