@@ -18,6 +18,9 @@ namespace FieldServiceApp.Tests
 
         static string[] LinkedTo(LanneviaServer.Rec asset) => Store.Links.Where(l => l.Child == asset).Select(l => l.Parent.PublicId).OrderBy(x => x).ToArray();
 
+        /// <summary>The server ends every session: the device's next call is refused (and its lookup fails) before it logs in anew.</summary>
+        static readonly Action EndSessions = () => Store.Tokens.ForEach(t => t.Revoked = true);
+
         static int CustomerRows(string screen) => Regex.Matches(screen.Substring(screen.IndexOf("#CustomerList")), @"\n\s+ViewCell\n").Count;
 
         [TestMethod]
@@ -44,22 +47,29 @@ namespace FieldServiceApp.Tests
         public void AnAssetIsLinkedByBarcodeAndByManualSearchAndAnUnknownCodeIsRefused() => Restoring(() =>
         {
             var output = Run(Downloaded(), "tap Login", "select ListView Northwind", "tap Assets", "tap General.add.svg",
-                "scan 999", "answer OK", "scan 8600100000011", "answer YES",
-                "tap Manual", "type Tag... AT-9999", "tap Search", "answer OK", "type Tag... AT-1003", "tap Search", "answer YES", "tap Cancel");
+                "scan 999", "answer OK", EndSessions, "scan 8600100000011", "answer OK", "answer OK", "scan 8600100000011", "answer YES",
+                "tap Manual", "type Tag... AT-9999", EndSessions, "tap Search", "answer OK", "answer OK", "answer OK", "type Tag... AT-1003", "tap Search", "answer YES",
+                "tap Manual", "type Tag... AT-1004", "tap Search", EndSessions, "answer YES", "answer OK", "tap Cancel");
+            var scanned = output.Substring(output.IndexOf("> scan 8600100000011"));
+            var searched = output.Substring(output.IndexOf("> type Tag... AT-9999"));
 
             StringAssert.Contains(output, "[alert] Item not found: Unable to find scanned item 999 in the database");
             StringAssert.Contains(output, "[alert] Item not found: Unable to find item in the database");
+            StringAssert.Contains(scanned.Substring(0, scanned.IndexOf("> scan 86", 5)), "[alert] Lookup Error");
+            StringAssert.Contains(searched.Substring(0, searched.IndexOf("> type Tag... AT-1003")), "[alert] Lookup Error");
+            StringAssert.Contains(output, "[alert] Error: ");   // AT-1004 could not be linked
             StringAssert.Contains(Last(output), "\"Zebra GK420 spare\"");
             StringAssert.Contains(Last(output), "\"OptiPlex loan unit\"");
             CollectionAssert.AreEqual(new[] { "40102" }, LinkedTo(Asset("AT-1001")));
             CollectionAssert.AreEqual(new[] { "40102" }, LinkedTo(Asset("AT-1003")));
+            CollectionAssert.AreEqual(new string[0], LinkedTo(Asset("AT-1004")));
         });
 
         [TestMethod]
         public void TheAssetsMenuListsMyMobileAssetsAndScanOrManualSearchOpensTheAsset()
         {
             var output = Run(Downloaded(), "tap Login", "tap Menu.menu.svg", "select MenuListView Assets",
-                "tap NewCIScanActionButton", "scan 123", "answer OK", "scan 8600100000059", "tap General.menu_close.svg",
+                "tap NewCIScanActionButton", EndSessions, "scan 123", "answer OK", "answer OK", "scan 8600100000059", "tap General.menu_close.svg",
                 "tap NewCIScanActionButton", "tap Manual", "type Tag... AT-1004", "tap Search");
             var list = output.Substring(output.IndexOf("> select MenuListView Assets"));
             list = list.Substring(0, list.IndexOf("> tap NewCIScanActionButton"));
@@ -67,6 +77,7 @@ namespace FieldServiceApp.Tests
 
             CollectionAssert.AreEqual(new[] { "AT-1001", "AT-1002", "AT-1003", "AT-1004" }, Regex.Matches(list, "\nAT-(\\d+)\"").Select(m => "AT-" + m.Groups[1].Value).ToArray());
             StringAssert.Contains(output, "[alert] Item not found: Unable to find scanned item 123 in the database");
+            StringAssert.Contains(output, "[alert] Lookup Error");
             StringAssert.Contains(scanned.Substring(0, scanned.IndexOf("\n> ")), "#PrimaryUserName \"Santos\nMaria\"");
             StringAssert.Contains(Last(output), "\"Scanner handheld spare\"");
             StringAssert.Contains(Last(output), "Select Incident Cause...: In Repair");

@@ -162,7 +162,7 @@ namespace FieldServiceApp.Views.PopupViews
 							saveResponse = LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(ci, true);
 						}
 
-						if (saveResponse != null)
+						if (saveResponse != null && saveResponse.HasError != true)
 						{
 							foreach (var item in SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>().Where(x => x.BusObRecId == saveResponse.BusObRecId).ToList())
 							{

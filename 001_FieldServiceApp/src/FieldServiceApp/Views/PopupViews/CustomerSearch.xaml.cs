@@ -201,6 +201,7 @@ namespace FieldServiceApp.Views.PopupViews
 		{
 
 			var label = ((TappedEventArgs)e).Parameter;
+			if (CustomerList.ItemsSource == null) return;
 			var list = CustomerList.ItemsSource.Cast<Customer>();
 
 			if (label is "Label1")
@@ -235,6 +236,7 @@ namespace FieldServiceApp.Views.PopupViews
 
 		private async void CustomerList_OnItemSelected(object sender, SelectedItemChangedEventArgs e)
 		{
+			if (e.SelectedItem == null) return;
 			ReadResponse readResponse = null;
 			RootPageViewModel.Instance.OverlayVisible = true;
 			RootPageViewModel.Instance.ActivityVisible = true;
@@ -253,7 +255,7 @@ namespace FieldServiceApp.Views.PopupViews
 						readResponse = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(selectedCustomer.BusObId, selectedCustomer.BusObRecId, true);
 					}, cancellationTokenSource.Token);
 
-					if (await Task.WhenAny(task).ConfigureAwait(false) == task)
+					if (await Task.WhenAny(task) == task)
 					{
 						cancellationTokenSource.Cancel();
 						task.Wait(cancellationTokenSource.Token);
@@ -302,7 +304,7 @@ namespace FieldServiceApp.Views.PopupViews
 		void Previous_OnTapped(object sender, EventArgs e)
 		{
 			if (_pages == 0) return;
-			if (_page == 0) return;
+			if (_page <= 0) return;
 			_page--;
 			_resetPage = true;
 			LoadCustomer();

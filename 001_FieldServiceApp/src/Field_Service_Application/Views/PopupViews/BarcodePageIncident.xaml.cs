@@ -191,10 +191,13 @@ namespace FieldServiceApp.Views.PopupViews
                 messaageString.AppendLine("Asset Tag: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "AssetTag")?.Value);
                 messaageString.AppendLine("Barcode: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "Barcode")?.Value);
 
-                if (await Application.Current.MainPage.DisplayAlert($"Add item...", $"You want to add this asset to incident: {_incident.BusObPublicId}", "YES", "NO"))
+                Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await Add(configItem);
-                }
+                    if (await Application.Current.MainPage.DisplayAlert($"Add item...", $"You want to add this asset to incident: {_incident.BusObPublicId}", "YES", "NO"))
+                    {
+                        await Add(configItem);
+                    }
+                });
             }
             catch (Exception ex)
             {
@@ -265,6 +268,7 @@ namespace FieldServiceApp.Views.PopupViews
                         tokenSource.Cancel();
                         t.Wait(tokenSource.Token);
                     }
+                    await t;
                 }
             }
             catch (Exception ex)
@@ -305,11 +309,12 @@ namespace FieldServiceApp.Views.PopupViews
                         new SqlRelatedBusinessObject().StoreOrUpdateRelatedBusinessObject(_incident, ci);
                     }, tokenSource.Token);
 
-                    if (await Task.WhenAny(t).ConfigureAwait(false) != t)
+                    if (await Task.WhenAny(t) != t)
                     {
                         tokenSource.Cancel();
                         t.Wait(tokenSource.Token);
                     }
+                    await t;
                 }
             }
             catch (Exception ex)

@@ -232,6 +232,7 @@ namespace FieldServiceApp.Views.PopupViews
 					tokenSource.Cancel();
 					run.Wait(tokenSource.Token);
 				}
+				await checkTask;
 			}
 			catch (System.Exception ex)
 			{

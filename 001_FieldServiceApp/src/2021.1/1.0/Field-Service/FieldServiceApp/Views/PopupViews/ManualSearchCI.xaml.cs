@@ -135,6 +135,7 @@ namespace FieldServiceApp.Views.PopupViews
                         tokenSource.Cancel();
                         t.Wait(tokenSource.Token);
                     }
+                    await t;
                 }
             }
             catch (Exception ex)
@@ -143,15 +144,21 @@ namespace FieldServiceApp.Views.PopupViews
             }
             finally
             {
-                RootPageViewModel.Instance.MessageValue = string.Empty;
-                RootPageViewModel.Instance.OverlayVisible = false;
-                RootPageViewModel.Instance.ActivityVisible = false;
-                RootPageViewModel.Instance.MessageVisible = false;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    RootPageViewModel.Instance.MessageValue = string.Empty;
+                    RootPageViewModel.Instance.OverlayVisible = false;
+                    RootPageViewModel.Instance.ActivityVisible = false;
+                    RootPageViewModel.Instance.MessageVisible = false;
+                });
             }
 
             if (objectId == null)
             {
-                RootPageViewModel.Instance.PopupVisible = true;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    RootPageViewModel.Instance.PopupVisible = true;
+                });
                 Display.DisplayMessage("Item not found", "Unable to find item in the database", "OK");
                 return;
             }
@@ -178,7 +185,10 @@ namespace FieldServiceApp.Views.PopupViews
                 SelectedObject.Instance.LanneviaObject.SetUpMainScreen(objectId);
             }
 
-            RootPageViewModel.Instance.PopupScreen = null;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                RootPageViewModel.Instance.PopupScreen = null;
+            });
         }
 
         private void Close_OnTapped(object sender, EventArgs e)
