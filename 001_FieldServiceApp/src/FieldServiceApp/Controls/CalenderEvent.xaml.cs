@@ -60,16 +60,19 @@ namespace FieldServiceApp.Controls
                 return;
             }
 
-            RootPageViewModel.Instance.PopupVisible = true;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                RootPageViewModel.Instance.PopupVisible = true;
 
-            if (eventModel.Name == "Training")
-            {
-                RootPageViewModel.Instance.PopupScreen = new TrainingChangePopup(s);
-            }
-            else
-            {
-                RootPageViewModel.Instance.PopupScreen = new LeaveChangePopUp(s);
-            }
+                if (eventModel.Name == "Training")
+                {
+                    RootPageViewModel.Instance.PopupScreen = new TrainingChangePopup(s);
+                }
+                else
+                {
+                    RootPageViewModel.Instance.PopupScreen = new LeaveChangePopUp(s);
+                }
+            });
         }
     }
 }

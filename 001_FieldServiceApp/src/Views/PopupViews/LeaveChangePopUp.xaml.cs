@@ -44,7 +44,7 @@ namespace FieldServiceApp.Views.PopupViews
 
         private async void Changed_OnClicked(object sender, EventArgs e)
         {
-            var confirm = await Application.Current.MainPage.DisplayAlert("Change entry", "Are you sure you want to change the calendar entry?", "YES", "NO").ConfigureAwait(false);
+            var confirm = await Application.Current.MainPage.DisplayAlert("Change entry", "Are you sure you want to change the calendar entry?", "YES", "NO");
             if (!confirm)
             {
                 return;
@@ -209,7 +209,7 @@ namespace FieldServiceApp.Views.PopupViews
 
         private async void Delete_OnClicked(object sender, EventArgs e)
         {
-            var confirm = await Application.Current.MainPage.DisplayAlert("Delete entry", "Are you sure you want to delete the calendar entry?", "YES", "NO").ConfigureAwait(false);
+            var confirm = await Application.Current.MainPage.DisplayAlert("Delete entry", "Are you sure you want to delete the calendar entry?", "YES", "NO");
             if (!confirm)
             {
                 return;

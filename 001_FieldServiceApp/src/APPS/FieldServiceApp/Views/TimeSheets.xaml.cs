@@ -109,12 +109,12 @@ namespace FieldServiceApp.Views
                                     EventIndicatorSelectedColor = Color.Blue
                                 });
                             }
-
-                            Device.BeginInvokeOnMainThread(() =>
-                            {
-                                Instance.Events = _eventCollectionLocal;
-                            });
                         }
+
+                        Device.BeginInvokeOnMainThread(() =>
+                        {
+                            Instance.Events = _eventCollectionLocal;
+                        });
                     }
                     catch (Exception ex)
                     {
@@ -165,7 +165,7 @@ namespace FieldServiceApp.Views
                                 CallIDVisible = eventsDo.CallID != 0,
                                 Ending = eventsDo.EndTime,
                                 EndingVisible = !string.IsNullOrEmpty(eventsDo.EndTime
-                                    .ToString(CultureInfo.InvariantCulture)) ||
+                                    .ToString(CultureInfo.InvariantCulture)) &&
                                                 eventsDo.EndTime != eventsDo.StartTime,
                                 Customer = eventsDo.CustomerName,
                                 CustomerVisible = !string.IsNullOrEmpty(eventsDo.CustomerName)

@@ -50,6 +50,7 @@ namespace FieldServiceApp.Views.PopupViews
 
                     if (completedTask == mainTask)
                     {
+                        await mainTask;
                         return;
                     }
 
