@@ -85,9 +85,9 @@ namespace FieldServiceApp.Helpers.Database
                                                 DatabaseSetup.ProgressValue += _dbBasicsNumber / Iterations / _businessObjects.Count / lanneviaSaveRelatedResponse.BusinessObjects.Count;
                                                 RootPageViewModel.Instance.ProgressValue = string.Format("Total Progress: {0:0.00}%", DatabaseSetup.ProgressValue);
                                             }
-
-                                            filterInfoList = businessObject.CreateSearchFilter();
                                         }
+
+                                        filterInfoList = businessObject.CreateSearchFilter();
                                     }
                                 }
                             }

@@ -114,7 +114,11 @@ namespace FieldServiceApp.Helpers.Database
                     var searchResults2 =
                         LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchRequest2, false);
 
-                    if (!searchResults2.BusinessObjects.Any()) continue;
+                    if (!searchResults2.BusinessObjects.Any())
+                    {
+                        filters.Clear();
+                        continue;
+                    }
                     foreach (var lanneviaSecondObject in searchResults2.BusinessObjects)
                     {
                         var automatedTimesheetModel = automatedTimesheet.CreateSqlModel(lanneviaSecondObject);
@@ -274,7 +278,11 @@ namespace FieldServiceApp.Helpers.Database
                     var searchResults2 =
                         LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchRequest2, false);
 
-                    if (!searchResults2.BusinessObjects.Any()) continue;
+                    if (!searchResults2.BusinessObjects.Any())
+                    {
+                        filters.Clear();
+                        continue;
+                    }
                     foreach (var lanneviaSecondObject in searchResults2.BusinessObjects)
                     {
                         var automatedTimesheetModel = automatedTimesheet.CreateSqlModel(lanneviaSecondObject);
