@@ -69,8 +69,8 @@ namespace SignaturePad.Droid
 
         public SignaturePadView(Context context) : base(context) { }
 
-        public global::Android.Graphics.Color? BackgroundColor { get; set; }
-        public global::Android.Graphics.Color? StrokeColor { get; set; }
+        public global::Android.Graphics.Color BackgroundColor { get; set; }
+        public global::Android.Graphics.Color StrokeColor { get; set; }
         public float StrokeWidth { get; set; }
         public string PromptText { get; set; }
         public StretchStrategy FitStrategy { get; set; }

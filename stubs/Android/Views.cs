@@ -18,6 +18,9 @@ namespace Android.Views
         public int Id { get; set; }
         public ViewStates Visibility { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
+        /// <summary>The size from the last layout pass (none runs here).</summary>
+        public int Width { get; }
+        public int Height { get; }
         public Drawable Background { get; set; }
         public bool IsFocused { get; private set; }
         public bool IsLayoutRequested { get; private set; }

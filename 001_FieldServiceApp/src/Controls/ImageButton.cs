@@ -38,7 +38,7 @@ namespace FieldServiceApp.Controls
             var _tapGestureRecognizer = new TapGestureRecognizer();
             _tapGestureRecognizer.Tapped += async (s, e) =>
             {
-                if (ButtonCommand != null && ButtonCommand.CanExecute(null)) ButtonCommand.Execute(null);
+                if (ButtonCommand != null && ButtonCommand.CanExecute(Parameter)) ButtonCommand.Execute(Parameter);
 
                 ButtonTapped?.Invoke(this, EventArgs.Empty);
                 await Task.WhenAll(_image.ScaleTo(1.2, Time), _image.FadeTo(0.5, Time)).ConfigureAwait(false);

@@ -54,7 +54,6 @@ namespace FieldServiceApp.Controls
                 }).ConfigureAwait(false);
             };
 
-            this.GestureRecognizers.Add(tapGestureRecognizer2);
             this.Profile.GestureRecognizers.Add(tapGestureRecognizer2);
         }
 

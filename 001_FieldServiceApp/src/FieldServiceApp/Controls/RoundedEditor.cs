@@ -240,6 +240,7 @@ namespace FieldServiceApp.Controls
             };
             this.GestureRecognizers.Add(tapGestureRecognizer);
             _controlLayout.GestureRecognizers.Add(tapGestureRecognizer);
+            Editor.TextChanged += (s, e) => Text = Editor.Text;
             _controlLayout.Children.Add(Editor);
             _scrollView.Content = _controlLayout;
 

@@ -30,7 +30,7 @@ namespace FieldServiceApp.Helpers.Behaviors
 				{
 					if (!args.NewTextValue.Contains(":"))
 					{
-						((Entry)sender).Text = args.NewTextValue.Insert(args.OldTextValue.Length, ":");
+						((Entry)sender).Text = args.NewTextValue.Insert(args.NewTextValue.Length, ":");
 						return;
 					}
 				}

@@ -19,8 +19,8 @@ namespace FieldServiceApp.Helpers.Behaviors
 
 		void OnEntryTextChanged(object sender, TextChangedEventArgs args)
 		{
-			int.TryParse(args.NewTextValue, out int isValid);
-			if(isValid == 0 && !string.IsNullOrEmpty(args.NewTextValue))
+			bool isValid = int.TryParse(args.NewTextValue, out _);
+			if(!isValid && !string.IsNullOrEmpty(args.NewTextValue))
 			{
 				((Entry) sender).Text = args.OldTextValue;
 			}

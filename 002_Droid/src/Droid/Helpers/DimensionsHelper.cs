@@ -26,9 +26,9 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 				_view = view;
 			}
 
-			public int Width => _view.LayoutParameters?.Width ?? 0;
+			public int Width => _view.Width;
 
-			public int Height => _view.LayoutParameters?.Height ?? 0;
+			public int Height => _view.Height;
 		}
 
 		public static void SetDimensionProvider(IDimensionRenderer renderer, AView view)

@@ -19,7 +19,7 @@ namespace FieldServiceApp.Views
 
         private async System.Threading.Tasks.Task CountDown()
         {
-            await System.Threading.Tasks.Task.Delay(10000).ConfigureAwait(false);
+            await System.Threading.Tasks.Task.Delay(10000);
             _tabs = 0;
         }
 

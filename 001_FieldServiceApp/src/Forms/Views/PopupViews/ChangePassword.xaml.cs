@@ -48,14 +48,14 @@ namespace FieldServiceApp.Views.PopupViews
                 _tokenSource = new CancellationTokenSource();
                 var changePassword = Task.Run(() => { PasswordReset(ConfirmPassword.Text); }, _tokenSource.Token);
 
-                if (await Task.WhenAny(changePassword).ConfigureAwait(false) == changePassword) return;
+                if (await Task.WhenAny(changePassword) == changePassword) { await changePassword; return; }
 
                 _tokenSource.Cancel();
                 changePassword.Wait(_tokenSource.Token);
             }
-            catch  
+            catch (Exception exception)
             {
-                // ignored
+                Display.DisplayMessage("Password Error", exception.Message, "OK");
             }
             finally
             {

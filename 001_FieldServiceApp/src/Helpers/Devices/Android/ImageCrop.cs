@@ -102,7 +102,7 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 			Bitmap scaled;
 			if (width > width / (float)height)
 			{
-				float ratio = width / height;
+				float ratio = width / (float)height;
 				scaled = Bitmap.CreateScaledBitmap(bmp, width, width, true);
 				var bmpWidth = (int)CircleContainerSideSize;
 				var bmpHeight = (bmpWidth * ratio) + containerHeight; // must take into account the added height to render the cog drawing.
@@ -110,7 +110,7 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 			}
 			else
 			{
-				float ratio = height / width;
+				float ratio = height / (float)width;
 				scaled = Bitmap.CreateScaledBitmap(bmp, height, height, true);
 				var bmpHeight = (int)CircleContainerSideSize;
 				var bmpWidth = (bmpHeight * ratio) + containerHeight;// must take into account the added height to render the cog drawing.

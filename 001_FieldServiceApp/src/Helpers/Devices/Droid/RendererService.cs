@@ -127,8 +127,8 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 			}
             var context = Context;
             var signatureView = new global::SignaturePad.Droid.SignaturePadView(context);
-			signatureView.BackgroundColor = e.NewElement?.BackgroundColor.ToAndroid();
-			signatureView.StrokeColor = e.NewElement?.StrokeColor.ToAndroid();
+			signatureView.BackgroundColor = e.NewElement?.BackgroundColor.ToAndroid() ?? default;
+			signatureView.StrokeColor = e.NewElement?.StrokeColor.ToAndroid() ?? default;
 			signatureView.StrokeWidth = e.NewElement?.StrokeWidth ?? 5f;
 			signatureView.PromptText = e.NewElement?.PromptText;
 			DimensionsHelper.SetDimensionProvider(this, signatureView);

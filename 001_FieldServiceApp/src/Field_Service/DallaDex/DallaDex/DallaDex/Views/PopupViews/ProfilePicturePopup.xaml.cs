@@ -71,7 +71,7 @@ namespace FieldServiceApp.Views.PopupViews
                 DefaultCamera = CameraDevice.Rear,
             };
             
-            var file = await CrossMedia.Current.TakePhotoAsync(options).ConfigureAwait(false);
+            var file = await CrossMedia.Current.TakePhotoAsync(options);
             if (file == null) return;
 
             var stream = file.GetStream();
@@ -84,13 +84,14 @@ namespace FieldServiceApp.Views.PopupViews
                 using (var tokenSource = new CancellationTokenSource())
                 {
                     var t = Task.Run(() => Upload(options, bytes), tokenSource.Token);
-                    if (await Task.WhenAny(t).ConfigureAwait(false) == t) return;
+                    if (await Task.WhenAny(t) == t) { await t; return; }
                     tokenSource.Cancel();
                     t.Wait(tokenSource.Token);
                 }
             }
             catch
             {
+                Helpers.Display.DisplayMessage("Upload error...", "There was a problem uploading your new profile picture", "OK");
             }
             finally
             {
@@ -184,7 +185,7 @@ namespace FieldServiceApp.Views.PopupViews
 
             var stream = file.GetStream();
             var bytes = new byte[stream.Length];
-            await stream.ReadAsync(bytes, 0, (int)stream.Length).ConfigureAwait(false);
+            await stream.ReadAsync(bytes, 0, (int)stream.Length);
             var storeCameraMediaOptions = new StoreCameraMediaOptions()
             {
                 PhotoSize = PhotoSize.MaxWidthHeight,
@@ -199,13 +200,14 @@ namespace FieldServiceApp.Views.PopupViews
                 using (var tokenSource = new CancellationTokenSource())
                 {
                     var t = Task.Run(() => Upload(storeCameraMediaOptions, bytes), tokenSource.Token);
-                    if (await Task.WhenAny(t).ConfigureAwait(false) == t) return;
+                    if (await Task.WhenAny(t) == t) { await t; return; }
                     tokenSource.Cancel();
                     t.Wait(tokenSource.Token);
                 }
             }
             catch
             {
+                Helpers.Display.DisplayMessage("Upload error...", "There was a problem uploading your new profile picture", "OK");
             }
             finally
             {
