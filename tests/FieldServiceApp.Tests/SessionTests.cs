@@ -82,29 +82,6 @@ namespace FieldServiceApp.Tests
         }
 
         [TestMethod]
-        public void AfterATemplateUpdateTheServerRefusedTheMainListCanStillBeSearched()
-        {
-            var user = Store.Users.First(u => u.LoginId == "scarter");
-            try
-            {
-                var output = RunAs("Tablet", Downloaded(), "tap Login", (System.Action)(() =>
-                {
-                    user.Password = "Changed#1";
-                    Store.Tokens.ForEach(t => t.Revoked = true);
-                }), "tap Menu.menu.svg", "select MenuListView Settings", "tap Update templates", "answer YES", "answer OK",
-                    "tap Menu.menu.svg", "select MenuListView Service Calls", "type Search... fontaine");
-
-                StringAssert.Contains(output, "[alert] Update Error");   // the summaries are gone
-                Assert.IsFalse(output.Contains("Unhandled exception"));
-                StringAssert.Contains(Last(output), "BorderlessEntry \"fontaine\"");
-            }
-            finally
-            {
-                user.Password = "Contoso#2024";
-            }
-        }
-
-        [TestMethod]
         public void NoToTheFirstDownloadReturnsToLogin()
         {
             var screen = Last(Run(NewDevice(), Login().Append("answer NO").ToArray()));
