@@ -10,7 +10,7 @@ namespace FieldServiceApp.Helpers
     {
         /// <param name="status">The Status field of the record.</param>
         /// <param name="objectTypeName">The Lannevia object name, e.g. Incident or Asset.</param>
-        public static ImageSource StatusAsync(string status, string objectTypeName)
+        public static ImageSource StatusIcon(string status, string objectTypeName)
         {
             if (objectTypeName != "Incident")
                 return SvgImageSource.FromResource("FieldServiceApp.Resources.Images.Menu.configuration_item.svg");

@@ -125,7 +125,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
                 Label3 = readResponse.ReadFieldInformation("ConfigurationItemTypeName"),
                 Label4 = '\n' + readResponse.ReadFieldInformation("Barcode"),
                 Label5 = '\n' + readResponse.ReadFieldInformation("AssetTag"),
-                Icon = BusinessObjectStatus.StatusAsync(readResponse.ReadFieldInformation("Status"), "Asset"),
+                Icon = BusinessObjectStatus.StatusIcon(readResponse.ReadFieldInformation("Status"), "Asset"),
                 BusObRecId = readResponse.BusObRecId,
                 BusObId = readResponse.BusObId,
                 Status = readResponse.ReadFieldInformation("Status")

@@ -114,7 +114,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
                 Label4 = readResponse.BusObPublicId + "\nVersion: " + readResponse.ReadFieldInformation("Version"),
                 Label5 = readResponse.ReadFieldInformation("RalletecPriority"),
                 Label6 = billable,
-                Icon = BusinessObjectStatus.StatusAsync(readResponse.ReadFieldInformation("Status"), "Incident"),
+                Icon = BusinessObjectStatus.StatusIcon(readResponse.ReadFieldInformation("Status"), "Incident"),
                 BusObRecId = readResponse.BusObRecId,
                 AssignedToID = readResponse.ReadFieldInformation("AssignedToID"),
                 BusObId = readResponse.BusObId,
