@@ -186,7 +186,7 @@ namespace FieldServiceApp.Helpers.Database
                         {
                             schema =
                                 LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(
-                                    subBusObj.BusObId, includeExtendedInfoForEachField: true, verbose: false);
+                                    subBusObj.BusObId, includeRelationships: true, verbose: false);
                             if (schema == null)
                                 return false;
 

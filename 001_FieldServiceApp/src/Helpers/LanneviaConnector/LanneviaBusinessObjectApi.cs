@@ -56,9 +56,9 @@ namespace FieldServiceApp.Helpers.LanneviaConnector
         /// <summary>
         /// Returns the schema (fields, and relationships when asked) of a business object.
         /// </summary>
-        public SchemaResponse BusinessObjectGetBusinessObjectSchemaV1(string busObId, bool includeExtendedInfoForEachField = false, bool verbose = true)
+        public SchemaResponse BusinessObjectGetBusinessObjectSchemaV1(string busObId, bool includeRelationships = false, bool verbose = true)
         {
-            return Call(api => api.BusinessObjectGetBusinessObjectSchemaV1(busObId, includeExtendedInfoForEachField), verbose);
+            return Call(api => api.BusinessObjectGetBusinessObjectSchemaV1(busObId, includeRelationships), verbose);
         }
 
         public TemplateResponse BusinessObjectGetBusinessObjectTemplateV1(TemplateRequest templateRequest, bool verbose = true)
