@@ -38,7 +38,7 @@ namespace FieldServiceApp.Helpers.Swagger.Api
         /// <summary>
         /// Escapes a path segment or query value.
         /// </summary>
-        protected static string E(object value)
+        protected static string Escape(object value)
         {
             return Uri.EscapeDataString(value?.ToString() ?? string.Empty);
         }

@@ -8,7 +8,7 @@ namespace FieldServiceApp.Helpers.Swagger.Api
     public class CoreApi : ApiBase
     {
         public byte[] CoreGetGalleryImageV1(string name) =>
-            Get<byte[]>(nameof(CoreGetGalleryImageV1), $"/api/V1/getgalleryimage/name/{E(name)}");
+            Get<byte[]>(nameof(CoreGetGalleryImageV1), $"/api/V1/getgalleryimage/name/{Escape(name)}");
 
         public SaveGalleryImageResponse CoreSaveGalleryImageV1(SaveGalleryImageRequest request) =>
             Post<SaveGalleryImageResponse>(nameof(CoreSaveGalleryImageV1), "/api/V1/savegalleryimage", request);

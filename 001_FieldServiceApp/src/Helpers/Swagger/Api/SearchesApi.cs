@@ -11,6 +11,6 @@ namespace FieldServiceApp.Helpers.Swagger.Api
             Post<SearchResultsResponse>(nameof(SearchesGetSearchResultsAdHocV1), "/api/V1/getsearchresults", request);
 
         public SearchItemResponse SearchesGetSearchItemsByAssociationV1(string association) =>
-            Get<SearchItemResponse>(nameof(SearchesGetSearchItemsByAssociationV1), $"/api/V1/getsearchitems/association/{E(association)}");
+            Get<SearchItemResponse>(nameof(SearchesGetSearchItemsByAssociationV1), $"/api/V1/getsearchitems/association/{Escape(association)}");
     }
 }

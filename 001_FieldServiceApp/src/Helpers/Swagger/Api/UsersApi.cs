@@ -8,7 +8,7 @@ namespace FieldServiceApp.Helpers.Swagger.Api
     public class UsersApi : ApiBase
     {
         public UserV2 UsersGetUserByLoginIdV3(string loginid, string loginidtype) =>
-            Get<UserV2>(nameof(UsersGetUserByLoginIdV3), $"/api/V3/getuserbyloginid?loginid={E(loginid)}&loginidtype={E(loginidtype)}");
+            Get<UserV2>(nameof(UsersGetUserByLoginIdV3), $"/api/V3/getuserbyloginid?loginid={Escape(loginid)}&loginidtype={Escape(loginidtype)}");
 
         public UserSaveResponse UsersSaveUserV2(UserSaveV2Request request) =>
             Post<UserSaveResponse>(nameof(UsersSaveUserV2), "/api/V2/saveuser", request);
@@ -20,6 +20,6 @@ namespace FieldServiceApp.Helpers.Swagger.Api
     public class TeamsApi : ApiBase
     {
         public TeamsV2Response TeamsGetUsersTeamsV2(string userRecordId) =>
-            Get<TeamsV2Response>(nameof(TeamsGetUsersTeamsV2), $"/api/V2/getusersteams/userrecordid/{E(userRecordId)}");
+            Get<TeamsV2Response>(nameof(TeamsGetUsersTeamsV2), $"/api/V2/getusersteams/userrecordid/{Escape(userRecordId)}");
     }
 }
