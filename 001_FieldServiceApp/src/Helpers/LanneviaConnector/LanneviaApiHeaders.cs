@@ -9,11 +9,10 @@ namespace FieldServiceApp.Helpers.LanneviaConnector
     {
         private static ServiceTokenStatus CheckTokenResponse()
         {
-            var serviceTokenResponse = LanneviaServiceApi.Instance.CheckTokenResponse();
-            return serviceTokenResponse;
+            return LanneviaServiceApi.Instance.CheckTokenResponse();
         }
 
-        public static IApiAccessor CheckApiHeader(IApiAccessor businessObjectApi)
+        public static IApiAccessor CheckApiHeader(IApiAccessor api)
         {
             var serviceTokenResponse = CheckTokenResponse();
 
@@ -23,14 +22,14 @@ namespace FieldServiceApp.Helpers.LanneviaConnector
                     return null;
             }
 
-            if (!businessObjectApi.Configuration.DefaultHeader.Any() ||
+            if (!api.Configuration.DefaultHeader.Any() ||
                 serviceTokenResponse == ServiceTokenStatus.Renewed)
             {
-                businessObjectApi.Configuration.AddDefaultHeader("Authorization",
+                api.Configuration.AddDefaultHeader(LanneviaServiceApi.AuthorizationHeader,
                     "Bearer " + StaticData.ActiveToken.AccessToken);
             }
 
-            return businessObjectApi;
+            return api;
         }
     }
 }

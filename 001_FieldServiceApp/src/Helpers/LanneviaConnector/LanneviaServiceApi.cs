@@ -14,7 +14,7 @@ namespace FieldServiceApp.Helpers.LanneviaConnector
     public class LanneviaServiceApi : LanneviaApi<ServiceApi>
     {
         #region Fields
-        private const string AuthorizationHeader = "Authorization";
+        internal const string AuthorizationHeader = "Authorization";
         private static readonly object TokenLock = new object();
         #endregion
 
