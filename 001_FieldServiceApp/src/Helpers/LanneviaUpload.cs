@@ -324,9 +324,9 @@ namespace FieldServiceApp.Helpers
 
     private static RelatedSaveResponse ProcessNewRelatedUploads(RelatedSaveRequest relatedSaveRequest)
     {
-        var newRelatedBusinessObjectModel = new SqlRelatedBusinessObjectUpload().GetAllNewRelatedBusinessObjectUploads();
+        var newRelatedBusinessObjectUploads = new SqlRelatedBusinessObjectUpload().GetAllNewRelatedBusinessObjectUploads();
         RelatedSaveResponse uploadResult = null;
-        foreach (var storedItem in newRelatedBusinessObjectModel)
+        foreach (var storedItem in newRelatedBusinessObjectUploads)
         {
             var relatedSaveResponse = UploadStoredNewRelatedUploads(storedItem);
             if (relatedSaveResponse == null)
@@ -346,9 +346,9 @@ namespace FieldServiceApp.Helpers
 
     private static SaveResponse ProcessNewUploads(SaveRequest saveRequest)
     {
-        var newBusinessObjectModel = new SqlBusinessObjectUpload().GetAllNewBusinessObjectUploads();
+        var newBusinessObjectUploads = new SqlBusinessObjectUpload().GetAllNewBusinessObjectUploads();
         SaveResponse uploadResult = null;
-        foreach (var storedItem in newBusinessObjectModel)
+        foreach (var storedItem in newBusinessObjectUploads)
         {
             var saveResponse = UploadStoredNewUploads(storedItem);
             if (saveResponse == null)
@@ -371,7 +371,7 @@ namespace FieldServiceApp.Helpers
 
     public static RelatedSaveRequest CreateRelatedSaveRequest(RelatedBusinessObjectUploadModel relatedBusinessObjectUploadModel)
     {
-        var relatedSaveRequest = new RelatedSaveRequest
+        return new RelatedSaveRequest
         {
             BusObRecId = relatedBusinessObjectUploadModel?.BusObRecId,
             BusObId = relatedBusinessObjectUploadModel?.BusObId,
@@ -387,7 +387,6 @@ namespace FieldServiceApp.Helpers
                 ? (RelatedSaveRequest.CacheScopeEnum)Enum.Parse(typeof(RelatedSaveRequest.CacheScopeEnum), relatedBusinessObjectUploadModel.CacheScope)
                 : default(RelatedSaveRequest.CacheScopeEnum)
         };
-        return relatedSaveRequest;
     }
 }
 }
