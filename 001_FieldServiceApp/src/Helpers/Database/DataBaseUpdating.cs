@@ -11,7 +11,7 @@ namespace FieldServiceApp.Helpers.Database
             SaveResponse saveResponse)
         {
             var relatedBusinessObjects =
-                new SqlRelatedBusinessObjectUpload().GeRelatedBusinessObjectUploadsByParentRecId(
+                new SqlRelatedBusinessObjectUpload().GetRelatedBusinessObjectUploadsByParentRecId(
                     businessObjectUploadModel.BusObRecId);
             foreach (var item in relatedBusinessObjects)
             {
@@ -35,7 +35,7 @@ namespace FieldServiceApp.Helpers.Database
         internal static void UpdateStoredRelatedUpdates(RelatedBusinessObjectUploadModel relatedBusinessObject,
             RelatedSaveResponse uploadResult)
         {
-            var uploads = new SqlRelatedBusinessObjectUpload().GeRelatedBusinessObjectUploadsByRecId(
+            var uploads = new SqlRelatedBusinessObjectUpload().GetRelatedBusinessObjectUploadsByRecId(
                 relatedBusinessObject.BusObRecId);
             foreach (var item in uploads)
             {

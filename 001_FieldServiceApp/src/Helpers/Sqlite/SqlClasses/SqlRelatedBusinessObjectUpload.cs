@@ -35,14 +35,14 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
                 .OrderBy(x => x.Id)
                 .ToList();
         }
-        public List<RelatedBusinessObjectUploadModel> GeRelatedBusinessObjectUploadsByRecId(string busObRecId)
+        public List<RelatedBusinessObjectUploadModel> GetRelatedBusinessObjectUploadsByRecId(string busObRecId)
         {
             return SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessObjectUploadModel>()
                 .Where(x => x.BusObRecId == busObRecId)
                 .OrderBy(x => x.Id)
                 .ToList();
         }
-        public List<RelatedBusinessObjectUploadModel> GeRelatedBusinessObjectUploadsByParentRecId(string parentBusObRecId)
+        public List<RelatedBusinessObjectUploadModel> GetRelatedBusinessObjectUploadsByParentRecId(string parentBusObRecId)
         {
             return SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessObjectUploadModel>()
                 .Where(x => x.ParentBusObRecId == parentBusObRecId)
