@@ -19,7 +19,7 @@ namespace FieldServiceApp.Models.ViewModels
         {
             _parentReadResponse = readResponse;
             _viewModelBase = viewModelBase;
-            _readResponse = new SqlRelatedBusinessObject().GetRelatedBusinessObjectsByParentBusRecObIAndBusObIdRecId(_parentReadResponse.BusObRecId, busObRecId);
+            _readResponse = new SqlRelatedBusinessObject().GetRelatedBusinessObjectsByParentBusObRecIdAndBusObRecId(_parentReadResponse.BusObRecId, busObRecId);
         }
 
         public string Label1 => "Type";

@@ -46,7 +46,7 @@ namespace FieldServiceApp.Views.Assets
                         var sqlSummaries = new SqlSummaries().GetLanneviaSummaryByName("ConfigurationItem");
                         foreach (var bo in sqlSummaries.GroupSummaries)
                         {
-                            var test = new SqlRelatedBusinessObject().GetRelatedBusinessObjectsListByParentBusRecObIAndBusObId(_readResponse.BusObRecId, bo.BusObId);
+                            var test = new SqlRelatedBusinessObject().GetRelatedBusinessObjectsListByParentBusObRecIdAndBusObId(_readResponse.BusObRecId, bo.BusObId);
                             if (test != null && test.Any())
                             {
                                 assetList.AddRange(CreateAssetList(test));
@@ -89,7 +89,7 @@ namespace FieldServiceApp.Views.Assets
             }
             try
             {
-                var associatedBusinessObject = new SqlRelatedBusinessObject().GetRelatedBusinessObjectsByParentBusRecObIAndBusObIdRecId(_readResponse.BusObRecId, ((AssetListItem)AssetListView.SelectedItem).BusObRecId);
+                var associatedBusinessObject = new SqlRelatedBusinessObject().GetRelatedBusinessObjectsByParentBusObRecIdAndBusObRecId(_readResponse.BusObRecId, ((AssetListItem)AssetListView.SelectedItem).BusObRecId);
                 ReadResponse readResponse = new ReadResponse()
                 {
                     BusObRecId = associatedBusinessObject.BusObRecId,

@@ -44,7 +44,7 @@ namespace FieldServiceApp.Views.Journal
                         foreach (var summary in summaries.GroupSummaries)
                         {
                             var relatedBusinessResponses = new SqlRelatedBusinessObject()
-                                    .GetRelatedBusinessObjectsListByParentBusRecObIAndBusObId(_readResponse.BusObRecId, summary.BusObId);
+                                    .GetRelatedBusinessObjectsListByParentBusObRecIdAndBusObId(_readResponse.BusObRecId, summary.BusObId);
                             if (relatedBusinessResponses != null && relatedBusinessResponses.Any())
                             {
                                 journalsList.AddRange(CreateJournalListItem(relatedBusinessResponses));
@@ -54,7 +54,7 @@ namespace FieldServiceApp.Views.Journal
                         //Add Service Call Activity
                         var activitySummary = new SqlSummaries().GetLanneviaSummaryByName("ServiceCallActivity");
                         var relatedActivityResponses = new SqlRelatedBusinessObject()
-                            .GetRelatedBusinessObjectsListByParentBusRecObIAndBusObId(_readResponse.BusObRecId, activitySummary.BusObId);
+                            .GetRelatedBusinessObjectsListByParentBusObRecIdAndBusObId(_readResponse.BusObRecId, activitySummary.BusObId);
                         if (relatedActivityResponses != null && relatedActivityResponses.Any())
                         {
                             journalsList.AddRange(CreateActivityListItem(relatedActivityResponses));

@@ -40,7 +40,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
             }
         }
 
-        public TableQuery<RelatedBusinessResponse> GetRelatedBusinessObjectsListByParentBusRecObIAndBusObId(string parentBusObRecId, string busObId)
+        public TableQuery<RelatedBusinessResponse> GetRelatedBusinessObjectsListByParentBusObRecIdAndBusObId(string parentBusObRecId, string busObId)
         {
             try
             {
@@ -52,7 +52,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
                 return null;
             }
         }
-        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusRecObIAndBusObId(string parentBusObRecId, string busObId)
+        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusObRecIdAndBusObId(string parentBusObRecId, string busObId)
         {
             try
             {
@@ -65,7 +65,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
                 return null;
             }
         }
-        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusObIdAndParentBusRecObIAndBusObId(string parentBusObId, string parentBusObRecId, string busObRecId)
+        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusObIdAndParentBusObRecIdAndBusObRecId(string parentBusObId, string parentBusObRecId, string busObRecId)
         {
             try
             {
@@ -80,7 +80,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
         }
 
 
-        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusRecObIAndBusObIdRecId(string parentBusObRecId, string busObRecId)
+        public RelatedBusinessResponse GetRelatedBusinessObjectsByParentBusObRecIdAndBusObRecId(string parentBusObRecId, string busObRecId)
         {
             if (string.IsNullOrEmpty(parentBusObRecId) || string.IsNullOrEmpty(busObRecId))
             {
@@ -106,15 +106,15 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
             }
             try
             {
-                var create = CreateLanneviaRelatedBusinessObjectModel(parentReadResponse, childReadResponse);
+                var relatedBusinessResponse = CreateLanneviaRelatedBusinessObjectModel(parentReadResponse, childReadResponse);
 
-                var insertReturn = SqlDbBase.Instance.DatabaseConnection.Update(create);
-                if (insertReturn == 0)
+                var rowCount = SqlDbBase.Instance.DatabaseConnection.Update(relatedBusinessResponse);
+                if (rowCount == 0)
                 {
-                    insertReturn = SqlDbBase.Instance.DatabaseConnection.Insert(create);
+                    rowCount = SqlDbBase.Instance.DatabaseConnection.Insert(relatedBusinessResponse);
                 }
 
-                return insertReturn;
+                return rowCount;
             }
             catch (SQLiteException ex)
             {
@@ -127,7 +127,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
         {
             try
             {
-                var relatedBusinessResponse = new RelatedBusinessResponse
+                return new RelatedBusinessResponse
                 {
                     Id = parentReadResponse.BusObRecId + ":" + childReadResponse.BusObRecId,
                     ParentBusObRecId = parentReadResponse.BusObRecId,
@@ -138,8 +138,6 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
                     BusObPublicId = childReadResponse.BusObPublicId,
                     Fields = childReadResponse.Fields
                 };
-
-                return relatedBusinessResponse;
             }
             catch (Exception ex)
             {
