@@ -21,14 +21,12 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
 
         public int StoreOrUpdateAttachment(AttachmentsModel lanneviaAttachmentsModel)
         {
-            var lanneviaInt = SqlDbBase.Instance.DatabaseConnection.Update(lanneviaAttachmentsModel, typeof(AttachmentsModel));
+            var updatedRows = SqlDbBase.Instance.DatabaseConnection.Update(lanneviaAttachmentsModel, typeof(AttachmentsModel));
 
-            if (lanneviaInt == 1)
-                return lanneviaInt;
+            if (updatedRows == 1)
+                return updatedRows;
 
-            lanneviaInt = SqlDbBase.Instance.DatabaseConnection.Insert(lanneviaAttachmentsModel, typeof(AttachmentsModel));
-
-            return lanneviaInt;
+            return SqlDbBase.Instance.DatabaseConnection.Insert(lanneviaAttachmentsModel, typeof(AttachmentsModel));
 
         }
 

@@ -12,10 +12,10 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
             if (item == null)
                 return 0;
 
-            var lanneviaInt = SqlDbBase.Instance.DatabaseConnection.Update(item, item.GetType());
+            var updatedRows = SqlDbBase.Instance.DatabaseConnection.Update(item, item.GetType());
 
-            if (lanneviaInt == 1)
-                return lanneviaInt;
+            if (updatedRows == 1)
+                return updatedRows;
 
             return SqlDbBase.Instance.DatabaseConnection.Insert(item, item.GetType());
 

@@ -43,8 +43,7 @@ namespace FieldServiceApp.Helpers.Sqlite.SqlClasses
 
         public bool TableExists(string tableName)
         {
-            var table = Instance.DatabaseConnection.TableMappings.SingleOrDefault(x => x.TableName == tableName);
-            return table != null;
+            return Instance.DatabaseConnection.TableMappings.SingleOrDefault(x => x.TableName == tableName) != null;
         }
     }
 }
