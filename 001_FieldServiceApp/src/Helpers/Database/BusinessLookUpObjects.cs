@@ -47,15 +47,15 @@ namespace FieldServiceApp.Helpers.Database
                                 PageSize = 50000,
                                 IncludeSchema = false
                             };
-                            SearchResultsResponse lanneviaSaveRelatedResponse = LanneviaConnector.LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchResultsRequest, false);
+                            SearchResultsResponse searchResponse = LanneviaConnector.LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchResultsRequest, false);
 
-                            if (lanneviaSaveRelatedResponse != null && lanneviaSaveRelatedResponse.BusinessObjects.Any())
+                            if (searchResponse != null && searchResponse.BusinessObjects.Any())
 
                             {
                                 int i = 0;
                                 List<string> fieldNames = businessObject.GetFields();
                                 List<FilterInfo> filterInfoList = businessObject.CreateSearchFilter();
-                                foreach (ReadResponse readResponse in lanneviaSaveRelatedResponse.BusinessObjects)
+                                foreach (ReadResponse readResponse in searchResponse.BusinessObjects)
                                 {
                                     filterInfoList.Add(new FilterInfo
                                     {
@@ -65,9 +65,9 @@ namespace FieldServiceApp.Helpers.Database
                                     });
                                     i++;
 
-                                    if (filterInfoList.Count >= 10 || i == lanneviaSaveRelatedResponse.BusinessObjects.Count)
+                                    if (filterInfoList.Count >= 10 || i == searchResponse.BusinessObjects.Count)
                                     {
-                                        var relatedReadRequest = new SearchResultsRequest
+                                        var readRequest = new SearchResultsRequest
                                         {
                                             IncludeAllFields = false,
                                             Fields = fieldNames,
@@ -75,14 +75,14 @@ namespace FieldServiceApp.Helpers.Database
                                             Filters = filterInfoList
                                         };
 
-                                        var lanneviaGetRelatedResponse = LanneviaConnector.LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(relatedReadRequest, false);
-                                        if (lanneviaGetRelatedResponse.BusinessObjects.Any())
+                                        var readResults = LanneviaConnector.LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(readRequest, false);
+                                        if (readResults.BusinessObjects.Any())
                                         {
-                                            foreach (var relatedReject in lanneviaGetRelatedResponse.BusinessObjects)
+                                            foreach (var lookupRecord in readResults.BusinessObjects)
                                             {
-                                                var sqlModel = businessObject.CreateSqlModel(relatedReject);
+                                                var sqlModel = businessObject.CreateSqlModel(lookupRecord);
                                                 _sqlBusinessObject.StoreOrUpdateLanneviaObject(sqlModel);
-                                                DatabaseSetup.ProgressValue += _dbBasicsNumber / Iterations / _businessObjects.Count / lanneviaSaveRelatedResponse.BusinessObjects.Count;
+                                                DatabaseSetup.ProgressValue += _dbBasicsNumber / Iterations / _businessObjects.Count / searchResponse.BusinessObjects.Count;
                                                 RootPageViewModel.Instance.ProgressValue = string.Format("Total Progress: {0:0.00}%", DatabaseSetup.ProgressValue);
                                             }
                                         }
