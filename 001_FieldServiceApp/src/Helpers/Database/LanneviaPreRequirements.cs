@@ -32,7 +32,7 @@ namespace FieldServiceApp.Helpers.Database
             _dbBasicsNumber = dbBasicsNumber;
             return GetBusinessObjectSummary() &&
                    LanneviaBusObjTemplates() &&
-                   GetLanneviaSchemaAsync();
+                   GetLanneviaSchemas();
         }
 
         /// <summary>
@@ -43,20 +43,20 @@ namespace FieldServiceApp.Helpers.Database
         {
             try
             {
-                var lookUpObjects = MajorObjects.AllMajorObjects;
-                lookUpObjects.AddRange(LookupObjects.AllLookupObjects);
+                var businessObjects = MajorObjects.AllMajorObjects;
+                businessObjects.AddRange(LookupObjects.AllLookupObjects);
 
                 _summaries = new List<Summary>();
                 var report = 0;
                 SqlDbBase.Instance.DatabaseConnection.DropTable<Summary>();
                 SqlDbBase.Instance.DatabaseConnection.CreateTable<Summary>();
-                foreach (var bo in lookUpObjects)
+                foreach (var bo in businessObjects)
                     try
                     {
                         // Get the business object via a REST GET call
                         var swaggerBo = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1(bo.Name, false);
 
-                        DatabaseSetup.ProgressValue += _dbBasicsNumber / Iterations / lookUpObjects.Count;
+                        DatabaseSetup.ProgressValue += _dbBasicsNumber / Iterations / businessObjects.Count;
                         RootPageViewModel.Instance.ProgressValue = $"Total Progress: {DatabaseSetup.ProgressValue:0.00}%";
 
                         if (swaggerBo == null)
@@ -86,7 +86,7 @@ namespace FieldServiceApp.Helpers.Database
                         return false;
                     }
 
-                return report == lookUpObjects.Count;
+                return report == businessObjects.Count;
             }
             catch (Exception)
             {
@@ -161,7 +161,7 @@ namespace FieldServiceApp.Helpers.Database
         /// Downloads all the schemas from the Summaries we see what we need to download.
         /// </summary>
         /// <returns>[bool] True if all schemas are downloaded. False otherwise</returns>
-        private bool GetLanneviaSchemaAsync()
+        private bool GetLanneviaSchemas()
         {
             try
             {
