@@ -91,7 +91,7 @@ namespace FieldServiceApp.Helpers.Database
                 automatedTimesheet.Initialize();
                 var filters = new List<FilterInfo>();
                 var fields = automatedTimesheet.GetFields();
-                var secondCounter = 0;
+                var processedCount = 0;
                 var lastUpdate = DateTime.Now;
                 foreach (var lanneviaObject in searchResults.BusinessObjects)
                 {
@@ -102,26 +102,26 @@ namespace FieldServiceApp.Helpers.Database
                         Value = lanneviaObject.BusObRecId
                     });
 
-                    secondCounter++;
-                    if (filters.Count < 10 && secondCounter != searchResults.BusinessObjects.Count) continue;
-                    var searchRequest2 = new SearchResultsRequest
+                    processedCount++;
+                    if (filters.Count < 10 && processedCount != searchResults.BusinessObjects.Count) continue;
+                    var batchRequest = new SearchResultsRequest
                     {
                         IncludeAllFields = false,
                         Fields = fields,
                         BusObId = lanneviaObject.BusObId,
                         Filters = filters
                     };
-                    var searchResults2 =
-                        LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchRequest2, false);
+                    var batchResults =
+                        LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(batchRequest, false);
 
-                    if (!searchResults2.BusinessObjects.Any())
+                    if (!batchResults.BusinessObjects.Any())
                     {
                         filters.Clear();
                         continue;
                     }
-                    foreach (var lanneviaSecondObject in searchResults2.BusinessObjects)
+                    foreach (var timesheetResponse in batchResults.BusinessObjects)
                     {
-                        var automatedTimesheetModel = automatedTimesheet.CreateSqlModel(lanneviaSecondObject);
+                        var automatedTimesheetModel = automatedTimesheet.CreateSqlModel(timesheetResponse);
                         _sqlBusinessObject.StoreOrUpdateLanneviaObject(automatedTimesheetModel);
                         DatabaseSetup.ProgressValue +=
                             _dbBasicsNumber /
@@ -129,7 +129,7 @@ namespace FieldServiceApp.Helpers.Database
                             searchResults.BusinessObjects.Count;
 
                         RootPageViewModel.Instance.ProgressValue =
-                            $"Total Progress: {DatabaseSetup.ProgressValue:0.00}{'%'}";
+                            $"Total Progress: {DatabaseSetup.ProgressValue:0.00}%";
                     }
 
                     filters.Clear();
@@ -255,7 +255,7 @@ namespace FieldServiceApp.Helpers.Database
                 automatedTimesheet.Initialize();
                 var filters = new List<FilterInfo>();
                 var fields = automatedTimesheet.GetFields();
-                var secondCounter = 0;
+                var processedCount = 0;
                 var lastUpdate = DateTime.Now;
                 foreach (var lanneviaObject in changedTimesheets)
                 {
@@ -266,26 +266,26 @@ namespace FieldServiceApp.Helpers.Database
                         Value = lanneviaObject.BusObRecId
                     });
 
-                    secondCounter++;
-                    if (filters.Count < 10 && secondCounter != changedTimesheets.Count) continue;
-                    var searchRequest2 = new SearchResultsRequest
+                    processedCount++;
+                    if (filters.Count < 10 && processedCount != changedTimesheets.Count) continue;
+                    var batchRequest = new SearchResultsRequest
                     {
                         IncludeAllFields = false,
                         Fields = fields,
                         BusObId = lanneviaObject.BusObId,
                         Filters = filters
                     };
-                    var searchResults2 =
-                        LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(searchRequest2, false);
+                    var batchResults =
+                        LanneviaSearchesApi.Instance.SearchesGetSearchResultsAdHocV1(batchRequest, false);
 
-                    if (!searchResults2.BusinessObjects.Any())
+                    if (!batchResults.BusinessObjects.Any())
                     {
                         filters.Clear();
                         continue;
                     }
-                    foreach (var lanneviaSecondObject in searchResults2.BusinessObjects)
+                    foreach (var timesheetResponse in batchResults.BusinessObjects)
                     {
-                        var automatedTimesheetModel = automatedTimesheet.CreateSqlModel(lanneviaSecondObject);
+                        var automatedTimesheetModel = automatedTimesheet.CreateSqlModel(timesheetResponse);
                         _sqlBusinessObject.StoreOrUpdateLanneviaObject(automatedTimesheetModel);
                     }
 
