@@ -20,14 +20,14 @@ namespace FieldServiceApp.Helpers.Behaviors
 
 		void OnEntryTextChanged(object sender, TextChangedEventArgs args)
 		{
-			const string value = "1234567890.";
+			const string allowedCharacters = "1234567890.";
 			if (string.IsNullOrEmpty(args.NewTextValue)) return;
 			for(var i = 0; i < args.NewTextValue.Length; i ++)
 			{
 				var isValid = false;
-				for(var j = 0; j < value.Length; j ++)
+				for(var j = 0; j < allowedCharacters.Length; j ++)
 				{
-					if (args.NewTextValue.ToCharArray()[i] != value.ToCharArray()[j]) continue;
+					if (args.NewTextValue.ToCharArray()[i] != allowedCharacters.ToCharArray()[j]) continue;
 					isValid = true;
 					break;
 				}

@@ -10,13 +10,12 @@ namespace FieldServiceApp.Helpers.Converters
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
 			if (value == null) return null;
-			var pictureByteSteam = (Byte[]) value;
-			if (pictureByteSteam == null)
+			var pictureBytes = (Byte[]) value;
+			if (pictureBytes == null)
 			{
 				return null;
 			}
-			var image = ImageSource.FromStream(() => new MemoryStream(pictureByteSteam));
-			return image;
+			return ImageSource.FromStream(() => new MemoryStream(pictureBytes));
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
