@@ -24,13 +24,13 @@ namespace FieldServiceApp.Helpers.Devices
 	{
 		public void CloseApp()
 		{
-			((Activity)Platform.CurrentActivity).FinishAffinity();
+			Platform.CurrentActivity.FinishAffinity();
 		}
 	}
 
 	public class FileAccessHelper
 	{
-		public string GetClinicalDirectory() => Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments)?.AbsolutePath + Java.IO.File.Separator;
+		public string GetDocumentsDirectory() => Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS.Environment.DirectoryDocuments)?.AbsolutePath + Java.IO.File.Separator;
 
 		public string FindFileExtension(string path) => Path.GetExtension(path);
 
@@ -39,7 +39,7 @@ namespace FieldServiceApp.Helpers.Devices
 		public string CreateNewFilePath(string filePath) =>
 			Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), filePath);
 
-		public bool Exits(string path)
+		public bool Exists(string path)
 		{
 			return File.Exists(path);
 		}
@@ -60,7 +60,7 @@ namespace FieldServiceApp.Helpers.Devices
 			var imageIntent = new Intent();
 			imageIntent.SetType("*/*");
 			imageIntent.SetAction(Intent.ActionGetContent);
-			((Activity) Platform.CurrentActivity).StartActivityForResult(Intent.CreateChooser(imageIntent, "Select File"), 1000);
+			Platform.CurrentActivity.StartActivityForResult(Intent.CreateChooser(imageIntent, "Select File"), 1000);
 		}
 	}
 }
