@@ -49,13 +49,13 @@ namespace FieldServiceApp.Models.ViewModels
             RootPageViewModel.Instance.InformationScreen = signature;
         });
 
-        public Command TappedCommand => new Command<string>(StatusTab);
+        public Command TappedCommand => new Command<string>(StatusTapped);
 
         #endregion
 
         #region checks conflicts
 
-        private bool CheckConflics()
+        private bool CheckConflicts()
         {
             var records = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>()
                 .Where(x => x.Date == DateTime.Today).ToList();
@@ -308,9 +308,9 @@ namespace FieldServiceApp.Models.ViewModels
             }
         }
 
-        public bool IsPended => Status == "In Progress" && OwnedByID == StaticData.ActiveUser.RecordId;
+        public bool CanPend => Status == "In Progress" && OwnedByID == StaticData.ActiveUser.RecordId;
 
-        public bool IsResolved => Status == "In Progress" && OwnedByID == StaticData.ActiveUser.RecordId;
+        public bool CanResolve => Status == "In Progress" && OwnedByID == StaticData.ActiveUser.RecordId;
 
         public string JobcardNumber
         {
@@ -556,8 +556,8 @@ namespace FieldServiceApp.Models.ViewModels
             {
                 Incident.SetFieldInformation(value, "Status");
                 OnPropertyChanged(nameof(Status));
-                OnPropertyChanged(nameof(IsPended));
-                OnPropertyChanged(nameof(IsResolved));
+                OnPropertyChanged(nameof(CanPend));
+                OnPropertyChanged(nameof(CanResolve));
             }
         }
 
@@ -648,7 +648,7 @@ namespace FieldServiceApp.Models.ViewModels
                     break;
 
                 case "Accept on Site":
-                    On_Site();
+                    OnSite();
                     break;
 
                 case "Accept Remote":
@@ -728,9 +728,9 @@ namespace FieldServiceApp.Models.ViewModels
             return true;
         }
 
-        public async void StatusTab(string id)
+        public async void StatusTapped(string id)
         {
-            if (!CheckConflics())
+            if (!CheckConflicts())
                 return;
             using (CancellationTokenSource tokenSource = new CancellationTokenSource())
             {
@@ -746,7 +746,7 @@ namespace FieldServiceApp.Models.ViewModels
 
                 var task = Task.Run(() =>
                 {
-                    if (!CheckOwnerShip())
+                    if (!CheckOwnership())
                         return;
                     if (!CheckForOpenIncidents())
                         return;
@@ -820,8 +820,7 @@ namespace FieldServiceApp.Models.ViewModels
             new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, saveRequest);
             Incident = new ReadResponseReset(Incident)
                        .UpdateFields();
-            var insert = new SqlBusinessObject();
-            insert.StoreOrUpdateLanneviaObject(Incident);
+            new SqlBusinessObject().StoreOrUpdateLanneviaObject(Incident);
             LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
         }
 
@@ -860,7 +859,7 @@ namespace FieldServiceApp.Models.ViewModels
                 SidePanel = new IncidentDetailsInitial(this);
         }
 
-        private bool CheckOwnerShip()
+        private bool CheckOwnership()
         {
             if (OwnedByID == StaticData.ActiveUser.RecordId)
             {
@@ -961,20 +960,20 @@ namespace FieldServiceApp.Models.ViewModels
                                                                     "Would you like to start navigating to customers address",
                                                                     "Yes", "No").ConfigureAwait(false))
                 {
-                    var long1 = Incident.ReadFieldInformation("Longitude");
-                    var lang1 = Incident.ReadFieldInformation("Latitude");
+                    var longitude = Incident.ReadFieldInformation("Longitude");
+                    var latitude = Incident.ReadFieldInformation("Latitude");
 
                     var loc = new Placemark
                     {
                         Thoroughfare = Incident.ReadFieldInformation("Address"),
                         Locality = Incident.ReadFieldInformation("City")
                     };
-                    await new Navigation(long1, lang1, loc).StartNavigation();
+                    await new Navigation(longitude, latitude, loc).StartNavigation();
                 }
             });
         }
 
-        private void On_Site()
+        private void OnSite()
         {
             ClearPendAndClosure();
             AcceptSiteIsEnabled = false;
