@@ -110,7 +110,7 @@ namespace FieldServiceApp.Models.ViewModels
 
         private static DateTime? ReadTime(ReadResponse call, string fieldName)
         {
-            return DateTime.TryParse(call.ReadFieldInformation(fieldName), CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture), DateTimeStyles.None, out var time) ? time : (DateTime?)null;
+            return DateTime.TryParse(call.ReadFieldInformation(fieldName), CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture), DateTimeStyles.None, out var time) ? time : null;
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace FieldServiceApp.Models.ViewModels
 
         public string LblFastestCompleted => TimeText(CallTimes.DefaultIfEmpty().Min());
 
-        public string LblLongestTest => TimeText(CallTimes.DefaultIfEmpty().Max());
+        public string LblLongestTime => TimeText(CallTimes.DefaultIfEmpty().Max());
 
         public string LblAverageTime => TimeText(TimeSpan.FromTicks((long)CallTimes.Select(x => x.Ticks).DefaultIfEmpty().Average()));
 
