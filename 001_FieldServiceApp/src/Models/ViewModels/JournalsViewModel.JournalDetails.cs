@@ -71,8 +71,8 @@ namespace FieldServiceApp.Models.ViewModels
 
         public bool MarkedAsRead {
             get {
-                var temp = _readResponse.ReadFieldInformation("MarkedAsRead");
-                return !string.IsNullOrEmpty(temp) && bool.Parse(temp);
+                var markedAsRead = _readResponse.ReadFieldInformation("MarkedAsRead");
+                return !string.IsNullOrEmpty(markedAsRead) && bool.Parse(markedAsRead);
             }
         }
         public string Username => _readResponse.ReadFieldInformation("Username");
@@ -83,8 +83,7 @@ namespace FieldServiceApp.Models.ViewModels
             {
                 if (!DateTime.TryParseExact(_readResponse.ReadFieldInformation("ActivityDate") + ":" +_readResponse.ReadFieldInformation("ActivityTime"), "yyyy/MM/dd:HHmm", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var createdDateTime))
                 {
-                    var date = new DateTime();
-                    return date.ToString("hh:mm tt dd/MM/yyyy", CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture));
+                    return new DateTime().ToString("hh:mm tt dd/MM/yyyy", CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture));
 
                 }
 
@@ -98,8 +97,8 @@ namespace FieldServiceApp.Models.ViewModels
         public string RequestType => _readResponse.ReadFieldInformation("RequestType");
         public bool ShowInSelfService {
             get {
-                var temp = _readResponse.ReadFieldInformation("ShowInSelfService");
-                return !string.IsNullOrEmpty(temp) && bool.Parse(temp);
+                var showInSelfService = _readResponse.ReadFieldInformation("ShowInSelfService");
+                return !string.IsNullOrEmpty(showInSelfService) && bool.Parse(showInSelfService);
             }
         }
 

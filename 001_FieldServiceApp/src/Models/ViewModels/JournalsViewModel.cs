@@ -171,17 +171,14 @@ namespace FieldServiceApp.Models.ViewModels
 
         private List<Dictionary<string, string>> BuildHistoryList(List<List<string>> jnlFieldList)
         {
-            IEnumerable<string> _header = jnlFieldList[0];
+            IEnumerable<string> header = jnlFieldList[0];
 
-            var _detail = jnlFieldList.Where((val, idx) => { return idx > 0; });
+            var details = jnlFieldList.Where((val, idx) => { return idx > 0; });
 
-            var _resultDetail =
-                    from values in _detail
-                    let row = _header.Zip(values, (key, value) => new { key, value }).ToDictionary(item => item.key, item => item.value)
+            return (from values in details
+                    let row = header.Zip(values, (key, value) => new { key, value }).ToDictionary(item => item.key, item => item.value)
                     orderby Convert.ToInt64(row["JournalSessionId"]) ascending
-                    select row;
-
-            return _resultDetail.ToList(); ;
+                    select row).ToList();
         }
 
         /// <summary>

@@ -100,9 +100,9 @@ namespace FieldServiceApp.Models.ViewModels
         {
             get
             {
-                string temp = Journal.ReadFieldInformation("MarkedAsRead");
+                string markedAsRead = Journal.ReadFieldInformation("MarkedAsRead");
 
-                return !string.IsNullOrEmpty(temp) && bool.Parse(temp); ;
+                return !string.IsNullOrEmpty(markedAsRead) && bool.Parse(markedAsRead);
             }
             set
             {
@@ -196,13 +196,13 @@ namespace FieldServiceApp.Models.ViewModels
         public string RelationshipId {
             get
             {
-                var ObjectType = new SqlSummaries().GetLanneviaSummaryByBusObId(ReadResponse.BusObId).Name;
+                var objectType = new SqlSummaries().GetLanneviaSummaryByBusObId(ReadResponse.BusObId).Name;
 
                 return new SqlSchemaResponse().GetSchemaResponseByBusObId(ReadResponse.BusObId)
-                    .Relationships.SingleOrDefault(x => x.DisplayName == RelationShipName(ObjectType))?.RelationshipId;
+                    .Relationships.SingleOrDefault(x => x.DisplayName == RelationshipName(objectType))?.RelationshipId;
             }
         }
-        public static string RelationShipName( string objectType)
+        public static string RelationshipName( string objectType)
         {
             switch(objectType)
             {
@@ -218,9 +218,9 @@ namespace FieldServiceApp.Models.ViewModels
         {
             get
             {
-                string temp = Journal.ReadFieldInformation("ShowInSelfService");
+                string showInSelfService = Journal.ReadFieldInformation("ShowInSelfService");
 
-                return !string.IsNullOrEmpty(temp) && bool.Parse(temp);
+                return !string.IsNullOrEmpty(showInSelfService) && bool.Parse(showInSelfService);
             }
             set
             {
