@@ -8,10 +8,10 @@ namespace FieldServiceApp.Models.ViewModels
     {
 	    public ToolBarBindingModel()
 	    {
-		    Device.StartTimer(TimeSpan.FromSeconds(1), DataSetDateTime);
+		    Device.StartTimer(TimeSpan.FromSeconds(1), UpdateDateTime);
 	    }
 
-	    private bool DataSetDateTime()
+	    private bool UpdateDateTime()
 	    {
 		    CurrentDate = string.Format("{0:dd/MM/yyyy}", DateTime.Now);
 		    CurrentTime = string.Format("{0:HH:mm:ss}", DateTime.Now);
