@@ -26,7 +26,7 @@ namespace FieldServiceApp.Helpers
             Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
             Device.BeginInvokeOnMainThread(async () =>
             {
-                StaticData.HasConnection = false;
+                StaticData.ConnectivityPageShown = false;
                 await Navigation.PopAsync().ConfigureAwait(false);
             });
         }

@@ -26,9 +26,9 @@ namespace FieldServiceApp.Helpers
 		{
 			Connectivity.ConnectivityChanged += (sender, args) =>  // register event for connectivity changes
 			{
-				if (Connectivity.NetworkAccess != NetworkAccess.Internet && Application.Current.MainPage.Navigation.NavigationStack.Count != 0 && !StaticData.HasConnection)
+				if (Connectivity.NetworkAccess != NetworkAccess.Internet && Application.Current.MainPage.Navigation.NavigationStack.Count != 0 && !StaticData.ConnectivityPageShown)
                 {   // if not connected and on that screen display no connection message
-					StaticData.HasConnection = true;
+					StaticData.ConnectivityPageShown = true;
 					Device.BeginInvokeOnMainThread(async () =>
 					{
 						await Application.Current.MainPage.Navigation.PushAsync(new ConnectivityPage());

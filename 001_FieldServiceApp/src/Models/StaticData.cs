@@ -42,6 +42,6 @@ namespace FieldServiceApp.Models
         /// <summary>
         /// Whether the no connection page is being shown.
         /// </summary>
-        public static bool HasConnection { get; set; }
+        public static bool ConnectivityPageShown { get; set; }
     }
 }
