@@ -106,7 +106,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
             if (SelectedObject.Instance.LanneviaObjectIndex > 0 && readResponse.ReadFieldInformation("AssignedToID") != StaticData.ActiveUser.RecordId) 
                 label1 = label1 + "\n\nOwned by:\n" + readResponse.ReadFieldInformation("AssignedTo");
             
-            var result = new MainScreenItemModel
+            return new MainScreenItemModel
             {
                 Label1 = label1,
                 Label2 = DateTime.TryParse(readResponse.ReadFieldInformation("SLAResolveByDeadline"), CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture), DateTimeStyles.RoundtripKind, out var parsedDate) == false ? new DateTime() : parsedDate,
@@ -120,8 +120,6 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
                 BusObId = readResponse.BusObId,
                 Status = readResponse.ReadFieldInformation("Status")
             };
-
-            return result;
         }
 
         public override ContentView SetUpMainScreen(string recId)
@@ -241,16 +239,16 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
             if (searchResult == null) return;
 
             var updateDateTime = DateTime.Now;
-            var searchResultResponse = ProcessSearchedItems(searchResult, businessObjectUpdate);
+            var changedObjects = ProcessSearchedItems(searchResult, businessObjectUpdate);
 
-            if (!searchResultResponse.Any())
+            if (!changedObjects.Any())
             {
                 DatabaseSetup.ProgressValue += _dbBasicsNumber;
                 RootPageViewModel.Instance.ProgressValue = $"Total Progress: {DatabaseSetup.ProgressValue:0.00}%";
             }
             else
             {
-                GetUpdatedBusinessObjects(searchResultResponse, searchResult);
+                GetUpdatedBusinessObjects(changedObjects, searchResult);
             }
 
             _businessObject.StoreOrUpdateLanneviaObject(new BusinessObjectUpdate { BusObId = summary.BusObId, LastUpdated = updateDateTime });
@@ -262,15 +260,15 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
             });
         }
         
-        private void GetUpdatedBusinessObjects(IReadOnlyCollection<ReadResponse> searchResult, SearchResultsResponse searchResultResponse)
+        private void GetUpdatedBusinessObjects(IReadOnlyCollection<ReadResponse> changedObjects, SearchResultsResponse searchResult)
         {
             var currentIncident = 0;
-            foreach (var readResponse in searchResult)
+            foreach (var readResponse in changedObjects)
             {
                 var fullBusinessObject = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(readResponse.BusObId, readResponse.BusObRecId, false);
 
-                RootPageViewModel.Instance.MessageValue = $"Downloading {++currentIncident} of {searchResult.Count} {GetType().Name}s...";
-                DatabaseSetup.ProgressValue += _dbBasicsNumber / (double)searchResultResponse.BusinessObjects.Count;
+                RootPageViewModel.Instance.MessageValue = $"Downloading {++currentIncident} of {changedObjects.Count} {GetType().Name}s...";
+                DatabaseSetup.ProgressValue += _dbBasicsNumber / (double)searchResult.BusinessObjects.Count;
                 RootPageViewModel.Instance.ProgressValue = $"Total Progress: {DatabaseSetup.ProgressValue:0.00}%";
 
                 if (fullBusinessObject != null)
@@ -288,8 +286,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
             {
                 if (StatusExclusion.Contains(readResponse.Fields.SingleOrDefault(x => x.Name == "Status")?.Value))
                 {
-                    var whereClause = "DELETE FROM ReadResponse WHERE BusObRecId = ?";
-                    SqlDbBase.Instance.DatabaseConnection.Execute(whereClause, readResponse.BusObRecId);
+                    SqlDbBase.Instance.DatabaseConnection.Execute("DELETE FROM ReadResponse WHERE BusObRecId = ?", readResponse.BusObRecId);
                     new SqlRelatedBusinessObject().DeleteRelatedBusinessObjectByParentBusObRecId(readResponse.BusObRecId);
                     continue;
                 }
@@ -320,11 +317,11 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
         
         private List<FilterInfo> StatusFilterInfo(SchemaResponse schemaResponse, IEnumerable<IncidentStatus> incidentStatuses, string[] exclusionList, string fieldNameSchema)
         {
-            return incidentStatuses.Where(status => !exclusionList.Contains(status.Status)).Select(readResponse => new FilterInfo
+            return incidentStatuses.Where(status => !exclusionList.Contains(status.Status)).Select(status => new FilterInfo
             {
                 FieldId = schemaResponse.FieldDefinitions.SingleOrDefault(x => x.Name == fieldNameSchema)?.FieldId,
                 Operator = "eq",
-                Value = readResponse.Status
+                Value = status.Status
             }).ToList();
         }
     }
