@@ -78,10 +78,10 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
                 return new List<MainScreenItemModel>();
             }
 
-            var repairListSummary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("ConfigurationItem", false);
-            if (repairListSummary == null) return new List<MainScreenItemModel>();
+            var configItemSummary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("ConfigurationItem", false);
+            if (configItemSummary == null) return new List<MainScreenItemModel>();
 
-            var schema = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(repairListSummary.BusObId);
+            var schema = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(configItemSummary.BusObId);
             List<FilterInfo> filters = new List<FilterInfo>
             {
                 new FilterInfo {FieldId = schema?.FieldDefinitions.SingleOrDefault(x => x.Name == "PrimaryUserRecID")?.FieldId, Operator = "eq", Value = StaticData.ActiveUser.ReadFieldInformation("CustomerRecID")},
@@ -99,7 +99,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
 
             SearchResultsRequest search = new SearchResultsRequest
             {
-                BusObId = repairListSummary.BusObId,
+                BusObId = configItemSummary.BusObId,
                 IncludeAllFields = false,
                 Filters = filters,
                 PageSize = 500,
@@ -117,7 +117,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
 
         public static MainScreenItemModel CreateListItem(ReadResponse readResponse)
         {
-            var listItem = new MainScreenItemModel
+            return new MainScreenItemModel
             {
                 Label1 = readResponse.ReadFieldInformation("FriendlyName"),
                 Label2 = DateTime.TryParse(readResponse.ReadFieldInformation("LastModifiedDateTime"), CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture),
@@ -130,8 +130,6 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
                 BusObId = readResponse.BusObId,
                 Status = readResponse.ReadFieldInformation("Status")
             };
-
-            return listItem;
         }
     }
 }
