@@ -6,9 +6,7 @@ namespace FieldServiceApp.Resources.Helpers
     {
         public static bool HasEditableFields(List<Dictionary<string, string>> jnlFieldDictionary)
         {
-            bool res = false;
-
-            return res;
+            return false;
         }
     }
 }
