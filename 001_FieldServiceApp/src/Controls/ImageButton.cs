@@ -35,8 +35,8 @@ namespace FieldServiceApp.Controls
                 Spacing = 10, Padding = 5
             };
 
-            var _tapGestureRecognizer = new TapGestureRecognizer();
-            _tapGestureRecognizer.Tapped += async (s, e) =>
+            var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += async (s, e) =>
             {
                 if (ButtonCommand != null && ButtonCommand.CanExecute(Parameter)) ButtonCommand.Execute(Parameter);
 
@@ -45,8 +45,8 @@ namespace FieldServiceApp.Controls
                 await Task.WhenAll(_image.ScaleTo(1, Time), _image.FadeTo(1, Time)).ConfigureAwait(false);
             };
 
-            GestureRecognizers.Add(_tapGestureRecognizer);
-            _controlLayout.GestureRecognizers.Add(_tapGestureRecognizer);
+            GestureRecognizers.Add(tapGestureRecognizer);
+            _controlLayout.GestureRecognizers.Add(tapGestureRecognizer);
 
             _text = new Label
             {
@@ -92,8 +92,8 @@ namespace FieldServiceApp.Controls
         [TypeConverter(typeof(ColorTypeConverter))]
         public Color BorderColor
         {
-            get => (Color) GetValue(BorderColorColorProperty);
-            set => SetValue(BorderColorColorProperty, value);
+            get => (Color) GetValue(BorderColorProperty);
+            set => SetValue(BorderColorProperty, value);
         }
 
         public bool HasShadow
@@ -218,7 +218,7 @@ namespace FieldServiceApp.Controls
         public static readonly BindableProperty BackGroundColorProperty =
             BindableProperty.Create(nameof(BackGroundColor), typeof(Color), typeof(ImageButton));
 
-        public static readonly BindableProperty BorderColorColorProperty =
+        public static readonly BindableProperty BorderColorProperty =
             BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(ImageButton));
 
 
@@ -291,7 +291,7 @@ namespace FieldServiceApp.Controls
                 _controlLayout.BackgroundColor = BackGroundColor;
             }
 
-            if (propertyName == BorderColorColorProperty.PropertyName) _borderView.BackgroundColor = BorderColor;
+            if (propertyName == BorderColorProperty.PropertyName) _borderView.BackgroundColor = BorderColor;
 
             if (propertyName == HasShadowProperty.PropertyName) _borderView.HasShadow = HasShadow;
 

@@ -7,9 +7,9 @@ namespace FieldServiceApp.Controls
     public class RoundedEditor : ContentView
     {
         public readonly static BindableProperty BackGroundColorProperty = BindableProperty.Create(nameof(BackGroundColor), typeof(Color), typeof(RoundedEditor));
-        public readonly static BindableProperty BorderColorColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(RoundedEditor));
+        public readonly static BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(RoundedEditor));
         public readonly static BindableProperty BorderWidthProperty = BindableProperty.Create(nameof(BorderWidth), typeof(Thickness), typeof(RoundedEditor));
-        public readonly static BindableProperty ButtonCommandProperty = BindableProperty.Create(nameof(EditorCommand), typeof(System.Windows.Input.ICommand), typeof(RoundedEditor), null, defaultBindingMode: BindingMode.TwoWay);
+        public readonly static BindableProperty EditorCommandProperty = BindableProperty.Create(nameof(EditorCommand), typeof(System.Windows.Input.ICommand), typeof(RoundedEditor), null, defaultBindingMode: BindingMode.TwoWay);
         public readonly static BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(float), typeof(RoundedEditor));
         public readonly static BindableProperty FontAttributesProperty = BindableProperty.Create(nameof(FontAttributes), typeof(FontAttributes), typeof(RoundedEditor));
         public readonly static BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(RoundedEditor));
@@ -97,8 +97,8 @@ namespace FieldServiceApp.Controls
         [TypeConverter(typeof(ColorTypeConverter))]
         public Color BorderColor
         {
-            get { return (Color)GetValue(BorderColorColorProperty); }
-            set { SetValue(BorderColorColorProperty, value); }
+            get { return (Color)GetValue(BorderColorProperty); }
+            set { SetValue(BorderColorProperty, value); }
         }
 
         public Thickness BorderWidth
@@ -115,8 +115,8 @@ namespace FieldServiceApp.Controls
 
         public System.Windows.Input.ICommand EditorCommand
         {
-            get { return (System.Windows.Input.ICommand)GetValue(ButtonCommandProperty); }
-            set { SetValue(ButtonCommandProperty, value); }
+            get { return (System.Windows.Input.ICommand)GetValue(EditorCommandProperty); }
+            set { SetValue(EditorCommandProperty, value); }
         }
 
         [TypeConverter(typeof(FontAttributesConverter))]
@@ -207,7 +207,7 @@ namespace FieldServiceApp.Controls
 
         public RoundedEditor()
         {
-            var _scrollView = new ScrollView
+            var scrollView = new ScrollView
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -242,9 +242,9 @@ namespace FieldServiceApp.Controls
             _controlLayout.GestureRecognizers.Add(tapGestureRecognizer);
             Editor.TextChanged += (s, e) => Text = Editor.Text;
             _controlLayout.Children.Add(Editor);
-            _scrollView.Content = _controlLayout;
+            scrollView.Content = _controlLayout;
 
-            _mainView.Content = _scrollView;
+            _mainView.Content = scrollView;
             _borderView.Content = _mainView;
             base.Content = _borderView;
         }
@@ -258,7 +258,7 @@ namespace FieldServiceApp.Controls
                 _mainView.BackgroundColor = BackGroundColor;
                 _controlLayout.BackgroundColor = BackGroundColor;
             }
-            else if (propertyName == BorderColorColorProperty.PropertyName)
+            else if (propertyName == BorderColorProperty.PropertyName)
             {
                 _borderView.BackgroundColor = BorderColor;
             }
