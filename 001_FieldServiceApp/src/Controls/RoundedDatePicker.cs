@@ -8,7 +8,7 @@ namespace FieldServiceApp.Controls
         public BorderlessDatePicker DatePicker;
         public RoundedDatePicker()
         {
-            RoundedControl baseStackLayout = new RoundedControl()
+            Content = new RoundedControl()
             {
                 Padding = 0,
                 Content = new StackLayout()
@@ -40,7 +40,6 @@ namespace FieldServiceApp.Controls
                     }
                 }
             };
-            Content = baseStackLayout;
         }
     }
 }

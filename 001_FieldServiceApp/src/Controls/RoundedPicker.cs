@@ -11,7 +11,7 @@ namespace FieldServiceApp.Controls
         public RoundedPicker()
         {
             var control = new RoundedControl();
-            var  _controlLayout = new StackLayout
+            var  controlLayout = new StackLayout
             {
                 Padding = new Thickness(10, 0),
                 Orientation = StackOrientation.Horizontal,
@@ -29,7 +29,7 @@ namespace FieldServiceApp.Controls
                 Margin = new Thickness(0,0,5,0),
             };
 
-            var imagettt = new SvgCachedImage()
+            var dropDownImage = new SvgCachedImage()
             {
                 Source = SvgImageSource.FromResource("FieldServiceApp.Resources.Images.General.drop_down.svg", null, 0, 0, true, null),
                 
@@ -46,11 +46,11 @@ namespace FieldServiceApp.Controls
                     // handle the tap
                     Picker.Focus();
                 };
-                imagettt.GestureRecognizers.Add(tapGestureRecognizer);
-            _controlLayout.Children.Add(Picker);
-            _controlLayout.Children.Add(imagettt);
+                dropDownImage.GestureRecognizers.Add(tapGestureRecognizer);
+            controlLayout.Children.Add(Picker);
+            controlLayout.Children.Add(dropDownImage);
 
-            control.Content = _controlLayout;
+            control.Content = controlLayout;
             this.Content = control;
         }
 
