@@ -12,9 +12,9 @@ namespace FieldServiceApp.Controls
         public ProfileImage()
         {
             InitializeComponent();
-            var tapGestureRecognizer1 = new TapGestureRecognizer();
+            var editTapGestureRecognizer = new TapGestureRecognizer();
 
-            tapGestureRecognizer1.Tapped += async (s, e) =>
+            editTapGestureRecognizer.Tapped += async (s, e) =>
             {
                 if (this.Command != null && this.Command.CanExecute(null))
                 {
@@ -34,12 +34,12 @@ namespace FieldServiceApp.Controls
                 }).ConfigureAwait(false);
             };
 
-            GestureRecognizers.Add(tapGestureRecognizer1);
-            Edit.GestureRecognizers.Add(tapGestureRecognizer1);
+            GestureRecognizers.Add(editTapGestureRecognizer);
+            Edit.GestureRecognizers.Add(editTapGestureRecognizer);
 
 
-            var tapGestureRecognizer2 = new TapGestureRecognizer();
-            tapGestureRecognizer2.Tapped += async (s, e) =>
+            var profileTapGestureRecognizer = new TapGestureRecognizer();
+            profileTapGestureRecognizer.Tapped += async (s, e) =>
             {
                 this.OnImageButtonTapped?.Invoke(this, EventArgs.Empty);
 
@@ -54,7 +54,7 @@ namespace FieldServiceApp.Controls
                 }).ConfigureAwait(false);
             };
 
-            this.Profile.GestureRecognizers.Add(tapGestureRecognizer2);
+            this.Profile.GestureRecognizers.Add(profileTapGestureRecognizer);
         }
 
         public ICommand Command
@@ -134,11 +134,11 @@ namespace FieldServiceApp.Controls
                typeof(Color), typeof(ProfileImage), default(Color));
         public static readonly BindableProperty ImageHeightRequestProperty =
             BindableProperty.Create(nameof(ImageHeightRequest),
-               typeof(double), typeof(ProfileImage), (double)0);
+               typeof(double), typeof(ProfileImage), 0.0);
 
         public static readonly BindableProperty ImageWidthRequestProperty =
             BindableProperty.Create(nameof(ImageWidthRequest),
-               typeof(double), typeof(ProfileImage), (double)0);
+               typeof(double), typeof(ProfileImage), 0.0);
 
         public static readonly BindableProperty AspectProperty =
             BindableProperty.Create(nameof(Aspect),
