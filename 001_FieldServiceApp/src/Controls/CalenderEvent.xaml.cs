@@ -54,8 +54,8 @@ namespace FieldServiceApp.Controls
                 return;
             }
 
-            AutomatedTimesheet s = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>().AsEnumerable().SingleOrDefault(x => x.BusObRecId == eventModel.BusObRecId);
-            if (s == null)
+            AutomatedTimesheet timesheet = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>().AsEnumerable().SingleOrDefault(x => x.BusObRecId == eventModel.BusObRecId);
+            if (timesheet == null)
             {
                 return;
             }
@@ -66,11 +66,11 @@ namespace FieldServiceApp.Controls
 
                 if (eventModel.Name == "Training")
                 {
-                    RootPageViewModel.Instance.PopupScreen = new TrainingChangePopup(s);
+                    RootPageViewModel.Instance.PopupScreen = new TrainingChangePopup(timesheet);
                 }
                 else
                 {
-                    RootPageViewModel.Instance.PopupScreen = new LeaveChangePopUp(s);
+                    RootPageViewModel.Instance.PopupScreen = new LeaveChangePopUp(timesheet);
                 }
             });
         }
