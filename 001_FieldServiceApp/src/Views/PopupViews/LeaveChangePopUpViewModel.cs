@@ -12,7 +12,7 @@ namespace FieldServiceApp.Views.PopupViews
         public LeaveChangePopUpViewModel(AutomatedTimesheet automatedTimesheet)
         {
             AutomatedTimesheet = automatedTimesheet;
-            FullDay = AutomatedTimesheet.StartTime.Hour != 8 || AutomatedTimesheet.EndTime.Hour != 16;
+            HalfDay = AutomatedTimesheet.StartTime.Hour != 8 || AutomatedTimesheet.EndTime.Hour != 16;
         }
         
         public DateTime Date
@@ -25,13 +25,13 @@ namespace FieldServiceApp.Views.PopupViews
             }
         }
         
-        private bool _fullDay;
-        public bool FullDay
+        private bool _halfDay;
+        public bool HalfDay
         {
-            get => _fullDay;
+            get => _halfDay;
             set
             {
-                _fullDay = value;
+                _halfDay = value;
                 if (!value)
                 {
                     AutomatedTimesheet.StartTime =
@@ -39,18 +39,18 @@ namespace FieldServiceApp.Views.PopupViews
                     AutomatedTimesheet.EndTime = new DateTime(AutomatedTimesheet.StartTime.Year,
                         AutomatedTimesheet.StartTime.Month, AutomatedTimesheet.StartTime.Day, 16, 30, 0);
                 }
-                OnPropertyChanged(nameof(FullDay));
+                OnPropertyChanged(nameof(HalfDay));
                 OnPropertyChanged(nameof(DayPart));
                 OnPropertyChanged(nameof(DayPartEnabled));
-                OnPropertyChanged(nameof(HalfDay));
+                OnPropertyChanged(nameof(DayPartVisible));
             }
         }
 
-        public bool HalfDay => FullDay;
+        public bool DayPartVisible => HalfDay;
 
         public bool DayPart
         {
-            get => FullDay && AutomatedTimesheet.StartTime.Hour != 8;
+            get => HalfDay && AutomatedTimesheet.StartTime.Hour != 8;
             set
             {
                 if (value)
@@ -74,6 +74,6 @@ namespace FieldServiceApp.Views.PopupViews
 
             }
         }
-        public bool DayPartEnabled => FullDay;
+        public bool DayPartEnabled => HalfDay;
     }
 }
