@@ -98,14 +98,14 @@ namespace FieldServiceApp.Views.PopupViews
                             }
 
                             // get bo
-                            var sum = new SqlSummaries().GetLanneviaSummaryByName("AutomatedTimesheet");
-                            if (sum == null)
+                            var summary = new SqlSummaries().GetLanneviaSummaryByName("AutomatedTimesheet");
+                            if (summary == null)
                             {
                                 return;
                             }
 
                             // get template
-                            var template = new SqlTemplateResponse().GetTemplateResponseByBusObId(sum.BusObId);
+                            var template = new SqlTemplateResponse().GetTemplateResponseByBusObId(summary.BusObId);
                             if (template == null)
                             {
                                 return;
@@ -228,14 +228,14 @@ namespace FieldServiceApp.Views.PopupViews
                         try
                         {
                             // get bo
-                            var bo = new SqlSummaries().GetLanneviaSummaryByName("AutomatedTimesheet");
-                            if (bo == null)
+                            var summary = new SqlSummaries().GetLanneviaSummaryByName("AutomatedTimesheet");
+                            if (summary == null)
                             {
                                 return;
                             }
 
                             // get template
-                            var template = new SqlTemplateResponse().GetTemplateResponseByBusObId(bo.BusObId);
+                            var template = new SqlTemplateResponse().GetTemplateResponseByBusObId(summary.BusObId);
                             if (template == null)
                             {
                                 return;
