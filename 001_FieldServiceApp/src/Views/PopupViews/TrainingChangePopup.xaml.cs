@@ -120,9 +120,7 @@ namespace FieldServiceApp.Views.PopupViews
 						var start2 = DateTime.MinValue.Add(_automatedTimesheet.StartTime.TimeOfDay);
 						var end2 = DateTime.MinValue.Add(_automatedTimesheet.EndTime.TimeOfDay);
 
-						var overlap = HasOverlap(start1, end1, start2, end2);
-
-						if (overlap == false)
+						if (HasOverlap(start1, end1, start2, end2) == false)
 							continue;
 
 						Display.DisplayMessage("Update not possible", "There is already an logged item at the request day part\nPlease update your time sheet to accomodate for the change\nTime entry not update.", "OK");
@@ -171,7 +169,7 @@ namespace FieldServiceApp.Views.PopupViews
 					fields.SingleOrDefault(x => x.Name == "Notes").Value = _automatedTimesheet.Notes;
 					fields.SingleOrDefault(x => x.Name == "Notes").Dirty = true;
 
-					var result = new Helpers.Swagger.Model.SaveRequest
+					var saveRequest = new Helpers.Swagger.Model.SaveRequest
 					{
 						BusObRecId = _automatedTimesheet.BusObRecId,
 						BusObId = _automatedTimesheet.BusObId,
@@ -181,7 +179,7 @@ namespace FieldServiceApp.Views.PopupViews
 						Fields = fields
 					};
 
-					new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, result); //template save upload, response not required
+					new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, saveRequest); //template save upload, response not required
 
 					SqlDbBase.Instance.DatabaseConnection.Update(_automatedTimesheet);
 				}
@@ -267,7 +265,7 @@ namespace FieldServiceApp.Views.PopupViews
 					fields.SingleOrDefault(x => x.Name == "LastModByID").Value = StaticData.ActiveUser.RecordId;
 					fields.SingleOrDefault(x => x.Name == "LastModByID").Dirty = true;
 
-					var result = new Helpers.Swagger.Model.SaveRequest
+					var saveRequest = new Helpers.Swagger.Model.SaveRequest
 					{
 						BusObRecId = _automatedTimesheet.BusObRecId,
 						BusObId = _automatedTimesheet.BusObId,
@@ -277,7 +275,7 @@ namespace FieldServiceApp.Views.PopupViews
 						Fields = fields
 					};
 
-					new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, result);//template save upload, response not required
+					new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, saveRequest);//template save upload, response not required
 
 					SqlDbBase.Instance.DatabaseConnection.Delete<AutomatedTimesheet>(_automatedTimesheet.BusObRecId);
 				}
