@@ -22,13 +22,13 @@ namespace FieldServiceApp.Views.PopupViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NewTimeSheetEntry
     {
-        private NewTimeSheetEntryViewModel _instance;
+        private NewTimeSheetEntryViewModel _viewModel;
 
         public NewTimeSheetEntry(NewTimeSheetEntryViewModel newTimeSheetEntryViewModel)
         {
             InitializeComponent();
 
-            BindingContext = _instance = newTimeSheetEntryViewModel;
+            BindingContext = _viewModel = newTimeSheetEntryViewModel;
         }
 
         private void Close_OnClicked(object sender, EventArgs e)
@@ -51,11 +51,11 @@ namespace FieldServiceApp.Views.PopupViews
                 {
                     if (prop.Name == "StartDate" || prop.Name == "EndDate")
                     {
-                        prop.SetValue(_instance, DateTime.Now);
+                        prop.SetValue(_viewModel, DateTime.Now);
                         continue;
                     }
 
-                    prop.SetValue(_instance, null);
+                    prop.SetValue(_viewModel, null);
                 }
                 catch (Exception exception)
                 {
@@ -63,23 +63,23 @@ namespace FieldServiceApp.Views.PopupViews
                 }
             }
 
-            if (_instance.SelectedContent.GetType() == typeof(Leave))
+            if (_viewModel.SelectedContent.GetType() == typeof(Leave))
             {
-                _instance.SelectedContent = new Training(_instance);
+                _viewModel.SelectedContent = new Training(_viewModel);
                 return;
             }
 
-            _instance.SelectedContent = new Leave(_instance);
+            _viewModel.SelectedContent = new Leave(_viewModel);
         }
 
         private async void Submit_Clicked(object sender, EventArgs e)
         {
-            if (_instance.SelectedContent.GetType() == typeof(Leave))
+            if (_viewModel.SelectedContent.GetType() == typeof(Leave))
             {
                 await SubmitLeaveRequest().ConfigureAwait(false);
             }
 
-            if (_instance.SelectedContent.GetType() == typeof(Training))
+            if (_viewModel.SelectedContent.GetType() == typeof(Training))
             {
                 await SubmitTrainingRequest().ConfigureAwait(false);
             }
@@ -183,7 +183,7 @@ namespace FieldServiceApp.Views.PopupViews
         private bool CheckTrainingSelectedDays()
         {
             var listOfTimesheetsOnSameDay = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>()
-                .Where(x => x.Date == _instance.AutomatedTimesheet.Date).ToList();
+                .Where(x => x.Date == _viewModel.AutomatedTimesheet.Date).ToList();
 
             if (listOfTimesheetsOnSameDay != null)
             {
@@ -192,8 +192,8 @@ namespace FieldServiceApp.Views.PopupViews
                     var timesheetStartTime = new DateTime().Add(timesheet.StartTime.TimeOfDay);
                     var timesheetEndTime = new DateTime().Add(timesheet.EndTime.TimeOfDay);
 
-                    var selectedStartTime = new DateTime().Add(_instance.AutomatedTimesheet.StartTime.TimeOfDay);
-                    var selectedEndTime = new DateTime().Add(_instance.AutomatedTimesheet.EndTime.TimeOfDay);
+                    var selectedStartTime = new DateTime().Add(_viewModel.AutomatedTimesheet.StartTime.TimeOfDay);
+                    var selectedEndTime = new DateTime().Add(_viewModel.AutomatedTimesheet.EndTime.TimeOfDay);
 
                     var hasOverlap = HasOverlap(timesheetStartTime, timesheetEndTime, selectedStartTime, selectedEndTime);
 
@@ -216,27 +216,27 @@ namespace FieldServiceApp.Views.PopupViews
 
             DateTime startDate, endDate;
 
-            if (_instance.StartHalfDay)
+            if (_viewModel.StartHalfDay)
             {
-                if (!_instance.StartFullDay)
+                if (!_viewModel.StartFullDay)
                 {
-                    startDate = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 8, 0, 0);
-                    endDate = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 12, 0, 0);
+                    startDate = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 8, 0, 0);
+                    endDate = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 12, 0, 0);
                 }
                 else
                 {
-                    startDate = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 12, 30, 0);
-                    endDate = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 16, 30, 0);
+                    startDate = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 12, 30, 0);
+                    endDate = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 16, 30, 0);
                 }
             }
             else
             {
-                startDate = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 8, 0, 0);
-                endDate = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 16, 30, 0);
+                startDate = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 8, 0, 0);
+                endDate = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 16, 30, 0);
             }
 
             var listOfTimesheetsOnSameDay = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>()
-                .Where(x => x.Date == _instance.StartDate).ToList();
+                .Where(x => x.Date == _viewModel.StartDate).ToList();
 
             if (listOfTimesheetsOnSameDay != null)
             {
@@ -252,17 +252,17 @@ namespace FieldServiceApp.Views.PopupViews
 
                     if (hasOverlap)
                     {
-                        errorWithDate.AppendLine(_instance.StartDate.ToShortDateString());
+                        errorWithDate.AppendLine(_viewModel.StartDate.ToShortDateString());
                         break;
                     }
                 }
             }
 
-            if (!_instance.MultipleDays) return errorWithDate;
+            if (!_viewModel.MultipleDays) return errorWithDate;
 
             var listOfDays = new List<DateTime>();
 
-            for (var date = _instance.StartDate.AddDays(1); date <= _instance.EndDate; date = date.AddDays(1))
+            for (var date = _viewModel.StartDate.AddDays(1); date <= _viewModel.EndDate; date = date.AddDays(1))
             {
                 listOfDays.Add(date);
             }
@@ -272,9 +272,9 @@ namespace FieldServiceApp.Views.PopupViews
                 var overlaps = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>()
                             .Where(x => x.Date == item).ToList();
 
-                if (item == _instance.EndDate)
+                if (item == _viewModel.EndDate)
                 {
-                    if (_instance.EndHalfDay)
+                    if (_viewModel.EndHalfDay)
                     {
                         startDate = new DateTime(item.Year, item.Month, item.Day, 8, 0, 0);
                         endDate = new DateTime(item.Year, item.Month, item.Day, 12, 0, 0);
@@ -326,13 +326,13 @@ namespace FieldServiceApp.Views.PopupViews
 
         private void UploadTrainingRequest()
         {
-            if (_instance.AutomatedTimesheet.StartTime ==_instance.AutomatedTimesheet.EndTime)
+            if (_viewModel.AutomatedTimesheet.StartTime ==_viewModel.AutomatedTimesheet.EndTime)
             {
                 Display.DisplayMessage("Start and End Time error", "Start and end time cannot be the same.", "OK");
                 return;
             }
 
-            if (string.IsNullOrEmpty(_instance.AutomatedTimesheet.Notes))
+            if (string.IsNullOrEmpty(_viewModel.AutomatedTimesheet.Notes))
             {
                 Display.DisplayMessage("Notes missing", "No leave description given", "OK");
                 return;
@@ -343,8 +343,8 @@ namespace FieldServiceApp.Views.PopupViews
 
             var saveRequest = new SaveRequest
             {
-                BusObId = (_instance.AutomatedTimesheet.BusObId = summary.BusObId),
-                BusObRecId = (_instance.AutomatedTimesheet.BusObRecId = Guid.NewGuid().ToString()),
+                BusObId = (_viewModel.AutomatedTimesheet.BusObId = summary.BusObId),
+                BusObRecId = (_viewModel.AutomatedTimesheet.BusObRecId = Guid.NewGuid().ToString()),
                 BusObPublicId = string.Empty,
                 Fields = template.Fields
             };
@@ -353,19 +353,19 @@ namespace FieldServiceApp.Views.PopupViews
             {
                 BusObId = saveRequest.BusObId,
                 BusObRecId = saveRequest.BusObRecId,
-                Notes = _instance.AutomatedTimesheet.Notes,
-                Date = _instance.AutomatedTimesheet.Date,
-                ItemName = _instance.AutomatedTimesheet.ItemName,
-                StartTime = _instance.AutomatedTimesheet.StartTime,
-                EndTime = _instance.AutomatedTimesheet.EndTime,
+                Notes = _viewModel.AutomatedTimesheet.Notes,
+                Date = _viewModel.AutomatedTimesheet.Date,
+                ItemName = _viewModel.AutomatedTimesheet.ItemName,
+                StartTime = _viewModel.AutomatedTimesheet.StartTime,
+                EndTime = _viewModel.AutomatedTimesheet.EndTime,
             };
 
-            saveRequest.SetFieldInformation(_instance.AutomatedTimesheet.Notes, "Notes");
-            saveRequest.SetFieldInformation(_instance.AutomatedTimesheet.Date.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "Date");
-            saveRequest.SetFieldInformation(_instance.AutomatedTimesheet.StartTime.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "StartTime");
-            saveRequest.SetFieldInformation(_instance.AutomatedTimesheet.EndTime.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "EndTime");
-            saveRequest.SetFieldInformation(_instance.AutomatedTimesheet.ItemName, "ItemName");
-            saveRequest.SetFieldInformation(_instance.AutomatedTimesheet.ItemName, "DeviceEvent");
+            saveRequest.SetFieldInformation(_viewModel.AutomatedTimesheet.Notes, "Notes");
+            saveRequest.SetFieldInformation(_viewModel.AutomatedTimesheet.Date.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "Date");
+            saveRequest.SetFieldInformation(_viewModel.AutomatedTimesheet.StartTime.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "StartTime");
+            saveRequest.SetFieldInformation(_viewModel.AutomatedTimesheet.EndTime.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "EndTime");
+            saveRequest.SetFieldInformation(_viewModel.AutomatedTimesheet.ItemName, "ItemName");
+            saveRequest.SetFieldInformation(_viewModel.AutomatedTimesheet.ItemName, "DeviceEvent");
             saveRequest.SetFieldInformation(DateTime.Now.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "LastModDateTime");
             saveRequest.SetFieldInformation(StaticData.ActiveUser.ReadFieldInformation("FullName"), "LastModBy");
             saveRequest.SetFieldInformation(StaticData.ActiveUser.RecordId, "LastModByID");
@@ -388,21 +388,21 @@ namespace FieldServiceApp.Views.PopupViews
 
         private void UploadLeaveRequest()
         {
-            if (string.IsNullOrEmpty(_instance.ItemName))
+            if (string.IsNullOrEmpty(_viewModel.ItemName))
             {
                 Display.DisplayMessage("Leave type missing", "No leave type selected.", "OK");
                 return;
             }
 
-            if (string.IsNullOrEmpty(_instance.Notes) && _instance.ItemName != "Sick")
+            if (string.IsNullOrEmpty(_viewModel.Notes) && _viewModel.ItemName != "Sick")
             {
                 Display.DisplayMessage("Notes missing", "No leave description given", "OK");
                 return;
             }
 
-            if (_instance.StartDate == _instance.EndDate)
+            if (_viewModel.StartDate == _viewModel.EndDate)
             {
-                _instance.MultipleDays = false;
+                _viewModel.MultipleDays = false;
             }
 
             var summary = new SqlSummaries().GetLanneviaSummaryByName("AutomatedTimesheet");
@@ -416,10 +416,10 @@ namespace FieldServiceApp.Views.PopupViews
                 Fields = template.Fields
             };
 
-            saveRequest.SetFieldInformation(_instance.Notes, "Notes");
-            saveRequest.SetFieldInformation(_instance.StartDate.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "Date");
-            saveRequest.SetFieldInformation(_instance.ItemName, "ItemName");
-            saveRequest.SetFieldInformation(_instance.ItemName, "DeviceEvent");
+            saveRequest.SetFieldInformation(_viewModel.Notes, "Notes");
+            saveRequest.SetFieldInformation(_viewModel.StartDate.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "Date");
+            saveRequest.SetFieldInformation(_viewModel.ItemName, "ItemName");
+            saveRequest.SetFieldInformation(_viewModel.ItemName, "DeviceEvent");
             saveRequest.SetFieldInformation(DateTime.Now.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "LastModDateTime");
             saveRequest.SetFieldInformation(StaticData.ActiveUser.ReadFieldInformation("FullName"), "LastModBy");
             saveRequest.SetFieldInformation(StaticData.ActiveUser.RecordId, "LastModByID");
@@ -430,28 +430,28 @@ namespace FieldServiceApp.Views.PopupViews
             {
                 BusObId = summary.BusObId,
                 BusObRecId = saveRequest.BusObRecId,
-                Notes = _instance.Notes,
-                Date = _instance.StartDate,
-                ItemName = _instance.ItemName
+                Notes = _viewModel.Notes,
+                Date = _viewModel.StartDate,
+                ItemName = _viewModel.ItemName
             };
 
-            if (_instance.StartHalfDay)
+            if (_viewModel.StartHalfDay)
             {
-                if (!_instance.StartFullDay)
+                if (!_viewModel.StartFullDay)
                 {
-                    businessObject.StartTime = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 8, 0, 0);
-                    businessObject.EndTime = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 12, 0, 0);
+                    businessObject.StartTime = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 8, 0, 0);
+                    businessObject.EndTime = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 12, 0, 0);
                 }
                 else
                 {
-                    businessObject.StartTime = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 12, 30, 0);
-                    businessObject.EndTime = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 16, 30, 0);
+                    businessObject.StartTime = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 12, 30, 0);
+                    businessObject.EndTime = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 16, 30, 0);
                 }
             }
             else
             {
-                businessObject.StartTime = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 8, 0, 0);
-                businessObject.EndTime = new DateTime(_instance.StartDate.Year, _instance.StartDate.Month, _instance.StartDate.Day, 16, 30, 0);
+                businessObject.StartTime = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 8, 0, 0);
+                businessObject.EndTime = new DateTime(_viewModel.StartDate.Year, _viewModel.StartDate.Month, _viewModel.StartDate.Day, 16, 30, 0);
             }
 
             saveRequest.SetFieldInformation(businessObject.StartTime.ToString(CultureInfo.GetCultureInfo(StaticData.ActiveServiceInfo.CsmCulture)), "StartTime");
@@ -460,11 +460,11 @@ namespace FieldServiceApp.Views.PopupViews
             new SqlBusinessObject().StoreOrUpdateLanneviaObject(businessObject);
             LanneviaUpload.StoreSaveRequest(UploadType.New, saveRequest);
 
-            if (_instance.MultipleDays)
+            if (_viewModel.MultipleDays)
             {
                 var listOfDays = new List<DateTime>();
 
-                for (var date = _instance.StartDate.AddDays(1); date <= _instance.EndDate; date = date.AddDays(1))
+                for (var date = _viewModel.StartDate.AddDays(1); date <= _viewModel.EndDate; date = date.AddDays(1))
                 {
                     listOfDays.Add(date);
                 }
@@ -480,9 +480,9 @@ namespace FieldServiceApp.Views.PopupViews
                     businessObject.Date = item;
 
 
-                    if (item == _instance.EndDate)
+                    if (item == _viewModel.EndDate)
                     {
-                        if (_instance.EndHalfDay)
+                        if (_viewModel.EndHalfDay)
                         {
                             businessObject.StartTime = new DateTime(item.Year, item.Month, item.Day, 8, 0, 0);
                             businessObject.EndTime = new DateTime(item.Year, item.Month, item.Day, 12, 0, 0);

@@ -7,18 +7,18 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Leave : ContentView
     {
-        private readonly NewTimeSheetEntryViewModel _instance;
+        private readonly NewTimeSheetEntryViewModel _viewModel;
 
         public Leave(NewTimeSheetEntryViewModel newTimeSheetEntryViewModel)
         {
             InitializeComponent();
 
-            BindingContext = _instance = newTimeSheetEntryViewModel;
+            BindingContext = _viewModel = newTimeSheetEntryViewModel;
 
             LeavePicker.Picker.Title = "Select leave type...";
 
             /* Data Bind */
-            LeavePicker.Picker.ItemsSource = _instance.LeaveList;
+            LeavePicker.Picker.ItemsSource = _viewModel.LeaveList;
 
             /* Watch for changed picker item */
             LeavePicker.Picker.SelectedIndexChanged += Picker_SelectedIndexChanged;
@@ -27,7 +27,7 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
 
         private void Editor_TextChanged(object sender, TextChangedEventArgs e)
         {
-            _instance.Notes = Notes.Editor.Text;
+            _viewModel.Notes = Notes.Editor.Text;
         }
 
         private void Picker_SelectedIndexChanged(object sender, EventArgs e)
@@ -37,11 +37,11 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
                 return;
             }
 
-            _instance.ItemName = LeavePicker.Picker.SelectedItem.ToString();
+            _viewModel.ItemName = LeavePicker.Picker.SelectedItem.ToString();
 
-            if (_instance.ItemName == "Sick")
+            if (_viewModel.ItemName == "Sick")
             {
-                _instance.Notes = string.Empty;
+                _viewModel.Notes = string.Empty;
             }
         }
     }

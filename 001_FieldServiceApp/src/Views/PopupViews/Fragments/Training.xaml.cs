@@ -7,12 +7,12 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Training
     {
-        private NewTimeSheetEntryViewModel _instance;
+        private NewTimeSheetEntryViewModel _viewModel;
 
         public Training(NewTimeSheetEntryViewModel newTimeSheetEntryViewModel)
         {
             InitializeComponent();
-            BindingContext = _instance = newTimeSheetEntryViewModel;
+            BindingContext = _viewModel = newTimeSheetEntryViewModel;
             TrainingDate.DatePicker.Date = DateTime.Today;
             TrainingDate.DatePicker.MinimumDate = DateTime.Today.AddMonths(-3);
             StartTime.HourPicker.SelectedItem = 12;
@@ -24,17 +24,17 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
             StartTime.MinutePicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
             EndTime.HourPicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
             EndTime.MinutePicker.SelectedIndexChanged += Picker_SelectedIndexChanged;
-            _instance.AutomatedTimesheet.Date = TrainingDate.DatePicker.Date;
-            _instance.AutomatedTimesheet.StartTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int) StartTime.HourPicker.SelectedItem, int.Parse(StartTime.MinutePicker.SelectedItem.ToString()), 0);
-            _instance.AutomatedTimesheet.EndTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int) EndTime.HourPicker.SelectedItem, int.Parse(EndTime.MinutePicker.SelectedItem.ToString()), 0);
-            _instance.AutomatedTimesheet.ItemName = "Training";
+            _viewModel.AutomatedTimesheet.Date = TrainingDate.DatePicker.Date;
+            _viewModel.AutomatedTimesheet.StartTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int) StartTime.HourPicker.SelectedItem, int.Parse(StartTime.MinutePicker.SelectedItem.ToString()), 0);
+            _viewModel.AutomatedTimesheet.EndTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int) EndTime.HourPicker.SelectedItem, int.Parse(EndTime.MinutePicker.SelectedItem.ToString()), 0);
+            _viewModel.AutomatedTimesheet.ItemName = "Training";
             Notes.Editor.TextChanged+= Editor_TextChanged;
 
         }
 
         private void Editor_TextChanged(object sender, TextChangedEventArgs e)
         {
-            _instance.AutomatedTimesheet.Notes = Notes.Editor.Text;
+            _viewModel.AutomatedTimesheet.Notes = Notes.Editor.Text;
         }
 
 
@@ -42,9 +42,9 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
         {
             try
             {
-                _instance.AutomatedTimesheet.StartTime = new DateTime(TrainingDate.DatePicker.Date.Year,TrainingDate.DatePicker.Date.Month,TrainingDate.DatePicker.Date.Day, (int) StartTime.HourPicker.SelectedItem, int.Parse(StartTime.MinutePicker.SelectedItem.ToString()), 0);
-                _instance.AutomatedTimesheet.EndTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int)EndTime.HourPicker.SelectedItem, int.Parse(EndTime.MinutePicker.SelectedItem.ToString()), 0);
-                if (_instance.AutomatedTimesheet.EndTime<_instance.AutomatedTimesheet.StartTime)
+                _viewModel.AutomatedTimesheet.StartTime = new DateTime(TrainingDate.DatePicker.Date.Year,TrainingDate.DatePicker.Date.Month,TrainingDate.DatePicker.Date.Day, (int) StartTime.HourPicker.SelectedItem, int.Parse(StartTime.MinutePicker.SelectedItem.ToString()), 0);
+                _viewModel.AutomatedTimesheet.EndTime = new DateTime(TrainingDate.DatePicker.Date.Year, TrainingDate.DatePicker.Date.Month, TrainingDate.DatePicker.Date.Day, (int)EndTime.HourPicker.SelectedItem, int.Parse(EndTime.MinutePicker.SelectedItem.ToString()), 0);
+                if (_viewModel.AutomatedTimesheet.EndTime<_viewModel.AutomatedTimesheet.StartTime)
                 {
                     EndTime.HourPicker.SelectedItem = StartTime.HourPicker.SelectedItem;
                     EndTime.MinutePicker.SelectedItem = StartTime.MinutePicker.SelectedItem;
@@ -62,7 +62,7 @@ namespace FieldServiceApp.Views.PopupViews.Fragments
         {
             try
             {
-                _instance.AutomatedTimesheet.Date = TrainingDate.DatePicker.Date;
+                _viewModel.AutomatedTimesheet.Date = TrainingDate.DatePicker.Date;
                 Picker_SelectedIndexChanged(sender, e);
             }
             catch (Exception exception)
