@@ -41,7 +41,7 @@ namespace FieldServiceApp.Views.PopupViews
             RootPageViewModel.Instance.ParentPage = new TimeSheets();
         }
 
-        private void Button_OnClicked(object sender, EventArgs e)
+        private void LeaveOrTraining_OnClicked(object sender, EventArgs e)
         {
             foreach (var prop in typeof(NewTimeSheetEntryViewModel).GetProperties())
             {
