@@ -195,9 +195,7 @@ namespace FieldServiceApp.Views.PopupViews
                     var selectedStartTime = new DateTime().Add(_viewModel.AutomatedTimesheet.StartTime.TimeOfDay);
                     var selectedEndTime = new DateTime().Add(_viewModel.AutomatedTimesheet.EndTime.TimeOfDay);
 
-                    var hasOverlap = HasOverlap(timesheetStartTime, timesheetEndTime, selectedStartTime, selectedEndTime);
-
-                    if (hasOverlap)
+                    if (HasOverlap(timesheetStartTime, timesheetEndTime, selectedStartTime, selectedEndTime))
                     {
                         Display.DisplayMessage("Cannot log training",
                             "There is already an time sheet entry logged\non the selected date and time.\nPlease correct any conflicts or select different day and/or time",
@@ -248,9 +246,7 @@ namespace FieldServiceApp.Views.PopupViews
                     var selectedStartTime = new DateTime().Add(startDate.TimeOfDay);
                     var selectedEndTime = new DateTime().Add(endDate.TimeOfDay);
 
-                    var hasOverlap = HasOverlap(timesheetStartTime, timesheetEndTime, selectedStartTime, selectedEndTime);
-
-                    if (hasOverlap)
+                    if (HasOverlap(timesheetStartTime, timesheetEndTime, selectedStartTime, selectedEndTime))
                     {
                         errorWithDate.AppendLine(_viewModel.StartDate.ToShortDateString());
                         break;
@@ -301,9 +297,7 @@ namespace FieldServiceApp.Views.PopupViews
                         var selectedStartTime = new DateTime().Add(startDate.TimeOfDay);
                         var selectedEndTime = new DateTime().Add(endDate.TimeOfDay);
 
-                        var hasOverlap = HasOverlap(timesheetStartTime, timesheetEndTime, selectedStartTime, selectedEndTime);
-
-                        if (hasOverlap)
+                        if (HasOverlap(timesheetStartTime, timesheetEndTime, selectedStartTime, selectedEndTime))
                         {
                             errorWithDate.AppendLine(item.Date.ToShortDateString());
                             break;
