@@ -23,12 +23,12 @@ namespace FieldServiceApp.Views.PopupViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePicturePopup
     {
-        private readonly ProfileViewModel _instance;
+        private readonly ProfileViewModel _viewModel;
 
         public ProfilePicturePopup(ProfileViewModel profileBindingModel)
         {
             InitializeComponent();
-            BindingContext = _instance = profileBindingModel;
+            BindingContext = _viewModel = profileBindingModel;
         }
 
         private static async Task<bool> GetPermissions()
@@ -83,10 +83,10 @@ namespace FieldServiceApp.Views.PopupViews
                 SetActivityIndicator(true, "Uploading new profile picture... ");
                 using (var tokenSource = new CancellationTokenSource())
                 {
-                    var t = Task.Run(() => Upload(options, bytes), tokenSource.Token);
-                    if (await Task.WhenAny(t) == t) { await t; return; }
+                    var task = Task.Run(() => Upload(options, bytes), tokenSource.Token);
+                    if (await Task.WhenAny(task) == task) { await task; return; }
                     tokenSource.Cancel();
-                    t.Wait(tokenSource.Token);
+                    task.Wait(tokenSource.Token);
                 }
             }
             catch
@@ -103,14 +103,14 @@ namespace FieldServiceApp.Views.PopupViews
                 MasterPage.Instance.MasterPageViewModel.LblCompany = null;
                 MasterPage.Instance.MasterPageViewModel.LblFullName = null;
                 
-                _instance.ImgUserImage = null;
-                _instance.LblCellNumber = null;
-                _instance.LblCellNumber = null;
-                _instance.LblCompany = null;
-                _instance.LblEmail = null;
-                _instance.LblFullName = null;
-                _instance.LblLocation = null;
-                _instance.LblSpecialtySkill = null;
+                _viewModel.ImgUserImage = null;
+                _viewModel.LblCellNumber = null;
+                _viewModel.LblCellNumber = null;
+                _viewModel.LblCompany = null;
+                _viewModel.LblEmail = null;
+                _viewModel.LblFullName = null;
+                _viewModel.LblLocation = null;
+                _viewModel.LblSpecialtySkill = null;
             }
         }
 
@@ -199,10 +199,10 @@ namespace FieldServiceApp.Views.PopupViews
                 SetActivityIndicator(true, "Uploading new profile picture... ");
                 using (var tokenSource = new CancellationTokenSource())
                 {
-                    var t = Task.Run(() => Upload(storeCameraMediaOptions, bytes), tokenSource.Token);
-                    if (await Task.WhenAny(t) == t) { await t; return; }
+                    var task = Task.Run(() => Upload(storeCameraMediaOptions, bytes), tokenSource.Token);
+                    if (await Task.WhenAny(task) == task) { await task; return; }
                     tokenSource.Cancel();
-                    t.Wait(tokenSource.Token);
+                    task.Wait(tokenSource.Token);
                 }
             }
             catch
@@ -242,14 +242,14 @@ namespace FieldServiceApp.Views.PopupViews
             MasterPage.Instance.MasterPageViewModel.LblCompany = null;
             MasterPage.Instance.MasterPageViewModel.LblFullName = null;
 
-            _instance.ImgUserImage = null;
-            _instance.LblCellNumber = null;
-            _instance.LblCellNumber = null;
-            _instance.LblCompany = null;
-            _instance.LblEmail = null;
-            _instance.LblFullName = null;
-            _instance.LblLocation = null;
-            _instance.LblSpecialtySkill = null;
+            _viewModel.ImgUserImage = null;
+            _viewModel.LblCellNumber = null;
+            _viewModel.LblCellNumber = null;
+            _viewModel.LblCompany = null;
+            _viewModel.LblEmail = null;
+            _viewModel.LblFullName = null;
+            _viewModel.LblLocation = null;
+            _viewModel.LblSpecialtySkill = null;
             Helpers.Display.DisplayMessage("Upload successful", "Profile picture successfully uploaded to Lannevia..", "OK");
         }
 
