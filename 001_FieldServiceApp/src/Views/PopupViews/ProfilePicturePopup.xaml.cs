@@ -57,8 +57,7 @@ namespace FieldServiceApp.Views.PopupViews
                 return;
             }
 
-            var permissionsSet = await GetPermissions();
-            if (!permissionsSet)
+            if (!await GetPermissions())
                 return;
 
             var date = DateTime.Now;
@@ -137,19 +136,18 @@ namespace FieldServiceApp.Views.PopupViews
         {
             var userInfoSummary = new SqlSummaries().GetLanneviaSummaryByName("UserInfo");
             var items = FieldItemEditor.SetFieldInformation("Avatar", saveGalleryImageResponse.Name, StaticData.ActiveUser.Fields);
-            var saveRequest = new SaveRequest
+            return new SaveRequest
             {
                 BusObRecId = StaticData.ActiveUser.RecordId,
                 BusObId = userInfoSummary.BusObId,
                 Fields = items,
                 Persist = true
             };
-            return saveRequest;
         }
 
         private static SaveGalleryImageRequest CreateSaveGalleryImageRequest(StoreMediaOptions storeCameraMediaOptions, byte[] bytes)
         {
-            var imageRequest = new SaveGalleryImageRequest
+            return new SaveGalleryImageRequest
             {
                 ImageType = SaveGalleryImageRequest.ImageTypeEnum.Imported,
                 Name = storeCameraMediaOptions.Name,
@@ -157,7 +155,6 @@ namespace FieldServiceApp.Views.PopupViews
                 Base64EncodedImageData = Convert.ToBase64String(bytes),
                 Description = "Uploaded Via Mobile Application"
             };
-            return imageRequest;
         }
 
         private async void ChooseAttachment_OnClicked(object sender, EventArgs e)
