@@ -124,14 +124,14 @@ namespace FieldServiceApp.Views.PopupViews
         /// <param name="password"></param>
         public void PasswordReset(string password)
         {
-            var bObSummary = new SqlSummaries().GetLanneviaSummaryByName("UserInfo");
-            if (bObSummary == null) return;
+            var userInfoSummary = new SqlSummaries().GetLanneviaSummaryByName("UserInfo");
+            if (userInfoSummary == null) return;
 
             var usr = StaticData.ActiveUser;
 
             usr.SetFieldInformation("AppPassword", password, false);
 
-            var request = LanneviaUsersApi.CreateUserSaveV2Request(usr, bObSummary.BusObId, password);
+            var request = LanneviaUsersApi.CreateUserSaveV2Request(usr, userInfoSummary.BusObId, password);
             var response = LanneviaUsersApi.Instance.UsersSaveUserV2(request, true);
             
             if (response == null || response.HasError == true) return; //no data to display
