@@ -46,9 +46,7 @@ namespace FieldServiceApp.Views.PopupViews
                         timeEvents.Add(bo.Single(x => x.StartEvent == StaticData.ActiveTimeEvents.StartEvent).EndEvent);
                     }, tokenSource.Token);
 
-                    var completedTask = await Task.WhenAny(mainTask).ConfigureAwait(false);
-
-                    if (completedTask == mainTask)
+                    if (await Task.WhenAny(mainTask).ConfigureAwait(false) == mainTask)
                     {
                         await mainTask;
                         return;
