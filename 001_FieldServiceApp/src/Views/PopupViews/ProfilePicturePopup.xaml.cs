@@ -23,12 +23,12 @@ namespace FieldServiceApp.Views.PopupViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProfilePicturePopup
     {
-        private readonly ProfileViewModel _instance;
+        private readonly ProfileViewModel _viewModel;
 
         public ProfilePicturePopup(ProfileViewModel profileBindingModel)
         {
             InitializeComponent();
-            BindingContext = _instance = profileBindingModel;
+            BindingContext = _viewModel = profileBindingModel;
         }
 
         private static async Task<bool> GetPermissions()
@@ -57,8 +57,7 @@ namespace FieldServiceApp.Views.PopupViews
                 return;
             }
 
-            var permissionsSet = await GetPermissions();
-            if (!permissionsSet)
+            if (!await GetPermissions())
                 return;
 
             var date = DateTime.Now;
@@ -83,10 +82,10 @@ namespace FieldServiceApp.Views.PopupViews
                 SetActivityIndicator(true, "Uploading new profile picture... ");
                 using (var tokenSource = new CancellationTokenSource())
                 {
-                    var t = Task.Run(() => Upload(options, bytes), tokenSource.Token);
-                    if (await Task.WhenAny(t) == t) { await t; return; }
+                    var task = Task.Run(() => Upload(options, bytes), tokenSource.Token);
+                    if (await Task.WhenAny(task) == task) { await task; return; }
                     tokenSource.Cancel();
-                    t.Wait(tokenSource.Token);
+                    task.Wait(tokenSource.Token);
                 }
             }
             catch
@@ -103,14 +102,14 @@ namespace FieldServiceApp.Views.PopupViews
                 MasterPage.Instance.MasterPageViewModel.LblCompany = null;
                 MasterPage.Instance.MasterPageViewModel.LblFullName = null;
                 
-                _instance.ImgUserImage = null;
-                _instance.LblCellNumber = null;
-                _instance.LblCellNumber = null;
-                _instance.LblCompany = null;
-                _instance.LblEmail = null;
-                _instance.LblFullName = null;
-                _instance.LblLocation = null;
-                _instance.LblSpecialtySkill = null;
+                _viewModel.ImgUserImage = null;
+                _viewModel.LblCellNumber = null;
+                _viewModel.LblCellNumber = null;
+                _viewModel.LblCompany = null;
+                _viewModel.LblEmail = null;
+                _viewModel.LblFullName = null;
+                _viewModel.LblLocation = null;
+                _viewModel.LblSpecialtySkill = null;
             }
         }
 
@@ -137,19 +136,18 @@ namespace FieldServiceApp.Views.PopupViews
         {
             var userInfoSummary = new SqlSummaries().GetLanneviaSummaryByName("UserInfo");
             var items = FieldItemEditor.SetFieldInformation("Avatar", saveGalleryImageResponse.Name, StaticData.ActiveUser.Fields);
-            var saveRequest = new SaveRequest
+            return new SaveRequest
             {
                 BusObRecId = StaticData.ActiveUser.RecordId,
                 BusObId = userInfoSummary.BusObId,
                 Fields = items,
                 Persist = true
             };
-            return saveRequest;
         }
 
         private static SaveGalleryImageRequest CreateSaveGalleryImageRequest(StoreMediaOptions storeCameraMediaOptions, byte[] bytes)
         {
-            var imageRequest = new SaveGalleryImageRequest
+            return new SaveGalleryImageRequest
             {
                 ImageType = SaveGalleryImageRequest.ImageTypeEnum.Imported,
                 Name = storeCameraMediaOptions.Name,
@@ -157,7 +155,6 @@ namespace FieldServiceApp.Views.PopupViews
                 Base64EncodedImageData = Convert.ToBase64String(bytes),
                 Description = "Uploaded Via Mobile Application"
             };
-            return imageRequest;
         }
 
         private async void ChooseAttachment_OnClicked(object sender, EventArgs e)
@@ -199,10 +196,10 @@ namespace FieldServiceApp.Views.PopupViews
                 SetActivityIndicator(true, "Uploading new profile picture... ");
                 using (var tokenSource = new CancellationTokenSource())
                 {
-                    var t = Task.Run(() => Upload(storeCameraMediaOptions, bytes), tokenSource.Token);
-                    if (await Task.WhenAny(t) == t) { await t; return; }
+                    var task = Task.Run(() => Upload(storeCameraMediaOptions, bytes), tokenSource.Token);
+                    if (await Task.WhenAny(task) == task) { await task; return; }
                     tokenSource.Cancel();
-                    t.Wait(tokenSource.Token);
+                    task.Wait(tokenSource.Token);
                 }
             }
             catch
@@ -242,14 +239,14 @@ namespace FieldServiceApp.Views.PopupViews
             MasterPage.Instance.MasterPageViewModel.LblCompany = null;
             MasterPage.Instance.MasterPageViewModel.LblFullName = null;
 
-            _instance.ImgUserImage = null;
-            _instance.LblCellNumber = null;
-            _instance.LblCellNumber = null;
-            _instance.LblCompany = null;
-            _instance.LblEmail = null;
-            _instance.LblFullName = null;
-            _instance.LblLocation = null;
-            _instance.LblSpecialtySkill = null;
+            _viewModel.ImgUserImage = null;
+            _viewModel.LblCellNumber = null;
+            _viewModel.LblCellNumber = null;
+            _viewModel.LblCompany = null;
+            _viewModel.LblEmail = null;
+            _viewModel.LblFullName = null;
+            _viewModel.LblLocation = null;
+            _viewModel.LblSpecialtySkill = null;
             Helpers.Display.DisplayMessage("Upload successful", "Profile picture successfully uploaded to Lannevia..", "OK");
         }
 
