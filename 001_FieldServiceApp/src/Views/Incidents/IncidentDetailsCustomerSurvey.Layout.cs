@@ -13,8 +13,8 @@ namespace FieldServiceApp.Views.Incidents
         static readonly Color LightRowColor = Color.FromHex("#FAFAFA");
         static readonly Color DarkRowColor = Color.FromHex("#EEEEEE");
 
-        Label Qone, Qtwo, Qtr, Qfour;
-        Image Aaa, Aab, Aac, Aad, Aae, Bba, Bbb, Bbc, Bbd, Bbe, Cca, Ccb, Ccc, Ccd, Cce, Dda, Ddb, Ddc, Ddd, Dde;
+        Label Question1Label, Question2Label, Question3Label, Question4Label;
+        Image Question1Rating1Image, Question1Rating2Image, Question1Rating3Image, Question1Rating4Image, Question1Rating5Image, Question2Rating1Image, Question2Rating2Image, Question2Rating3Image, Question2Rating4Image, Question2Rating5Image, Question3Rating1Image, Question3Rating2Image, Question3Rating3Image, Question3Rating4Image, Question3Rating5Image, Question4Rating1Image, Question4Rating2Image, Question4Rating3Image, Question4Rating4Image, Question4Rating5Image;
 
         private void InitializeComponent()
         {
@@ -31,7 +31,7 @@ namespace FieldServiceApp.Views.Incidents
             var closeButton = CreateActionButton("Close");
             closeButton.Margin = new Thickness(0, 0, 10, 0);
             closeButton.VerticalOptions = LayoutOptions.Center;
-            closeButton.ButtonTapped += HomeTabbed;
+            closeButton.ButtonTapped += HomeTapped;
 
             var header = new StackLayout
             {
@@ -62,42 +62,42 @@ namespace FieldServiceApp.Views.Incidents
                 surveyGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
             }
 
-            Qone = CreateQuestionLabel("How satisfied were you with the job?");
-            Aaa = CreateSurveyImage("FieldServiceApp.Resources.Images.survey0.png", Aa);
-            Aab = CreateSurveyImage("FieldServiceApp.Resources.Images.survey1.png", Ab);
-            Aac = CreateSurveyImage("FieldServiceApp.Resources.Images.survey2.png", Ac);
-            Aad = CreateSurveyImage("FieldServiceApp.Resources.Images.survey3.png", Ad);
-            Aae = CreateSurveyImage("FieldServiceApp.Resources.Images.survey4.png", Ae);
-            AddQuestionRow(surveyGrid, 0, LightRowColor, Qone, Aaa, Aab, Aac, Aad, Aae);
+            Question1Label = CreateQuestionLabel("How satisfied were you with the job?");
+            Question1Rating1Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey0.png", Question1Rating1Tapped);
+            Question1Rating2Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey1.png", Question1Rating2Tapped);
+            Question1Rating3Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey2.png", Question1Rating3Tapped);
+            Question1Rating4Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey3.png", Question1Rating4Tapped);
+            Question1Rating5Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey4.png", Question1Rating5Tapped);
+            AddQuestionRow(surveyGrid, 0, LightRowColor, Question1Label, Question1Rating1Image, Question1Rating2Image, Question1Rating3Image, Question1Rating4Image, Question1Rating5Image);
 
-            Qtwo = CreateQuestionLabel("Would you recommend FieldServiceApp?");
-            Bba = CreateSurveyImage("FieldServiceApp.Resources.Images.survey0.png", Ba);
-            Bbb = CreateSurveyImage("FieldServiceApp.Resources.Images.survey1.png", Bb);
-            Bbc = CreateSurveyImage("FieldServiceApp.Resources.Images.survey2.png", Bc);
-            Bbd = CreateSurveyImage("FieldServiceApp.Resources.Images.survey3.png", Bd);
-            Bbe = CreateSurveyImage("FieldServiceApp.Resources.Images.survey4.png", Be);
-            AddQuestionRow(surveyGrid, 1, DarkRowColor, Qtwo, Bba, Bbb, Bbc, Bbd, Bbe);
+            Question2Label = CreateQuestionLabel("Would you recommend FieldServiceApp?");
+            Question2Rating1Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey0.png", Question2Rating1Tapped);
+            Question2Rating2Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey1.png", Question2Rating2Tapped);
+            Question2Rating3Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey2.png", Question2Rating3Tapped);
+            Question2Rating4Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey3.png", Question2Rating4Tapped);
+            Question2Rating5Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey4.png", Question2Rating5Tapped);
+            AddQuestionRow(surveyGrid, 1, DarkRowColor, Question2Label, Question2Rating1Image, Question2Rating2Image, Question2Rating3Image, Question2Rating4Image, Question2Rating5Image);
 
-            Qtr = CreateQuestionLabel("Were you happy with your FieldServiceApp representative?");
-            Cca = CreateSurveyImage("FieldServiceApp.Resources.Images.survey0.png", Ca);
-            Ccb = CreateSurveyImage("FieldServiceApp.Resources.Images.survey1.png", Cb);
-            Ccc = CreateSurveyImage("FieldServiceApp.Resources.Images.survey2.png", Cc);
-            Ccd = CreateSurveyImage("FieldServiceApp.Resources.Images.survey3.png", Cd);
-            Cce = CreateSurveyImage("FieldServiceApp.Resources.Images.survey4.png", Ce);
-            AddQuestionRow(surveyGrid, 2, LightRowColor, Qtr, Cca, Ccb, Ccc, Ccd, Cce);
+            Question3Label = CreateQuestionLabel("Were you happy with your FieldServiceApp representative?");
+            Question3Rating1Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey0.png", Question3Rating1Tapped);
+            Question3Rating2Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey1.png", Question3Rating2Tapped);
+            Question3Rating3Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey2.png", Question3Rating3Tapped);
+            Question3Rating4Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey3.png", Question3Rating4Tapped);
+            Question3Rating5Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey4.png", Question3Rating5Tapped);
+            AddQuestionRow(surveyGrid, 2, LightRowColor, Question3Label, Question3Rating1Image, Question3Rating2Image, Question3Rating3Image, Question3Rating4Image, Question3Rating5Image);
 
-            Qfour = CreateQuestionLabel("How satisfied were you with the turnaround time of the job?");
-            Dda = CreateSurveyImage("FieldServiceApp.Resources.Images.survey0.png", Da);
-            Ddb = CreateSurveyImage("FieldServiceApp.Resources.Images.survey1.png", Db);
-            Ddc = CreateSurveyImage("FieldServiceApp.Resources.Images.survey2.png", Dc);
-            Ddd = CreateSurveyImage("FieldServiceApp.Resources.Images.survey3.png", Dd);
-            Dde = CreateSurveyImage("FieldServiceApp.Resources.Images.survey4.png", De);
-            AddQuestionRow(surveyGrid, 3, DarkRowColor, Qfour, Dda, Ddb, Ddc, Ddd, Dde);
+            Question4Label = CreateQuestionLabel("How satisfied were you with the turnaround time of the job?");
+            Question4Rating1Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey0.png", Question4Rating1Tapped);
+            Question4Rating2Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey1.png", Question4Rating2Tapped);
+            Question4Rating3Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey2.png", Question4Rating3Tapped);
+            Question4Rating4Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey3.png", Question4Rating4Tapped);
+            Question4Rating5Image = CreateSurveyImage("FieldServiceApp.Resources.Images.survey4.png", Question4Rating5Tapped);
+            AddQuestionRow(surveyGrid, 3, DarkRowColor, Question4Label, Question4Rating1Image, Question4Rating2Image, Question4Rating3Image, Question4Rating4Image, Question4Rating5Image);
 
             var submitButton = CreateActionButton("Submit");
             submitButton.Margin = new Thickness(0, 30);
             submitButton.HorizontalOptions = LayoutOptions.Center;
-            submitButton.ButtonTapped += DoneTabbed;
+            submitButton.ButtonTapped += DoneTapped;
 
             var scrollContent = new StackLayout
             {

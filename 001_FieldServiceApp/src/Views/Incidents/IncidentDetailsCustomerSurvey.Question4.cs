@@ -13,44 +13,44 @@ namespace FieldServiceApp.Views.Incidents
             return ImageSource.FromResource("FieldServiceApp.Resources.Images." + fileName, typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
 
-        public void Db(object sender, EventArgs e)
+        public void Question4Rating2Tapped(object sender, EventArgs e)
         {
-            _qf = 2;
-            Dda.Source = LoadSurveyImage("survey0.png");
-            Ddb.Source = LoadSurveyImage("survey1a.png");
-            Ddc.Source = LoadSurveyImage("survey2.png");
-            Ddd.Source = LoadSurveyImage("survey3.png");
-            Dde.Source = LoadSurveyImage("survey4.png");
+            _question4Rating = 2;
+            Question4Rating1Image.Source = LoadSurveyImage("survey0.png");
+            Question4Rating2Image.Source = LoadSurveyImage("survey1a.png");
+            Question4Rating3Image.Source = LoadSurveyImage("survey2.png");
+            Question4Rating4Image.Source = LoadSurveyImage("survey3.png");
+            Question4Rating5Image.Source = LoadSurveyImage("survey4.png");
         }
 
-        public void Dc(object sender, EventArgs e)
+        public void Question4Rating3Tapped(object sender, EventArgs e)
         {
-            _qf = 3;
-            Dda.Source = LoadSurveyImage("survey0.png");
-            Ddb.Source = LoadSurveyImage("survey1.png");
-            Ddc.Source = LoadSurveyImage("survey2a.png");
-            Ddd.Source = LoadSurveyImage("survey3.png");
-            Dde.Source = LoadSurveyImage("survey4.png");
+            _question4Rating = 3;
+            Question4Rating1Image.Source = LoadSurveyImage("survey0.png");
+            Question4Rating2Image.Source = LoadSurveyImage("survey1.png");
+            Question4Rating3Image.Source = LoadSurveyImage("survey2a.png");
+            Question4Rating4Image.Source = LoadSurveyImage("survey3.png");
+            Question4Rating5Image.Source = LoadSurveyImage("survey4.png");
         }
 
-        public void Dd(object sender, EventArgs e)
+        public void Question4Rating4Tapped(object sender, EventArgs e)
         {
-            _qf = 4;
-            Dda.Source = LoadSurveyImage("survey0.png");
-            Ddb.Source = LoadSurveyImage("survey1.png");
-            Ddc.Source = LoadSurveyImage("survey2.png");
-            Ddd.Source = LoadSurveyImage("survey3a.png");
-            Dde.Source = LoadSurveyImage("survey4.png");
+            _question4Rating = 4;
+            Question4Rating1Image.Source = LoadSurveyImage("survey0.png");
+            Question4Rating2Image.Source = LoadSurveyImage("survey1.png");
+            Question4Rating3Image.Source = LoadSurveyImage("survey2.png");
+            Question4Rating4Image.Source = LoadSurveyImage("survey3a.png");
+            Question4Rating5Image.Source = LoadSurveyImage("survey4.png");
         }
 
-        public void De(object sender, EventArgs e)
+        public void Question4Rating5Tapped(object sender, EventArgs e)
         {
-            _qf = 5;
-            Dda.Source = LoadSurveyImage("survey0.png");
-            Ddb.Source = LoadSurveyImage("survey1.png");
-            Ddc.Source = LoadSurveyImage("survey2.png");
-            Ddd.Source = LoadSurveyImage("survey3.png");
-            Dde.Source = LoadSurveyImage("survey4a.png");
+            _question4Rating = 5;
+            Question4Rating1Image.Source = LoadSurveyImage("survey0.png");
+            Question4Rating2Image.Source = LoadSurveyImage("survey1.png");
+            Question4Rating3Image.Source = LoadSurveyImage("survey2.png");
+            Question4Rating4Image.Source = LoadSurveyImage("survey3.png");
+            Question4Rating5Image.Source = LoadSurveyImage("survey4a.png");
         }
     }
 }

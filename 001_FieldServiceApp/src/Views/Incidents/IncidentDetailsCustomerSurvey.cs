@@ -14,7 +14,7 @@ namespace FieldServiceApp.Views.Incidents
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class IncidentDetailsCustomerSurvey : ContentView
 	{
-	    int _qo, _qt, _qthr, _qf;
+	    int _question1Rating, _question2Rating, _question3Rating, _question4Rating;
 
         string _results, _body;
 
@@ -27,40 +27,40 @@ namespace FieldServiceApp.Views.Incidents
 		    if (Device.Idiom != TargetIdiom.Phone)
 		        return;
 
-		    Qone.Margin = new Thickness(2,2,2,2);
+		    Question1Label.Margin = new Thickness(2,2,2,2);
 
-		    Qtwo.Margin = new Thickness(2,2,2,2);
+		    Question2Label.Margin = new Thickness(2,2,2,2);
 
-		    Qtr.Margin = new Thickness(2,2,2,2);
+		    Question3Label.Margin = new Thickness(2,2,2,2);
 
-		    Qfour.Margin = new Thickness(2,2,2,2);
+		    Question4Label.Margin = new Thickness(2,2,2,2);
 
 
 
-            Qone.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+            Question1Label.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
-		    Qtwo.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
-		    Qtr.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
-		    Qfour.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+		    Question2Label.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+		    Question3Label.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
+		    Question4Label.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
-            Qone.LineBreakMode = LineBreakMode.WordWrap;
+            Question1Label.LineBreakMode = LineBreakMode.WordWrap;
 
-		    Qtwo.LineBreakMode = LineBreakMode.WordWrap;
-		    Qtr.LineBreakMode = LineBreakMode.WordWrap;
-		    Qfour.LineBreakMode = LineBreakMode.WordWrap;
+		    Question2Label.LineBreakMode = LineBreakMode.WordWrap;
+		    Question3Label.LineBreakMode = LineBreakMode.WordWrap;
+		    Question4Label.LineBreakMode = LineBreakMode.WordWrap;
         }
 
-        public void HomeTabbed(object sender, EventArgs e)
+        public void HomeTapped(object sender, EventArgs e)
         {
             RootPageViewModel.Instance.ParentPage = new MainScreen();
         }
 
-        public async void DoneTabbed(object sender, EventArgs e)
+        public async void DoneTapped(object sender, EventArgs e)
         {
-            _results = "Question 1 = " + _qo + "\n" +
-                       "Question 2 = " + _qt + "\n" +
-                       "Question 3 = " + _qthr + "\n" +
-                       "Question 4 = " + _qf + " ";
+            _results = "Question 1 = " + _question1Rating + "\n" +
+                       "Question 2 = " + _question2Rating + "\n" +
+                       "Question 3 = " + _question3Rating + "\n" +
+                       "Question 4 = " + _question4Rating + " ";
             
             if (await Application.Current.MainPage.DisplayAlert("Your Surveying Results", _results + "\n\n" +
                                                                                           "You Want To Retake A Survey?",
@@ -77,9 +77,9 @@ namespace FieldServiceApp.Views.Incidents
             
             _recipients = new List<string> { "support@survey-desk.example" };
 
-            var firstName = Models.StaticData.ActiveUser.ReadFieldInformation("FullName");
+            var fullName = Models.StaticData.ActiveUser.ReadFieldInformation("FullName");
             
-            _body = firstName + "'s Surveying Results: " + _results ;
+            _body = fullName + "'s Surveying Results: " + _results ;
 
             try
             {
@@ -104,267 +104,267 @@ namespace FieldServiceApp.Views.Incidents
             }
         }
 
-        public void Aa(object sender, EventArgs e)
+        public void Question1Rating1Tapped(object sender, EventArgs e)
         {
-            _qo = 1;
+            _question1Rating = 1;
 
-            Aaa.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0a.png",
+            Question1Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aab.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question1Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aac.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question1Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aad.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question1Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aae.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question1Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
 
-        public void Ab(object sender, EventArgs e)
+        public void Question1Rating2Tapped(object sender, EventArgs e)
         {
-            _qo = 2;
+            _question1Rating = 2;
 
-            Aaa.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question1Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aab.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1a.png",
+            Question1Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aac.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question1Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aad.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question1Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aae.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-
-        }
-
-        public void Ac(object sender, EventArgs e)
-        {
-            _qo = 3;
-
-            Aaa.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aab.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aac.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2a.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aad.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aae.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question1Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
-        public void Ad(object sender, EventArgs e)
+        public void Question1Rating3Tapped(object sender, EventArgs e)
         {
-            _qo = 4;
+            _question1Rating = 3;
 
-            Aaa.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question1Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aab.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question1Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aac.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question1Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aad.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3a.png",
+            Question1Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aae.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question1Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
-        public void Ae(object sender, EventArgs e)
+        public void Question1Rating4Tapped(object sender, EventArgs e)
         {
-            _qo = 5;
+            _question1Rating = 4;
 
-            Aaa.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question1Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aab.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question1Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aac.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question1Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aad.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question1Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Aae.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4a.png",
+            Question1Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
-        public void Ba(object sender, EventArgs e)
+        public void Question1Rating5Tapped(object sender, EventArgs e)
         {
-            _qt = 1;
+            _question1Rating = 5;
 
-            Bba.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0a.png",
+            Question1Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question1Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question1Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question1Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbe.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-        }
-
-        public void Bb(object sender, EventArgs e)
-        {
-            _qt = 2;
-
-            Bba.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1a.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
-                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbe.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question1Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
-        public void Bc(object sender, EventArgs e)
+        public void Question2Rating1Tapped(object sender, EventArgs e)
         {
-            _qt = 3;
+            _question2Rating = 1;
 
-            Bba.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question2Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question2Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2a.png",
+            Question2Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question2Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbe.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question2Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+        }
+
+        public void Question2Rating2Tapped(object sender, EventArgs e)
+        {
+            _question2Rating = 2;
+
+            Question2Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+            Question2Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1a.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+            Question2Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+            Question2Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+            Question2Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
-        public void Bd(object sender, EventArgs e)
+        public void Question2Rating3Tapped(object sender, EventArgs e)
         {
-            _qt = 4;
+            _question2Rating = 3;
 
-            Bba.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question2Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question2Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question2Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3a.png",
+            Question2Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbe.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question2Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
-        public void Be(object sender, EventArgs e)
+        public void Question2Rating4Tapped(object sender, EventArgs e)
         {
-            _qt = 5;
+            _question2Rating = 4;
 
-            Bba.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question2Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question2Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question2Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question2Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Bbe.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4a.png",
+            Question2Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
 
         }
 
-        public void Ca(object sender, EventArgs e)
+        public void Question2Rating5Tapped(object sender, EventArgs e)
         {
-            _qthr = 1;
+            _question2Rating = 5;
 
-            Cca.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0a.png",
+            Question2Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question2Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question2Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question2Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Cce.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question2Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4a.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+
+        }
+
+        public void Question3Rating1Tapped(object sender, EventArgs e)
+        {
+            _question3Rating = 1;
+
+            Question3Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0a.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+            Question3Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+            Question3Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+            Question3Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+                typeof(ImageResourceExtension).GetTypeInfo().Assembly);
+            Question3Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
 
-        public void Cb(object sender, EventArgs e)
+        public void Question3Rating2Tapped(object sender, EventArgs e)
         {
-            _qthr = 2;
+            _question3Rating = 2;
 
-            Cca.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question3Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1a.png",
+            Question3Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question3Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question3Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Cce.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question3Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
 
-        public void Cc(object sender, EventArgs e)
+        public void Question3Rating3Tapped(object sender, EventArgs e)
         {
-            _qthr = 3;
+            _question3Rating = 3;
 
-            Cca.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question3Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question3Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2a.png",
+            Question3Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question3Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Cce.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question3Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
 
-        public void Cd(object sender, EventArgs e)
+        public void Question3Rating4Tapped(object sender, EventArgs e)
         {
-            _qthr = 4;
+            _question3Rating = 4;
 
-            Cca.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question3Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question3Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question3Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3a.png",
+            Question3Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Cce.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question3Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
 
-        public void Ce(object sender, EventArgs e)
+        public void Question3Rating5Tapped(object sender, EventArgs e)
         {
-            _qthr = 5;
+            _question3Rating = 5;
 
-            Cca.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
+            Question3Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question3Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question3Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ccd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question3Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Cce.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4a.png",
+            Question3Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
 
-        public void Da(object sender, EventArgs e)
+        public void Question4Rating1Tapped(object sender, EventArgs e)
         {
-            _qf = 1;
+            _question4Rating = 1;
 
-            Dda.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0a.png",
+            Question4Rating1Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey0a.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ddb.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
+            Question4Rating2Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey1.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ddc.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
+            Question4Rating3Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey2.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Ddd.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
+            Question4Rating4Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey3.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-            Dde.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
+            Question4Rating5Image.Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.survey4.png",
                 typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
     }
