@@ -30,7 +30,7 @@ namespace FieldServiceApp.Views.Incidents
             IncidentIdLabel.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label));
         }
 
-        private void HomeTabbed(object sender, EventArgs e)
+        private void HomeTapped(object sender, EventArgs e)
         {
             RootPageViewModel.Instance.ParentPage = new MainScreen();
         }
