@@ -24,7 +24,7 @@ namespace FieldServiceApp.Views.Incidents
                 SetControls();
             }
 
-            BillableCheck.CheckedChanged += (e, s) => BillableCheck_OnCheckedChanged(BillableCheck, new CheckedChangedEventArgs(BillableCheck.IsChecked));
+            BillableCheck.CheckedChanged += (sender, args) => BillableCheck_OnCheckedChanged(BillableCheck, new CheckedChangedEventArgs(BillableCheck.IsChecked));
         }
 
         private void SetControls()
@@ -60,21 +60,21 @@ namespace FieldServiceApp.Views.Incidents
         {
             _tokenSource = new CancellationTokenSource();
 
-            Task generateImageTask = Task.Run(() =>
+            Task saveTask = Task.Run(() =>
             {
                 _incident.StoreAndUploadIncident();
             }, _tokenSource.Token);
 
-            if (await Task.WhenAny(generateImageTask).ConfigureAwait(false) == generateImageTask)
+            if (await Task.WhenAny(saveTask).ConfigureAwait(false) == saveTask)
             {
-                if (generateImageTask.IsFaulted)
-                    Helpers.Display.DisplayMessage("Saving failed..", $"Something has gone wrong while saving the incident.\n\nError:\n{generateImageTask.Exception.InnerException}", "OK");
+                if (saveTask.IsFaulted)
+                    Helpers.Display.DisplayMessage("Saving failed..", $"Something has gone wrong while saving the incident.\n\nError:\n{saveTask.Exception.InnerException}", "OK");
                 return;
             }
 
             _tokenSource.Cancel();
 
-            generateImageTask.Wait(_tokenSource.Token);
+            saveTask.Wait(_tokenSource.Token);
         }
         private void BillableCheck_OnCheckedChanged(object sender, CheckedChangedEventArgs e)
         {
