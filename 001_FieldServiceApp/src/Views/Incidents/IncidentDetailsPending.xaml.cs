@@ -100,9 +100,7 @@ namespace FieldServiceApp.Views.Incidents
 
                 }, tokenSource.Token);
                 
-                var ret = await Task.WhenAny(task);
-
-                if (ret == task)
+                if (await Task.WhenAny(task) == task)
                 {
                     task.Wait();
                     Helpers.Display.DisplayMessage("Pending", $"The call has been successfully suspended", "OK");
@@ -154,7 +152,7 @@ namespace FieldServiceApp.Views.Incidents
             PendingDescription.IsEnabled = false;
         }
 
-        public void PendingReason_Tapped(object mainScreenSender, EventArgs e)
+        public void PendingReason_Tapped(object sender, EventArgs e)
         {
             if (_incident.Status != "In Progress") return;
 
@@ -169,10 +167,10 @@ namespace FieldServiceApp.Views.Incidents
 
 
 
-            var appVersion = new SqlBusinessObject().GetTable<IncidentPendingReason>().ConvertAll(x => x.PendingReason);
+            var reasons = new SqlBusinessObject().GetTable<IncidentPendingReason>().ConvertAll(x => x.PendingReason);
 
             RootPageViewModel.Instance.PopupVisible = true;
-            RootPageViewModel.Instance.PopupScreen = new ResolutionPopUp(appVersion, "PendingReason");
+            RootPageViewModel.Instance.PopupScreen = new ResolutionPopUp(reasons, "PendingReason");
         }
 
         private bool CheckPendingReason()

@@ -76,7 +76,7 @@ namespace FieldServiceApp.Views.Incidents
             BtnBack.HeightRequest = 35;
         }
 
-        public void Resolution1_Tapped(object mainScreenSender, EventArgs e)
+        public void Resolution1_Tapped(object sender, EventArgs e)
         {
             if (_incident.Status != "In Progress") return;
             
@@ -102,7 +102,7 @@ namespace FieldServiceApp.Views.Incidents
             RootPageViewModel.Instance.PopupScreen = new ResolutionPopUp(codes, "Resolution1");
         }
         
-        public void Resolution2_Tapped(object mainScreenSender, EventArgs e)
+        public void Resolution2_Tapped(object sender, EventArgs e)
         {
             if (_incident.Status != "In Progress") return;
             if (string.IsNullOrEmpty(_incident.ResolutionCode01)) return;
@@ -128,7 +128,7 @@ namespace FieldServiceApp.Views.Incidents
             RootPageViewModel.Instance.PopupScreen = new ResolutionPopUp(codes, "Resolution2");
         }
         
-        public void Resolution3_Tapped(object mainScreenSender, EventArgs e)
+        public void Resolution3_Tapped(object sender, EventArgs e)
         {
             if (_incident.Status != "In Progress") return;
             if (string.IsNullOrEmpty(_incident.ResolutionCode01)) return;
@@ -154,7 +154,7 @@ namespace FieldServiceApp.Views.Incidents
             RootPageViewModel.Instance.PopupScreen = new ResolutionPopUp(codes, "Resolution3");
         }
         
-        public void Resolution4_Tapped(object mainScreenSender, EventArgs e)
+        public void Resolution4_Tapped(object sender, EventArgs e)
         {
             if (_incident.Status != "In Progress") return;
             if (string.IsNullOrEmpty(_incident.ResolutionCode01)) return;
@@ -181,7 +181,7 @@ namespace FieldServiceApp.Views.Incidents
             
         }
         
-        public void Resolution5_Tapped(object mainScreenSender, EventArgs e)
+        public void Resolution5_Tapped(object sender, EventArgs e)
         {
             if (_incident.Status != "In Progress") return;
             if (string.IsNullOrEmpty(_incident.ResolutionCode01)) return;
@@ -227,8 +227,7 @@ namespace FieldServiceApp.Views.Incidents
                 // run in a separate thread
                 var cts = new CancellationTokenSource();
                 var saveTask = Task.Run(() => { _incident.StoreAndUploadIncident(); }, cts.Token);
-                var timedOut = await Task.WhenAny(new []{ saveTask });
-                if (timedOut == saveTask)
+                if (await Task.WhenAny(new []{ saveTask }) == saveTask)
                 {
                     saveTask.Wait();
                     Device.BeginInvokeOnMainThread(async () =>
