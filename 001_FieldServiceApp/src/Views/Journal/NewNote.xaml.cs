@@ -209,8 +209,7 @@ namespace FieldServiceApp.Views.Journal
             }
             else
             {
-                var answer = await App.Current.MainPage.DisplayAlert("Warning...", "Are you sure you want to overwrite the current details?", "Yes", "No");
-                if (!answer) return;
+                if (!await App.Current.MainPage.DisplayAlert("Warning...", "Are you sure you want to overwrite the current details?", "Yes", "No")) return;
                 _instance.Details = quickjournal.Note;
                 _instance.QuickJournal = quickjournal.QuickJournal;
             }
