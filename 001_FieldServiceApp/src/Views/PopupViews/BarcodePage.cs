@@ -134,9 +134,9 @@ namespace FieldServiceApp.Views.PopupViews
 			{
 				_zXing.IsAnalyzing = false;
 
-				var barcode = await ProcessingCode(result.Text).ConfigureAwait(false);
+				var recordId = await ProcessingCode(result.Text).ConfigureAwait(false);
 
-				if (string.IsNullOrEmpty(barcode))
+				if (string.IsNullOrEmpty(recordId))
 				{
 					Display.DisplayMessage("Item not found", $"Unable to find scanned item {result.Text} in the database", "OK");
 
@@ -147,7 +147,7 @@ namespace FieldServiceApp.Views.PopupViews
 				}
 				else
 				{
-					SelectedObject.Instance.LanneviaObject.SetUpMainScreen(barcode);
+					SelectedObject.Instance.LanneviaObject.SetUpMainScreen(recordId);
 				}
 			}
 			catch (System.Exception ex)

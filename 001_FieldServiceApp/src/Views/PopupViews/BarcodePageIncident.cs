@@ -150,11 +150,11 @@ namespace FieldServiceApp.Views.PopupViews
                 MessagingCenter.Unsubscribe<ReadResponse>(this, "CiFound");
                 if (messageSender != null)
                 {
-                    var messaageString = new StringBuilder();
-                    messaageString.AppendLine("Name: " + messageSender.Fields.SingleOrDefault(x => x.DisplayName == "FriendlyName")?.Value);
-                    messaageString.AppendLine("Type: " + messageSender.Fields.SingleOrDefault(x => x.DisplayName == "ConfigurationItemTypeName")?.Value);
-                    messaageString.AppendLine("Asset Tag: " + messageSender.Fields.SingleOrDefault(x => x.DisplayName == "AssetTag")?.Value);
-                    messaageString.AppendLine("Barcode: " + messageSender.Fields.SingleOrDefault(x => x.DisplayName == "Barcode")?.Value);
+                    var assetDetails = new StringBuilder();
+                    assetDetails.AppendLine("Name: " + messageSender.Fields.SingleOrDefault(x => x.DisplayName == "FriendlyName")?.Value);
+                    assetDetails.AppendLine("Type: " + messageSender.Fields.SingleOrDefault(x => x.DisplayName == "ConfigurationItemTypeName")?.Value);
+                    assetDetails.AppendLine("Asset Tag: " + messageSender.Fields.SingleOrDefault(x => x.DisplayName == "AssetTag")?.Value);
+                    assetDetails.AppendLine("Barcode: " + messageSender.Fields.SingleOrDefault(x => x.DisplayName == "Barcode")?.Value);
 
                     if (await Application.Current.MainPage.DisplayAlert($"Add item...", $"You want to add this asset to Service call: {_incident.BusObPublicId}", "YES", "NO"))
                     {
@@ -185,11 +185,11 @@ namespace FieldServiceApp.Views.PopupViews
                     return;
                 }
 
-                var messaageString = new StringBuilder();
-                messaageString.AppendLine("Name: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "FriendlyName")?.Value);
-                messaageString.AppendLine("Type: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "ConfigurationItemTypeName")?.Value);
-                messaageString.AppendLine("Asset Tag: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "AssetTag")?.Value);
-                messaageString.AppendLine("Barcode: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "Barcode")?.Value);
+                var assetDetails = new StringBuilder();
+                assetDetails.AppendLine("Name: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "FriendlyName")?.Value);
+                assetDetails.AppendLine("Type: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "ConfigurationItemTypeName")?.Value);
+                assetDetails.AppendLine("Asset Tag: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "AssetTag")?.Value);
+                assetDetails.AppendLine("Barcode: " + configItem.Fields.SingleOrDefault(x => x.DisplayName == "Barcode")?.Value);
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
@@ -237,11 +237,11 @@ namespace FieldServiceApp.Views.PopupViews
                 {
                     var t = Task.Run(() =>
                     {
-                        var schemaCi = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("ConfigurationItem", false);
-                        var schema = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(schemaCi.BusObId, true, false);
+                        var summary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("ConfigurationItem", false);
+                        var schema = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(summary.BusObId, true, false);
                         var searchRequest = new SearchResultsRequest
                         {
-                            BusObId = schemaCi.BusObId,
+                            BusObId = summary.BusObId,
                             IncludeAllFields = false,
                             IncludeSchema = false,
                             Filters = new List<FilterInfo>
