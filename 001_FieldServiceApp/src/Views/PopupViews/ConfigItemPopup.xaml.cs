@@ -17,7 +17,7 @@ namespace FieldServiceApp.Views.PopupViews
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ConfigItemPopup : ContentView
 	{
-		private readonly ConfigItemPopupViewModel _instance;
+		private readonly ConfigItemPopupViewModel _viewModel;
 
 		private readonly List<CiStatus> _ciStatusList;
 
@@ -27,7 +27,7 @@ namespace FieldServiceApp.Views.PopupViews
 		{
 			InitializeComponent();
 
-			BindingContext = _instance = new ConfigItemPopupViewModel(configItem, customer, incident, removeVisible);
+			BindingContext = _viewModel = new ConfigItemPopupViewModel(configItem, customer, incident, removeVisible);
 
 			_ciStatusList = ciStatusList;
 
@@ -35,9 +35,9 @@ namespace FieldServiceApp.Views.PopupViews
 
 			Status.Picker.SelectedIndexChanged += (sender, args) =>
 			{
-				_instance.Status = ((CiStatus)((Picker)sender).SelectedItem).Status;
+				_viewModel.Status = ((CiStatus)((Picker)sender).SelectedItem).Status;
 
-				_instance.SaveVisible = true;
+				_viewModel.SaveVisible = true;
 			};
 		}
 
@@ -51,14 +51,14 @@ namespace FieldServiceApp.Views.PopupViews
 
 				Status.Picker.ItemsSource = _ciStatusList;
 
-				if (string.IsNullOrEmpty(_instance.Status))
+				if (string.IsNullOrEmpty(_viewModel.Status))
 				{
 					return;
 				}
 
 				foreach (var item in Status.Picker.ItemsSource)
 				{
-					if (((CiStatus)item).Status == _instance.Status)
+					if (((CiStatus)item).Status == _viewModel.Status)
 					{
 						Status.Picker.SelectedItem = item;
 					}
@@ -69,7 +69,7 @@ namespace FieldServiceApp.Views.PopupViews
 			}
 		}
 
-		private void ImageButton_OnClicked(object sender, EventArgs e)
+		private void Close_OnClicked(object sender, EventArgs e)
 		{
 			if (_changed)
 			{
@@ -85,11 +85,11 @@ namespace FieldServiceApp.Views.PopupViews
 		{
 			var customerSummary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("Customer");
 
-			_instance.Customer = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(customerSummary.BusObId, ActiveUser.ReadFieldInformation("CustomerRecID"));
+			_viewModel.Customer = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(customerSummary.BusObId, ActiveUser.ReadFieldInformation("CustomerRecID"));
 
-			PrimaryUserName.Text = _instance.PrimaryUserNameString;
+			PrimaryUserName.Text = _viewModel.PrimaryUserNameString;
 
-			_instance.SaveVisible = true;
+			_viewModel.SaveVisible = true;
 		}
 
 		private void User_OnButtonTapped(object sender, EventArgs e)
@@ -104,11 +104,11 @@ namespace FieldServiceApp.Views.PopupViews
 
 				if (!string.IsNullOrEmpty(messageSender.BusObRecId))
 				{
-					_instance.Customer = messageSender;
+					_viewModel.Customer = messageSender;
 
-					PrimaryUserName.Text = _instance.PrimaryUserNameString;
+					PrimaryUserName.Text = _viewModel.PrimaryUserNameString;
 
-					_instance.SaveVisible = true;
+					_viewModel.SaveVisible = true;
 				}
 
 				MessagingCenter.Unsubscribe<ReadResponse>(this, "CustomerSelected");
@@ -148,27 +148,27 @@ namespace FieldServiceApp.Views.PopupViews
 				{
 					var task = new TaskFactory().StartNew(() =>
 					{
-						var ci = new SaveRequest
+						var saveRequest = new SaveRequest
 						{
-							BusObId = _instance.ConfigItem.BusObId,
+							BusObId = _viewModel.ConfigItem.BusObId,
 
-							BusObRecId = _instance.ConfigItem.BusObRecId,
+							BusObRecId = _viewModel.ConfigItem.BusObRecId,
 
-							Fields = _instance.ConfigItem.Fields.Where(x => x.Dirty == true).ToList()
+							Fields = _viewModel.ConfigItem.Fields.Where(x => x.Dirty == true).ToList()
 						};
 
-						if (ci.Fields.Any())
+						if (saveRequest.Fields.Any())
 						{
-							saveResponse = LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(ci, true);
+							saveResponse = LanneviaBusinessObjectApi.Instance.BusinessObjectSaveBusinessObjectV1(saveRequest, true);
 						}
 
 						if (saveResponse != null && saveResponse.HasError != true)
 						{
 							foreach (var item in SqlDbBase.Instance.DatabaseConnection.Table<RelatedBusinessResponse>().Where(x => x.BusObRecId == saveResponse.BusObRecId).ToList())
 							{
-								item.Fields = _instance.ConfigItem.Fields;
+								item.Fields = _viewModel.ConfigItem.Fields;
 
-								item.Fields = new ReadResponseReset(_instance.ConfigItem.Fields).UpdateOnlyFields();
+								item.Fields = new ReadResponseReset(_viewModel.ConfigItem.Fields).UpdateOnlyFields();
 
 								SqlDbBase.Instance.DatabaseConnection.Update(item, typeof(RelatedBusinessResponse));
 							}
@@ -208,7 +208,7 @@ namespace FieldServiceApp.Views.PopupViews
 
 			Display.DisplayMessage("Save completed", "Asset successfully updated", "OK");
 
-			_instance.SaveVisible = false;
+			_viewModel.SaveVisible = false;
 
 			_changed = true;
 		}
@@ -243,15 +243,15 @@ namespace FieldServiceApp.Views.PopupViews
 					{
 						var sql = new SqlSchemaResponse();
 
-						var schema = sql.GetSchemaResponseByBusObId(_instance.Incident.BusObId);
+						var schema = sql.GetSchemaResponseByBusObId(_viewModel.Incident.BusObId);
 
-						var template = schema.Relationships.SingleOrDefault(x => x.DisplayName == "Incident Links Configuration Items")?.RelationshipId;
+						var relationshipId = schema.Relationships.SingleOrDefault(x => x.DisplayName == "Incident Links Configuration Items")?.RelationshipId;
 
-						LanneviaBusinessObjectApi.Instance.BusinessObjectUnLinkRelatedBusinessObjectByRecIdV1(_instance.Incident.BusObId, _instance.Incident.BusObRecId, template, _instance.ConfigItem.BusObId, _instance.ConfigItem.BusObRecId, true);
+						LanneviaBusinessObjectApi.Instance.BusinessObjectUnLinkRelatedBusinessObjectByRecIdV1(_viewModel.Incident.BusObId, _viewModel.Incident.BusObRecId, relationshipId, _viewModel.ConfigItem.BusObId, _viewModel.ConfigItem.BusObRecId, true);
 
 						var text = "DELETE FROM RelatedBusinessResponse WHERE BusObRecId = ? AND ParentBusObRecId = ?";
 
-						SqlDbBase.Instance.DatabaseConnection.Execute(text, _instance.ConfigItem.BusObRecId, _instance.Incident.BusObRecId);
+						SqlDbBase.Instance.DatabaseConnection.Execute(text, _viewModel.ConfigItem.BusObRecId, _viewModel.Incident.BusObRecId);
 
 						AssetList.StaticAssetList.GetAssets();
 					}, tokenSource.Token);
@@ -400,9 +400,7 @@ namespace FieldServiceApp.Views.PopupViews
 						return false;
 					}
 
-					var rec = ActiveUser.ReadFieldInformation("CustomerRecID");
-
-					return PrimaryUserRecID == rec;
+					return PrimaryUserRecID == ActiveUser.ReadFieldInformation("CustomerRecID");
 				}
 			}
 
@@ -415,9 +413,7 @@ namespace FieldServiceApp.Views.PopupViews
 						return false;
 					}
 
-					var rec = ActiveUser.ReadFieldInformation("CustomerRecID");
-
-					return PrimaryUserRecID != rec;
+					return PrimaryUserRecID != ActiveUser.ReadFieldInformation("CustomerRecID");
 				}
 			}
 
