@@ -109,8 +109,7 @@ namespace FieldServiceApp.Views.PopupViews
             var longitude = _readResponse.ReadFieldInformation("Longitude");
             var latitude = _readResponse.ReadFieldInformation("Latitude");
 
-            var navigate = new Navigation(longitude, latitude, new Placemark() { Thoroughfare = Address, Locality = City });
-            await navigate.StartNavigation();
+            await new Navigation(longitude, latitude, new Placemark() { Thoroughfare = Address, Locality = City }).StartNavigation();
         }
 
         private void Mail_OnClicked(object sender, EventArgs e)
@@ -141,8 +140,7 @@ namespace FieldServiceApp.Views.PopupViews
             string message = "Dear " + CustomerName + "/" + CallerName;
 
 
-            var mail = new Mail();
-            mail.SendEmail(email, jobNo, message);
+            new Mail().SendEmail(email, jobNo, message);
         }
 
         private void Phone_OnClicked(object sender, EventArgs e)
@@ -175,8 +173,7 @@ namespace FieldServiceApp.Views.PopupViews
                 return;
             }
 
-            var phone = new Phone();
-            phone.MakeCall(numberList);
+            new Phone().MakeCall(numberList);
         }
     }
 }
