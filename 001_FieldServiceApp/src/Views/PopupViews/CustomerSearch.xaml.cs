@@ -17,14 +17,14 @@ namespace FieldServiceApp.Views.PopupViews
 	{
 		#region variables
 
-		bool _label1;
-		bool _label2;
-		bool _label3;
+		bool _firstNameDescending;
+		bool _lastNameDescending;
+		bool _departmentDescending;
 		int _page;
 		long _totalItems;
 		private const int PageSize = 200;
 		long _pages;
-		bool _resetPage;
+		bool _keepPage;
 
 		#endregion
 
@@ -58,16 +58,16 @@ namespace FieldServiceApp.Views.PopupViews
 
 		private void LoadCustomerType()
 		{
-			var ob = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("Customer", false);
+			var customerSummary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("Customer", false);
 			CustomerTypePicker.ItemDisplayBinding = new Binding("DisplayName");
-			CustomerTypePicker.ItemsSource = new System.Collections.ObjectModel.ObservableCollection<Summary>(ob.GroupSummaries);
+			CustomerTypePicker.ItemsSource = new System.Collections.ObjectModel.ObservableCollection<Summary>(customerSummary.GroupSummaries);
 			CustomerTypePicker.SelectedIndex = 0;
 		}
 
 		private async void LoadCustomer()
 		{
-			if (!_resetPage) _page = 0;
-			_resetPage = false;
+			if (!_keepPage) _page = 0;
+			_keepPage = false;
 			var customers = new List<Customer>();
 			Device.BeginInvokeOnMainThread(() =>
 			{
@@ -147,17 +147,17 @@ namespace FieldServiceApp.Views.PopupViews
 				}
 				else if (_totalItems > PageSize)
 				{
-					var h = _totalItems % PageSize;
-					var x2 = _totalItems - h;
-					_pages = h == 0 ? _totalItems / PageSize - 1 : x2 / PageSize;
+					var remainder = _totalItems % PageSize;
+					var itemsOnFullPages = _totalItems - remainder;
+					_pages = remainder == 0 ? _totalItems / PageSize - 1 : itemsOnFullPages / PageSize;
 				}
 				else if(_totalItems <= PageSize)
 				{
 					_pages = 0;
 				}
-				_label1 = false;
-				_label2 = false;
-				_label3 = false;
+				_firstNameDescending = false;
+				_lastNameDescending = false;
+				_departmentDescending = false;
 				Device.BeginInvokeOnMainThread(() =>
 				{
 					CustomerList.ItemsSource = customers;
@@ -179,7 +179,7 @@ namespace FieldServiceApp.Views.PopupViews
 			LoadCustomer();
 		}
 
-		private void CloseButton_OnOnButtonTapped(object sender, EventArgs e)
+		private void CloseButton_OnButtonTapped(object sender, EventArgs e)
 		{
 			MessagingCenter.Send(new ReadResponse(), "CustomerSelected");
 		}
@@ -206,31 +206,31 @@ namespace FieldServiceApp.Views.PopupViews
 
 			if (label is "Label1")
 			{
-				CustomerList.ItemsSource = !_label1 ? list.OrderByDescending(x => x.FirstName) : list.OrderBy(x => x.FirstName);
-				_label1 = !_label1;
-				_label2 = false;
-				_label3 = false;
+				CustomerList.ItemsSource = !_firstNameDescending ? list.OrderByDescending(x => x.FirstName) : list.OrderBy(x => x.FirstName);
+				_firstNameDescending = !_firstNameDescending;
+				_lastNameDescending = false;
+				_departmentDescending = false;
 			}
 			else if (label is "Label2")
 			{
-				CustomerList.ItemsSource = !_label2 ? list.OrderByDescending(x => x.LastName).ThenByDescending(x => x.LastName) : list.OrderBy(x => x.LastName).ThenBy(x => x.LastName);
-				_label2 = !_label2;
-				_label1 = false;
-				_label3 = false;
+				CustomerList.ItemsSource = !_lastNameDescending ? list.OrderByDescending(x => x.LastName).ThenByDescending(x => x.LastName) : list.OrderBy(x => x.LastName).ThenBy(x => x.LastName);
+				_lastNameDescending = !_lastNameDescending;
+				_firstNameDescending = false;
+				_departmentDescending = false;
 			}
 			else if (label is "Label3")
 			{
-				CustomerList.ItemsSource = !_label3 ? list.OrderByDescending(x => x.Department) : list.OrderBy(x => x.Department);
-				_label3 = !_label3;
-				_label1 = false;
-				_label2 = false;
+				CustomerList.ItemsSource = !_departmentDescending ? list.OrderByDescending(x => x.Department) : list.OrderBy(x => x.Department);
+				_departmentDescending = !_departmentDescending;
+				_firstNameDescending = false;
+				_lastNameDescending = false;
 			}
 			else
 			{
 				CustomerList.ItemsSource = list.OrderBy(x => x.FirstName);
-				_label1 = false;
-				_label1 = false;
-				_label2 = false;
+				_firstNameDescending = false;
+				_firstNameDescending = false;
+				_lastNameDescending = false;
 			}
 		}
 
@@ -297,7 +297,7 @@ namespace FieldServiceApp.Views.PopupViews
 			if (_pages == 0) return;
 			if(_page == 0) return;
 			_page = 0;
-			_resetPage = true;
+			_keepPage = true;
 			LoadCustomer();
 		}
 
@@ -306,7 +306,7 @@ namespace FieldServiceApp.Views.PopupViews
 			if (_pages == 0) return;
 			if (_page <= 0) return;
 			_page--;
-			_resetPage = true;
+			_keepPage = true;
 			LoadCustomer();
 		}
 
@@ -315,7 +315,7 @@ namespace FieldServiceApp.Views.PopupViews
 			if (_pages == 0) return;
 			if (_page >= _pages) return;
 			_page++;
-			_resetPage = true;
+			_keepPage = true;
 			LoadCustomer();
 		}
 
@@ -324,7 +324,7 @@ namespace FieldServiceApp.Views.PopupViews
 			if (_pages == 0) return;
 			if (_page == _pages) return;
 			_page = (int)_pages;
-			_resetPage = true;
+			_keepPage = true;
 			LoadCustomer();
 		}
 	}
