@@ -15,7 +15,7 @@ namespace FieldServiceApp.Views.PopupViews
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ManualSearchCI : ContentView
     {
-        private bool _incident;
+        private bool _forIncident;
 
         public string Barcode
         {
@@ -35,11 +35,11 @@ namespace FieldServiceApp.Views.PopupViews
             set;
         }
 
-        public ManualSearchCI(bool incident)
+        public ManualSearchCI(bool forIncident)
         {
             InitializeComponent();
             this.BindingContext = this;
-            _incident = incident;
+            _forIncident = forIncident;
         }
 
         private async void Search_OnClicked(object sender, EventArgs e)
@@ -75,9 +75,8 @@ namespace FieldServiceApp.Views.PopupViews
                 {
                     Task t = Task.Run(() =>
                     {
-                        string busObId = "ConfigurationItem";
                         var busObSummary =
-                            LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1(busObId);
+                            LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("ConfigurationItem");
 
                         var schema =
                             LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSchemaV1(busObSummary.BusObId, true);
@@ -163,7 +162,7 @@ namespace FieldServiceApp.Views.PopupViews
                 return;
             }
 
-            if (_incident)
+            if (_forIncident)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
