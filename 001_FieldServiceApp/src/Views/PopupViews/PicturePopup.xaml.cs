@@ -37,8 +37,7 @@ namespace FieldServiceApp.Views.PopupViews
                 return;
             }
 
-            var businessObject = new SqlBusinessObject();
-            var selectTypeArray = businessObject.GetTable<Helpers.Sqlite.SqlModels.BusinessObjects.Lookup.AttachmentType>().Select(type => type.Type).ToArray();
+            var selectTypeArray = new SqlBusinessObject().GetTable<Helpers.Sqlite.SqlModels.BusinessObjects.Lookup.AttachmentType>().Select(type => type.Type).ToArray();
             var uploadType = await Application.Current.MainPage.DisplayActionSheet("Select upload type", "Cancel", null, selectTypeArray);
             if (uploadType == "Cancel")
             {
@@ -159,8 +158,7 @@ namespace FieldServiceApp.Views.PopupViews
                 new LanneviaUpload().ManualAttachmentUpload(attachment);
                 new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, saveRequest);
 
-                var saveBusinessObject = new SqlBusinessObject();
-                saveBusinessObject.StoreOrUpdateLanneviaObject(readResponse);
+                new SqlBusinessObject().StoreOrUpdateLanneviaObject(readResponse);
 
                 Helpers.LanneviaConnector.LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
             }
@@ -198,8 +196,7 @@ namespace FieldServiceApp.Views.PopupViews
                 return;
             }
 
-            var businessObject = new SqlBusinessObject();
-            var selectTypeArray = businessObject.GetTable<Helpers.Sqlite.SqlModels.BusinessObjects.Lookup.AttachmentType>().Select(type => type.Type).ToArray();
+            var selectTypeArray = new SqlBusinessObject().GetTable<Helpers.Sqlite.SqlModels.BusinessObjects.Lookup.AttachmentType>().Select(type => type.Type).ToArray();
             var uploadType = await Application.Current.MainPage.DisplayActionSheet("Select upload type", "Cancel", null, selectTypeArray);
             if (uploadType == "Cancel")
             {
