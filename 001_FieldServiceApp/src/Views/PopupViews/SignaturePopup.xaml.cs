@@ -27,7 +27,7 @@ namespace FieldServiceApp.Views.PopupViews
     {
         private readonly ReadResponse _readResponse;
         private CancellationTokenSource _tokenSource;
-        private byte[] _byteArr;
+        private byte[] _signatureBytes;
 
         public SignaturePopup(ReadResponse readResponse)
         {
@@ -152,21 +152,21 @@ namespace FieldServiceApp.Views.PopupViews
                             var ms = signatureStream as MemoryStream;
                             if (ms is not null)
                             {
-                                _byteArr = ms.ToArray();
+                                _signatureBytes = ms.ToArray();
                             }
                             else
                             {
                                 using (var memStream = new MemoryStream())
                                 {
                                     signatureStream?.CopyTo(memStream);
-                                    _byteArr = memStream.ToArray();
+                                    _signatureBytes = memStream.ToArray();
                                 }
                             }
 
                             break;
                         }
                     default:
-                        _byteArr = ((MemoryStream)signatureStream!).ToArray();
+                        _signatureBytes = ((MemoryStream)signatureStream!).ToArray();
                         break;
                 }
 
@@ -195,7 +195,7 @@ namespace FieldServiceApp.Views.PopupViews
                 var outcome = false;
                 var task = Task.Run(() =>
                 {
-                    outcome = new LanneviaUpload().ManualAttachmentUpload(CreateAttachment(_byteArr, filename));
+                    outcome = new LanneviaUpload().ManualAttachmentUpload(CreateAttachment(_signatureBytes, filename));
                     new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, saveRequest);
                     new SqlBusinessObject().StoreOrUpdateLanneviaObject(_readResponse);
                     LanneviaServiceApi.Instance.ServiceLogoutUserV1(false);
@@ -270,19 +270,17 @@ namespace FieldServiceApp.Views.PopupViews
             RootPageViewModel.Instance.MessageValue = message;
         }
 
-        private AttachmentsModel CreateAttachment(byte[] byteArr, string filename)
+        private AttachmentsModel CreateAttachment(byte[] bytes, string filename)
         {
-            var newAttachment = new AttachmentsModel
+            return new AttachmentsModel
             {
                 BusObId = _readResponse.BusObId,
                 BusObRecId = _readResponse.BusObRecId,
                 FileName = filename,
-                Body = byteArr,
+                Body = bytes,
                 Offset = 0,
-                TotalSize = byteArr.Length
+                TotalSize = bytes.Length
             };
-
-            return newAttachment;
         }
 
         private void Cancel_OnClicked(object sender, EventArgs e)
