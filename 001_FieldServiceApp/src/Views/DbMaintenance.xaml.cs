@@ -28,7 +28,7 @@ namespace FieldServiceApp.Views
             BindingContext = this;
         }
 
-        private void CLose(object sender, EventArgs e)
+        private void Close(object sender, EventArgs e)
         {
             RootPageViewModel.Instance.ParentPage = new MainScreen();
         }

@@ -94,7 +94,7 @@ namespace FieldServiceApp.Views
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		void OnHomeTabbed(object sender, System.EventArgs e)
+		void OnHomeTapped(object sender, System.EventArgs e)
 		{
 			Instance.OpenMenu = false;
 		}

@@ -48,7 +48,7 @@ namespace FieldServiceApp.Views
             }
         }
 
-        private void HomeTabbed(object sender, EventArgs e)
+        private void HomeTapped(object sender, EventArgs e)
         {
             MasterPage.Instance.OpenMenu = true;
         }
