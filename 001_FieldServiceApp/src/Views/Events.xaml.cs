@@ -41,12 +41,10 @@ namespace FieldServiceApp.Views
             {
                 var longTask = Task.Run(() =>
                 {
-                    var incident = new Incident();
-                    IncidentEvent(incident);
+                    IncidentEvent(new Incident());
                 }, _tokenSource.Token);
 
-                var sw = await Task.WhenAny(longTask).ConfigureAwait(false);
-                if (sw == longTask)
+                if (await Task.WhenAny(longTask).ConfigureAwait(false) == longTask)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
@@ -89,25 +87,25 @@ namespace FieldServiceApp.Views
             {
                 var bo = CreateReadResponse(item);
 
-                var assigneToId = bo.Fields.SingleOrDefault(x => x.Name == "AssignedToID")?.Value;
-                if (assigneToId == StaticData.ActiveUser.RecordId)
+                var assignedToId = bo.Fields.SingleOrDefault(x => x.Name == "AssignedToID")?.Value;
+                if (assignedToId == StaticData.ActiveUser.RecordId)
                 {
-                    var date = DateTime.TryParse(bo.Fields.OrderBy(x => x.Name == "SLAResolveByDeadline")
+                    var hasDeadline = DateTime.TryParse(bo.Fields.OrderBy(x => x.Name == "SLAResolveByDeadline")
                         .SingleOrDefault(x => x.Name == "SLAResolveByDeadline")?.Value, out var dt);
 
-                    if (date && dt.Date == SystemDate.Date)
+                    if (hasDeadline && dt.Date == SystemDate.Date)
                     {
                         _today.Add(CreateIncidentEventModel(bo, dt));
                         continue;
                     }
 
-                    if (date && dt.Date == SystemDate.Date.AddDays(1))
+                    if (hasDeadline && dt.Date == SystemDate.Date.AddDays(1))
                     {
                         _tomorrow.Add(CreateIncidentEventModel(bo, dt));
                         continue;
                     }
 
-                    if (date && dt.Date > SystemDate.Date.AddDays(1))
+                    if (hasDeadline && dt.Date > SystemDate.Date.AddDays(1))
                     {
                         _futureDate.Add(CreateIncidentEventModel(bo, dt));
                         continue;
