@@ -38,7 +38,7 @@ namespace FieldServiceApp.Views
             SortedItemList = SortedItemList.Label4;
             if (Device.Idiom == TargetIdiom.Phone) SetPhoneScreen();
 
-            CatPicker.Picker.SelectedIndexChanged += (e, s) => CatPicker_On_IndexChanged(true);
+            CatPicker.Picker.SelectedIndexChanged += (sender, args) => CatPicker_On_IndexChanged(true);
             EntrySearch.SearchText.TextChanged += SearchText_TextChanged;
 
             //Set the data
@@ -71,24 +71,24 @@ namespace FieldServiceApp.Views
                 var query = SqlDbBase.Instance.DatabaseConnection.Table<Helpers.Swagger.Model.ReadResponse>()
                     .Where(x => x.BusObId == summary.BusObId).ToList();
 
-                foreach (var v in query)
-                    if (v.ReadFieldInformation("AssignedToID") == StaticData.ActiveUser.RecordId)
+                foreach (var incident in query)
+                    if (incident.ReadFieldInformation("AssignedToID") == StaticData.ActiveUser.RecordId)
                     {
-                        var status = v.ReadFieldInformation("Status");
+                        var status = incident.ReadFieldInformation("Status");
                         if (status != "New" && status != "Assigned" && status != "Pending" && status != "Resolved" &&
                             status != "Closed" && timeEvent != "Start Break on Call" &&
                             timeEvent != "End Break on Call")
                         {
                             Display.DisplayMessage("Attention!!!",
-                                "Service Call (" + v.BusObPublicId + ") is already progress and has the status of " +
+                                "Service Call (" + incident.BusObPublicId + ") is already progress and has the status of " +
                                 status + ".\n" +
                                 "Before commencing with this incident please complete or pend Service Call " +
-                                v.BusObPublicId + ".", "OK");
+                                incident.BusObPublicId + ".", "OK");
                             return;
                         }
                     }
 
-                var temp = StaticData.ActiveTimeEvents;
+                var previousTimeEvent = StaticData.ActiveTimeEvents;
                 StaticData.ActiveTimeEvents = SqlDbBase.Instance.DatabaseConnection
                     .Table<Helpers.Sqlite.SqlModels.BusinessObjects.Lookup.TimeEvents>()
                     .SingleOrDefault(x => x.StartEvent == timeEvent);
@@ -111,7 +111,7 @@ namespace FieldServiceApp.Views
                         : StaticData.ActiveUser.ReadFieldInformation("EventComment"));
                     if (string.IsNullOrEmpty(result) || result == "Cancel")
                     {
-                        StaticData.ActiveTimeEvents = temp;
+                        StaticData.ActiveTimeEvents = previousTimeEvent;
                         Display.DisplayMessage("Attention!!!",
                             "Please complete reason for time event.\n" + "Time event has not been closed!", "OK");
                         return;
@@ -155,7 +155,7 @@ namespace FieldServiceApp.Views
         {
             var summary = new SqlSummaries().GetLanneviaSummaryByName("UserInfo");
             //Save the information
-            var sr = new Helpers.Swagger.Model.SaveRequest
+            var saveRequest = new Helpers.Swagger.Model.SaveRequest
             {
                 BusObId = summary.BusObId,
                 BusObRecId = StaticData.ActiveUser.RecordId,
@@ -165,7 +165,7 @@ namespace FieldServiceApp.Views
                 Persist = true
             };
 
-            new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, sr);
+            new LanneviaUpload().ManualBusinessObjectUpload(UploadType.Update, saveRequest);
         }
 
         private async void SearchText_TextChanged(object sender, TextChangedEventArgs e)
@@ -332,26 +332,26 @@ namespace FieldServiceApp.Views
 
         private void Sort(object sender, EventArgs e)
         {
-            var temp = (SortedItemList)Enum.Parse(typeof(SortedItemList),
+            var tappedColumn = (SortedItemList)Enum.Parse(typeof(SortedItemList),
                 ((TappedEventArgs)e).Parameter.ToString());
 
-            if (SortedItemList == temp)
+            if (SortedItemList == tappedColumn)
                 Descending = !Descending;
             else
             {
-                SortedItemList = temp;
+                SortedItemList = tappedColumn;
                 Descending = false;
             }
 
             if (Instance.ItemsListView == null) return;
 
-            var list = (from object item in Instance.ItemsListView select (MainScreenItemModel)item).ToList();
+            var list = Instance.ItemsListView.ToList();
 
             Instance.ItemsListView =
                 new ObservableCollection<MainScreenItemModel>(MainScreenList.SortItems(list, SortedItemList, Descending));
         }
 
-        private void TimeEvents_Tapped(object mainScreenSender, EventArgs e)
+        private void TimeEvents_Tapped(object sender, EventArgs e)
         {
             //Create a new time event
             MessagingCenter.Unsubscribe<string>(this, "NewTimeEvent");
