@@ -9,7 +9,7 @@ namespace FieldServiceApp.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyProfile : ContentView
     {
-        private int _tabs;
+        private int _taps;
 
         public MyProfile()
         {
@@ -20,30 +20,30 @@ namespace FieldServiceApp.Views
         private async System.Threading.Tasks.Task CountDown()
         {
             await System.Threading.Tasks.Task.Delay(10000);
-            _tabs = 0;
+            _taps = 0;
         }
 
         private async void ClearDatabase(object sender, System.EventArgs e)
         {
-            _tabs++;
+            _taps++;
 
-            if (_tabs == 1)
+            if (_taps == 1)
             {
                 await CountDown().ConfigureAwait(true);
             }
 
-            if (_tabs < 5)
+            if (_taps < 5)
             {
                 return;
             }
 
-            var vBool = await Application.Current.MainPage.DisplayAlert("Database Reset...",
+            var confirmed = await Application.Current.MainPage.DisplayAlert("Database Reset...",
                 "Are you sure you want to reset the\noff-line database?\nPlease be aware that all local stored data\nwill be lost\nand that a complete new data-set\nwill be downloaded", "YES",
                 "NO");
 
-            _tabs = 0;
+            _taps = 0;
 
-            if (!vBool)
+            if (!confirmed)
             {
                 return;
             }
@@ -68,9 +68,7 @@ namespace FieldServiceApp.Views
 
             Helpers.Sqlite.SqlClasses.SqlDbBase.Instance = null;
 
-            var vSqlPreSetup = new Helpers.Sqlite.SqlPreSetup();
-
-            vSqlPreSetup.DeleteDb();
+            new Helpers.Sqlite.SqlPreSetup().DeleteDb();
 
             Application.Current.MainPage = new Views.SignIn.Login();
             RootPageViewModel.Instance = null;
