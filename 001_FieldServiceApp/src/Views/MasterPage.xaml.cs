@@ -27,7 +27,7 @@ namespace FieldServiceApp.Views
 			this.InitializeComponent();
 			this.BindingContext = MasterPageViewModel = new MasterPageViewModel();
 			MasterPage.Instance = this;
-			this.MenuListView.ItemsSource = (this.BindingContext as MasterPageViewModel)?.ItemsList;
+			this.MenuListView.ItemsSource = MasterPageViewModel.ItemsList;
 		}
 		#endregion
 

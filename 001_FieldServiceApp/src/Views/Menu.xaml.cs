@@ -15,7 +15,7 @@ namespace FieldServiceApp.Views
         {
             InitializeComponent();
 
-            MasterPage.Instance.MenuList.ItemSelected += new EventHandler<SelectedItemChangedEventArgs>(OnItemSelected);
+            MasterPage.Instance.MenuList.ItemSelected += OnItemSelected;
             Instance = this;
         }
 
