@@ -49,24 +49,24 @@ namespace FieldServiceApp.Views
                     {
                         var timesheetList = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>().ToList();
 
-                        foreach (var date in timesheetList.Select(datesDo => datesDo.Date).Distinct().ToList())
+                        foreach (var date in timesheetList.Select(timesheet => timesheet.Date).Distinct().ToList())
                         {
                             var timesheetForDates = timesheetList.Where(x => x.Date == date).ToList();
                             if (!timesheetForDates.Any()) continue;
 
-                            var events = timesheetForDates.Select(eventsDo => new AdvancedEventModel
+                            var events = timesheetForDates.Select(timesheet => new AdvancedEventModel
                             {
-                                Name = eventsDo.ItemName,
-                                Description = eventsDo.Notes,
-                                DescriptionVisible = !string.IsNullOrEmpty(eventsDo.Notes),
-                                Starting = eventsDo.StartTime,
-                                BusObRecId = eventsDo.BusObRecId,
-                                CallID = eventsDo.CallID.ToString(),
-                                CallIDVisible = eventsDo.CallID != 0,
-                                Ending = eventsDo.EndTime,
-                                EndingVisible = eventsDo.EndTime != eventsDo.StartTime,
-                                Customer = eventsDo.CustomerName,
-                                CustomerVisible = !string.IsNullOrEmpty(eventsDo.CustomerName)
+                                Name = timesheet.ItemName,
+                                Description = timesheet.Notes,
+                                DescriptionVisible = !string.IsNullOrEmpty(timesheet.Notes),
+                                Starting = timesheet.StartTime,
+                                BusObRecId = timesheet.BusObRecId,
+                                CallID = timesheet.CallID.ToString(),
+                                CallIDVisible = timesheet.CallID != 0,
+                                Ending = timesheet.EndTime,
+                                EndingVisible = timesheet.EndTime != timesheet.StartTime,
+                                Customer = timesheet.CustomerName,
+                                CustomerVisible = !string.IsNullOrEmpty(timesheet.CustomerName)
                             }).ToList();
 
                             if (events.Exists(x => x.Name == "Sick"))
@@ -147,28 +147,28 @@ namespace FieldServiceApp.Views
                     {
                         new LanneviaTimeSheets().UpdateTimeSheets();
 
-                        var ts = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>();
+                        var timesheets = SqlDbBase.Instance.DatabaseConnection.Table<AutomatedTimesheet>();
 
-                        foreach (var date in ts.Select(datesDo => datesDo.Date).Distinct().ToList())
+                        foreach (var date in timesheets.Select(timesheet => timesheet.Date).Distinct().ToList())
                         {
-                            var timesheetForDates = ts.Where(x => x.Date == date);
+                            var timesheetForDates = timesheets.Where(x => x.Date == date);
                             if (!timesheetForDates.Any()) continue;
 
-                            var events = timesheetForDates.Select(eventsDo => new AdvancedEventModel
+                            var events = timesheetForDates.Select(timesheet => new AdvancedEventModel
                             {
-                                Name = eventsDo.ItemName,
-                                Description = eventsDo.Notes,
-                                DescriptionVisible = !string.IsNullOrEmpty(eventsDo.Notes),
-                                Starting = eventsDo.StartTime,
-                                BusObRecId = eventsDo.BusObRecId,
-                                CallID = eventsDo.CallID.ToString(),
-                                CallIDVisible = eventsDo.CallID != 0,
-                                Ending = eventsDo.EndTime,
-                                EndingVisible = !string.IsNullOrEmpty(eventsDo.EndTime
+                                Name = timesheet.ItemName,
+                                Description = timesheet.Notes,
+                                DescriptionVisible = !string.IsNullOrEmpty(timesheet.Notes),
+                                Starting = timesheet.StartTime,
+                                BusObRecId = timesheet.BusObRecId,
+                                CallID = timesheet.CallID.ToString(),
+                                CallIDVisible = timesheet.CallID != 0,
+                                Ending = timesheet.EndTime,
+                                EndingVisible = !string.IsNullOrEmpty(timesheet.EndTime
                                     .ToString(CultureInfo.InvariantCulture)) &&
-                                                eventsDo.EndTime != eventsDo.StartTime,
-                                Customer = eventsDo.CustomerName,
-                                CustomerVisible = !string.IsNullOrEmpty(eventsDo.CustomerName)
+                                                timesheet.EndTime != timesheet.StartTime,
+                                Customer = timesheet.CustomerName,
+                                CustomerVisible = !string.IsNullOrEmpty(timesheet.CustomerName)
                             }).ToList();
 
                             if (events.Exists(x => x.Name == "Sick"))
