@@ -90,14 +90,14 @@ namespace FieldServiceApp.Views
 
             if (StaticData.ActiveAuthenticatedUser.Version == VersionTracking.CurrentVersion && StaticData.ActiveAuthenticatedUser.Build == VersionTracking.CurrentBuild) return true;
 
-            var result2 = await Application.Current.MainPage.DisplayAlert("Update detected...", "An application update has been detected\n" +
+            var updateConfirmed = await Application.Current.MainPage.DisplayAlert("Update detected...", "An application update has been detected\n" +
                                                                           "The application first need to update the database.\n" +
                                                                            "Suggested is that you completed this process while\n" +
                                                                            "Connected to WIFI.\n\n" +
                                                                            "Would you like to continue?" +
                                                                           "", "YES", "NO").ConfigureAwait(false);
 
-            return result2 && await StartDatabaseUpdate(false).ConfigureAwait(false);
+            return updateConfirmed && await StartDatabaseUpdate(false).ConfigureAwait(false);
         }
 
         private static async Task<bool> StartDatabaseUpdate(bool deleteData)
