@@ -22,12 +22,12 @@ namespace FieldServiceApp.Views.Assets
         private readonly ReadResponse _readResponse;
         private readonly ViewModelBase _sidePanel;
         public static AssetList StaticAssetList;
-        readonly AssetViewModel _instance;
+        readonly AssetViewModel _viewModel;
 
         public AssetList(ReadResponse readResponse, ViewModelBase viewModelBase)
         {
             InitializeComponent();
-            BindingContext = _instance = new AssetViewModel(readResponse, viewModelBase, readResponse.BusObRecId);
+            BindingContext = _viewModel = new AssetViewModel(readResponse, viewModelBase, readResponse.BusObRecId);
             _readResponse = readResponse;
             _sidePanel = viewModelBase;
             GetAssets();
@@ -43,19 +43,19 @@ namespace FieldServiceApp.Views.Assets
                     var assetList = new List<AssetListItem>();
                     var task = Task.Run(() =>
                     {
-                        var sqlSummaries = new SqlSummaries().GetLanneviaSummaryByName("ConfigurationItem");
-                        foreach (var bo in sqlSummaries.GroupSummaries)
+                        var configurationItemSummary = new SqlSummaries().GetLanneviaSummaryByName("ConfigurationItem");
+                        foreach (var bo in configurationItemSummary.GroupSummaries)
                         {
-                            var test = new SqlRelatedBusinessObject().GetRelatedBusinessObjectsListByParentBusRecObIAndBusObId(_readResponse.BusObRecId, bo.BusObId);
-                            if (test != null && test.Any())
+                            var relatedObjects = new SqlRelatedBusinessObject().GetRelatedBusinessObjectsListByParentBusRecObIAndBusObId(_readResponse.BusObRecId, bo.BusObId);
+                            if (relatedObjects != null && relatedObjects.Any())
                             {
-                                assetList.AddRange(CreateAssetList(test));
+                                assetList.AddRange(CreateAssetList(relatedObjects));
                             }
                         }
                     }, tokenSource.Token);
                     if (await Task.WhenAny(task).ConfigureAwait(false) == task)
                     {
-                        Device.BeginInvokeOnMainThread(() => _instance.Assets = new System.Collections.ObjectModel.ObservableCollection<AssetListItem>(assetList));
+                        Device.BeginInvokeOnMainThread(() => _viewModel.Assets = new System.Collections.ObjectModel.ObservableCollection<AssetListItem>(assetList));
                     }
                     tokenSource.Cancel();
                     task.Wait(tokenSource.Token);
