@@ -9,7 +9,7 @@ namespace FieldServiceApp.Views.ViewCellTemplates
     {
         public EventsGroupHeader()
         {
-            var rightImage = new Image {
+            var shadowImage = new Image {
                 Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.barshadow.png", typeof(ImageResourceExtension).GetTypeInfo().Assembly),
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.FillAndExpand,
@@ -36,7 +36,7 @@ namespace FieldServiceApp.Views.ViewCellTemplates
             name.SetBinding(Label.TextProperty, "Prefix");
             date.SetBinding(Label.TextProperty, "ShortDate");
 
-            var optionsHolder = new StackLayout
+            View = new StackLayout
             {
                 Orientation = StackOrientation.Vertical,
                 Spacing = 0,
@@ -54,11 +54,10 @@ namespace FieldServiceApp.Views.ViewCellTemplates
                             date
                         }
                     },
-                    rightImage
+                    shadowImage
 
                 }
             };
-            View = optionsHolder;
 
             View.Margin = new Thickness(0, 5, 0, 5);
         }

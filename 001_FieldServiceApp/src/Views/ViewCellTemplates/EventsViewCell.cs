@@ -26,7 +26,7 @@ namespace FieldServiceApp.Views.ViewCellTemplates
             Label Status;
             Label Assigned;
             Image MoreInfoIcon;
-            Image Seperator;
+            Image Separator;
 
             if (Device.Idiom == TargetIdiom.Phone)
             {
@@ -85,7 +85,7 @@ namespace FieldServiceApp.Views.ViewCellTemplates
                     VerticalOptions = LayoutOptions.Center,
                 };
 
-                Seperator = new Image
+                Separator = new Image
                 {
                     Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.barshadow.png", typeof(ImageResourceExtension).GetTypeInfo().Assembly),
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -107,7 +107,7 @@ namespace FieldServiceApp.Views.ViewCellTemplates
                 {
                     Orientation = StackOrientation.Vertical,
                     Spacing = 0,
-                    Children = {ViewLayout,Seperator}
+                    Children = {ViewLayout,Separator}
                 };
 
                 Assigned.SetBinding(Label.TextProperty, "Time");
@@ -168,7 +168,7 @@ namespace FieldServiceApp.Views.ViewCellTemplates
                     HorizontalOptions = LayoutOptions.EndAndExpand,
                     VerticalOptions = LayoutOptions.Center,
                 };
-                Seperator = new Image
+                Separator = new Image
                 {
                     Source = ImageSource.FromResource("FieldServiceApp.Resources.Images.barshadow.png", typeof(ImageResourceExtension).GetTypeInfo().Assembly),
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -189,7 +189,7 @@ namespace FieldServiceApp.Views.ViewCellTemplates
                 {
                     Orientation = StackOrientation.Vertical,
                     Spacing = 0,
-                    Children = { ViewLayout, Seperator }
+                    Children = { ViewLayout, Separator }
                 };
                 NameLabel.SetBinding(Label.TextProperty, "Title");
                 Description.SetBinding(Label.TextProperty, "Description");

@@ -8,39 +8,39 @@ namespace FieldServiceApp.Views.ViewCellTemplates
         public MainScreenListViewCell()
         {
            
-            var PaymentTermsLabel = new Label
+            var label1 = new Label
             {
                 TextColor = Color.FromHex("#0059ad"),
                 FontSize = Device.Idiom == TargetIdiom.Phone ? 9: Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                 VerticalOptions = LayoutOptions.CenterAndExpand
             };
           
-            var salesAmountLabel = new Label
+            var label2 = new Label
             {
                 TextColor = Color.FromHex("#757575"),
                 FontSize = Device.Idiom == TargetIdiom.Phone ? 9: Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
 
-            var stageLabel = new Label
+            var label6 = new Label
             {
                 TextColor = Color.FromHex("#757575"),
                 FontSize = Device.Idiom == TargetIdiom.Phone ? 9: Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
 
-            var opportunityDateLabel = new Label
+            var label3 = new Label
             {
                 TextColor = Color.FromHex("#757575"),
                 FontSize = Device.Idiom == TargetIdiom.Phone ? 9: Device.GetNamedSize(NamedSize.Small, typeof(Label)) ,
                 IsVisible = Device.Idiom == TargetIdiom.Phone ? false : true
             };
 
-            var prMgrLabel = new Label
+            var label4 = new Label
             {
                 TextColor = Color.FromHex("#757575"),
                 FontSize = Device.Idiom == TargetIdiom.Phone ? 9: Device.GetNamedSize(NamedSize.Small, typeof(Label))
             };
 
-            var caLabel = new Label
+            var label5 = new Label
             {
                 TextColor = Color.FromHex("#757575"),
                 FontSize = Device.Idiom == TargetIdiom.Phone ? 9: Device.GetNamedSize(NamedSize.Small, typeof(Label))
@@ -77,42 +77,42 @@ namespace FieldServiceApp.Views.ViewCellTemplates
                 ColumnSpacing = 0
             };
 
-            PaymentTermsLabel.SetBinding(Label.TextProperty, "Label1");
-            salesAmountLabel.SetBinding(Label.TextProperty, "Label2String");
-            opportunityDateLabel.SetBinding(Label.TextProperty, "Label3");
-            prMgrLabel.SetBinding(Label.TextProperty, "Label4");
-            caLabel.SetBinding(Label.TextProperty, "Label5");
-            stageLabel.SetBinding(Label.TextProperty, "Label6");
+            label1.SetBinding(Label.TextProperty, "Label1");
+            label2.SetBinding(Label.TextProperty, "Label2String");
+            label3.SetBinding(Label.TextProperty, "Label3");
+            label4.SetBinding(Label.TextProperty, "Label4");
+            label5.SetBinding(Label.TextProperty, "Label5");
+            label6.SetBinding(Label.TextProperty, "Label6");
             statusImage.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "Icon");
 
 
 
-            layout.Children.Add(PaymentTermsLabel, 0, 0);
-            layout.Children.Add(salesAmountLabel, 1, 0);
-            layout.Children.Add(stageLabel, 1, 1);
+            layout.Children.Add(label1, 0, 0);
+            layout.Children.Add(label2, 1, 0);
+            layout.Children.Add(label6, 1, 1);
 
 
 
-            layout.Children.Add(opportunityDateLabel, 2, 0);
-            layout.Children.Add(prMgrLabel, 3, 0);
-            layout.Children.Add(caLabel, 4, 0);
+            layout.Children.Add(label3, 2, 0);
+            layout.Children.Add(label4, 3, 0);
+            layout.Children.Add(label5, 4, 0);
             layout.Children.Add(statusImage, 5, 0);
 
-            Grid.SetColumnSpan(PaymentTermsLabel, 1);
-            Grid.SetRowSpan(PaymentTermsLabel, 2);
-            Grid.SetColumnSpan(salesAmountLabel, 1);
-            Grid.SetColumnSpan(stageLabel, 4);
+            Grid.SetColumnSpan(label1, 1);
+            Grid.SetRowSpan(label1, 2);
+            Grid.SetColumnSpan(label2, 1);
+            Grid.SetColumnSpan(label6, 4);
 
-            Grid.SetColumnSpan(opportunityDateLabel, 1);
-            Grid.SetColumnSpan(prMgrLabel, 1);
-            Grid.SetColumnSpan(caLabel, 1);
+            Grid.SetColumnSpan(label3, 1);
+            Grid.SetColumnSpan(label4, 1);
+            Grid.SetColumnSpan(label5, 1);
             Grid.SetColumnSpan(statusImage, 1);
             Grid.SetRowSpan(statusImage, 2);
 
 
-            StackLayout itemClass = new StackLayout { Orientation = StackOrientation.Horizontal, BackgroundColor = Color.FromHex(_backGroundChanger++ % 2 != 0 ? "#fafafa" : "#eeeeee"), Margin = 2 };
-            itemClass.Children.Add(layout);
-            this.View = itemClass;
+            StackLayout itemLayout = new StackLayout { Orientation = StackOrientation.Horizontal, BackgroundColor = Color.FromHex(_backGroundChanger++ % 2 != 0 ? "#fafafa" : "#eeeeee"), Margin = 2 };
+            itemLayout.Children.Add(layout);
+            this.View = itemLayout;
            
         }
 
