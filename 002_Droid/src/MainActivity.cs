@@ -46,7 +46,7 @@ namespace FieldServiceApp.Droid
 			VersionTracking.Track();
 
 			//Status bar
-			if ((int) Build.VERSION.SdkInt >= 21)
+			if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
 			{
 				Window?.AddFlags (Android.Views.WindowManagerFlags.DrawsSystemBarBackgrounds);
 			}
@@ -92,7 +92,7 @@ namespace FieldServiceApp.Droid
 
 		void CreateNotificationChannel()
 		{
-			if ((int) Build.VERSION.SdkInt < 26)
+			if (Build.VERSION.SdkInt < BuildVersionCodes.O)
 			{
 				// Notification channels are new in API 26 (and not a part of the
 				// support library). There is no need to create a notification

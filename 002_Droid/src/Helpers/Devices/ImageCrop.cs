@@ -48,19 +48,19 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 		public static Bitmap RotateBitmapIfNecessary(string filePath)
 		{
 			ExifInterface exifInterface = new ExifInterface(filePath);
-			int orientation = (int)exifInterface.GetAttributeInt(ExifInterface.TagOrientation, (int)Orientation.Normal);
+			int orientation = exifInterface.GetAttributeInt(ExifInterface.TagOrientation, (int)Orientation.Normal);
 			var shouldBreakExif = false;
 
             if (orientation != (int)Orientation.Normal)
             {
             	var bmOptions = new BitmapFactory.Options {InJustDecodeBounds = true};
             	BitmapFactory.DecodeFile(filePath, bmOptions);
-            	if (bmOptions.OutWidth > bmOptions.OutHeight && orientation is 3 or 6 or 8)
+            	if (bmOptions.OutWidth > bmOptions.OutHeight && orientation is (int)Orientation.Rotate180 or (int)Orientation.Rotate90 or (int)Orientation.Rotate270)
             	{
             		shouldBreakExif = true;
 				}
 
-                if (bmOptions.OutHeight > bmOptions.OutWidth && orientation is 1 or 2 or 3 or 4 or 7 or 8 or 5)
+                if (bmOptions.OutHeight > bmOptions.OutWidth && orientation is (int)Orientation.Normal or (int)Orientation.FlipHorizontal or (int)Orientation.Rotate180 or (int)Orientation.FlipVertical or (int)Orientation.Transverse or (int)Orientation.Rotate270 or (int)Orientation.Transpose)
                 {
 	                shouldBreakExif = true;
                 }

@@ -84,8 +84,7 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 		{
 			base.OnElementChanged(e);
              
-			var childView   = ViewGroup.GetChildAt(1);
-            if (childView is not ViewGroup childView1 || ViewGroup.FindViewById(Resource.Id.navigationbar_container) is not LinearLayout linearLayout) return;
+            if (ViewGroup.GetChildAt(1) is not ViewGroup childView1 || ViewGroup.FindViewById(Resource.Id.navigationbar_container) is not LinearLayout linearLayout) return;
 			linearLayout.Visibility         = Android.Views.ViewStates.Gone;
 			
             if (childView1.GetChildAt(0) is not TabLayout childView0) return;
@@ -125,8 +124,7 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 				Control.FitStrategy = SignaturePad.Droid.SignaturePadView.StretchStrategy.Inverse;
 				return;
 			}
-            var context = Context;
-            var signatureView = new global::SignaturePad.Droid.SignaturePadView(context);
+            var signatureView = new global::SignaturePad.Droid.SignaturePadView(Context);
 			signatureView.BackgroundColor = e.NewElement?.BackgroundColor.ToAndroid() ?? default;
 			signatureView.StrokeColor = e.NewElement?.StrokeColor.ToAndroid() ?? default;
 			signatureView.StrokeWidth = e.NewElement?.StrokeWidth ?? 5f;
