@@ -27,7 +27,7 @@ namespace FieldServiceApp.Views
 			this.InitializeComponent();
 			this.BindingContext = MasterPageViewModel = new MasterPageViewModel();
 			MasterPage.Instance = this;
-			this.MenuListView.ItemsSource = (this.BindingContext as MasterPageViewModel)?.ItemsList;
+			this.MenuListView.ItemsSource = MasterPageViewModel.ItemsList;
 		}
 		#endregion
 
@@ -94,7 +94,7 @@ namespace FieldServiceApp.Views
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		void OnHomeTabbed(object sender, System.EventArgs e)
+		void OnHomeTapped(object sender, System.EventArgs e)
 		{
 			Instance.OpenMenu = false;
 		}
