@@ -139,7 +139,7 @@ namespace FieldServiceApp.Tests
             foreach (var detail in new[] { "Johannesburg North", "+27 82 555 0142", "sam.carter@contoso.example", "Printers and POS terminals" })
                 StringAssert.Contains(screen, "\"" + detail + "\"");
             // three resolved or closed calls of the user (not Lerato's), two of them on one day, for two clients
-            var stats = new[] { ("TaskCompleted", "3"), ("FastestCompleted", "0:45"), ("LongestTest", "3:15"), ("KmDriven", "0"), ("MostTasks", "2"),
+            var stats = new[] { ("TaskCompleted", "3"), ("FastestCompleted", "0:45"), ("LongestTime", "3:15"), ("KmDriven", "0"), ("MostTasks", "2"),
                                 ("EventsAttended", "0"), ("StarReviews", "0"), ("ClientServiced", "2"), ("AverageTime", "1:50") };
             foreach (var (name, value) in stats)
                 StringAssert.Contains(screen, "#Lbl" + name + "P \"" + value + "\"");

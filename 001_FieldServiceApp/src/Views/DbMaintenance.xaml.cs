@@ -33,7 +33,7 @@ namespace FieldServiceApp.Views
             RootPageViewModel.Instance.ParentPage = new MainScreen();
         }
 
-        private async void UpdateBasics_OnOnButtonTapped(object sender, EventArgs e)
+        private async void UpdateBasics_OnButtonTapped(object sender, EventArgs e)
         {         
             if (!await Application.Current.MainPage.DisplayAlert("Updating templates",
                 "You are about to update the database templates\n" +
@@ -109,7 +109,7 @@ namespace FieldServiceApp.Views
             return false;
         }
 
-        private async void UpdateLookUpTables_OnOnButtonTapped(object sender, EventArgs e)
+        private async void UpdateLookUpTables_OnButtonTapped(object sender, EventArgs e)
         {
             if (!await Application.Current.MainPage.DisplayAlert("Updating lookup tables",
                 "You are about to update the lookup tables\n" +
@@ -155,7 +155,7 @@ namespace FieldServiceApp.Views
             }
         }
 
-        private async void Reset_OnOnButtonTapped(object sender, EventArgs e)
+        private async void Reset_OnButtonTapped(object sender, EventArgs e)
         {
             if (!await Application.Current.MainPage.DisplayAlert("Database Reset...",
                 "Are you sure you want to reset the\n" +
@@ -192,7 +192,7 @@ namespace FieldServiceApp.Views
             RootPageViewModel.Instance = null;
         }
 
-        private async void UpdateBusinessObjects_OnOnButtonTapped(object sender, EventArgs e)
+        private async void UpdateBusinessObjects_OnButtonTapped(object sender, EventArgs e)
         {
             if (!await Application.Current.MainPage.DisplayAlert("Refresh Service Calls",
                 "You are about to re-download all\n" +

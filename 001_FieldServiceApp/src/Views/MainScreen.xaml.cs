@@ -23,7 +23,7 @@ namespace FieldServiceApp.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MainScreen : ContentView
     {
-        public readonly MainScreenViewModel Instance;
+        public readonly MainScreenViewModel ViewModel;
 
         public static bool Descending;
         public static SortedItemList SortedItemList;
@@ -34,7 +34,7 @@ namespace FieldServiceApp.Views
         {
             InitializeComponent();
             StaticMainScreen = this;
-            BindingContext = Instance = new MainScreenViewModel();
+            BindingContext = ViewModel = new MainScreenViewModel();
             SortedItemList = SortedItemList.Label4;
             if (Device.Idiom == TargetIdiom.Phone) SetPhoneScreen();
 
@@ -48,16 +48,16 @@ namespace FieldServiceApp.Views
 
             if (string.IsNullOrEmpty(StaticData.ActiveTimeEvents?.StartEvent))
             {
-                Instance.TimeEventText = "Select TimeEvent...";
-                Instance.TimeEventColor = Color.FromHex("#757575");
+                ViewModel.TimeEventText = "Select TimeEvent...";
+                ViewModel.TimeEventColor = Color.FromHex("#757575");
             }
             else
             {
-                Instance.TimeEventText = StaticData.ActiveTimeEvents?.StartEvent;
-                Instance.TimeEventColor = Color.FromHex("#142846");
+                ViewModel.TimeEventText = StaticData.ActiveTimeEvents?.StartEvent;
+                ViewModel.TimeEventColor = Color.FromHex("#142846");
             }
 
-            Instance.IsRefreshing = false;
+            ViewModel.IsRefreshing = false;
         }
 
         /// <summary>
@@ -172,7 +172,7 @@ namespace FieldServiceApp.Views
         {
             if (string.IsNullOrEmpty(EntrySearch.SearchText.Text))
             {
-                Instance.ItemsListView = _mainScreenItemModels;
+                ViewModel.ItemsListView = _mainScreenItemModels;
                 return;
             }
 
@@ -197,7 +197,7 @@ namespace FieldServiceApp.Views
                     else if (item.Status.ToLower().Contains(EntrySearch.SearchText.Text.ToLower())) sortedList.Add(item);
             }).ConfigureAwait(false);
 
-            Device.BeginInvokeOnMainThread(() => { Instance.ItemsListView = sortedList; });
+            Device.BeginInvokeOnMainThread(() => { ViewModel.ItemsListView = sortedList; });
         }
 
         /// <summary>
@@ -274,7 +274,7 @@ namespace FieldServiceApp.Views
         public async void CatPicker_On_IndexChanged(bool spinner)
         {
             if (!StaticData.ActiveAuthenticatedUser.DatabaseInitialized) return;
-            if (spinner) Instance.IsRefreshing = true;
+            if (spinner) ViewModel.IsRefreshing = true;
             try
             {
                 EntrySearch.SearchText.Text = string.Empty;
@@ -284,7 +284,7 @@ namespace FieldServiceApp.Views
                 {
                     var task = new TaskFactory().StartNew(() =>
                     {
-                        Instance.ItemsListView = _mainScreenItemModels = new MainScreenList().GetNewList(SortedItemList,
+                        ViewModel.ItemsListView = _mainScreenItemModels = new MainScreenList().GetNewList(SortedItemList,
                             SelectedObject.Instance.LanneviaObjectIndex, Descending);
                     }, tokenSource.Token);
 
@@ -301,7 +301,7 @@ namespace FieldServiceApp.Views
             }
             finally
             {
-                Device.BeginInvokeOnMainThread(() => { Instance.IsRefreshing = false; });
+                Device.BeginInvokeOnMainThread(() => { ViewModel.IsRefreshing = false; });
             }
         }
 
@@ -343,11 +343,11 @@ namespace FieldServiceApp.Views
                 Descending = false;
             }
 
-            if (Instance.ItemsListView == null) return;
+            if (ViewModel.ItemsListView == null) return;
 
-            var list = Instance.ItemsListView.ToList();
+            var list = ViewModel.ItemsListView.ToList();
 
-            Instance.ItemsListView =
+            ViewModel.ItemsListView =
                 new ObservableCollection<MainScreenItemModel>(MainScreenList.SortItems(list, SortedItemList, Descending));
         }
 

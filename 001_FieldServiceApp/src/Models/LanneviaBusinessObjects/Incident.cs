@@ -256,7 +256,7 @@ namespace FieldServiceApp.Models.LanneviaBusinessObjects
             Device.BeginInvokeOnMainThread(() =>
             {
                 StaticMainScreen.CatPicker_On_IndexChanged(true);
-                StaticMainScreen.Instance.IsRefreshing = false;
+                StaticMainScreen.ViewModel.IsRefreshing = false;
             });
         }
         

@@ -13,12 +13,12 @@ namespace FieldServiceApp.Models.ViewModels
     {
         public readonly ReadResponse Journal;
         public readonly ReadResponse ReadResponse;
-        private readonly ViewModelBase _sidePanel;
+        private readonly ViewModelBase _viewModelBase;
 
-        public NewJournalViewModel(ReadResponse readResponse, ReadResponse journal, ViewModelBase sidePanel)
+        public NewJournalViewModel(ReadResponse readResponse, ReadResponse journal, ViewModelBase viewModelBase)
         {
             Journal = journal;
-            _sidePanel = sidePanel;
+            _viewModelBase = viewModelBase;
             ReadResponse = readResponse;
         }
 
@@ -235,7 +235,7 @@ namespace FieldServiceApp.Models.ViewModels
 
         public void CloseTapped()
         {
-            _sidePanel.SidePanel = new JournalList(ReadResponse, _sidePanel);
+            _viewModelBase.SidePanel = new JournalList(ReadResponse, _viewModelBase);
         }
 
     }

@@ -20,7 +20,7 @@ namespace FieldServiceApp.Views.Assets
     public partial class AssetList : ContentView
     {
         private readonly ReadResponse _readResponse;
-        private readonly ViewModelBase _sidePanel;
+        private readonly ViewModelBase _viewModelBase;
         public static AssetList StaticAssetList;
         readonly AssetViewModel _viewModel;
 
@@ -29,7 +29,7 @@ namespace FieldServiceApp.Views.Assets
             InitializeComponent();
             BindingContext = _viewModel = new AssetViewModel(readResponse, viewModelBase, readResponse.BusObRecId);
             _readResponse = readResponse;
-            _sidePanel = viewModelBase;
+            _viewModelBase = viewModelBase;
             GetAssets();
             StaticAssetList = this;
         }
@@ -97,7 +97,7 @@ namespace FieldServiceApp.Views.Assets
                     BusObPublicId = associatedBusinessObject.BusObPublicId,
                     Fields = associatedBusinessObject.Fields,
                 };
-                var incidentViewModel = (IncidentViewModel)_sidePanel;
+                var incidentViewModel = (IncidentViewModel)_viewModelBase;
                 var customerSummary = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectSummaryByNameV1("Customer", false);
                 var customerReadResponse = LanneviaBusinessObjectApi.Instance.BusinessObjectGetBusinessObjectByRecIdV1(customerSummary.BusObId, associatedBusinessObject.ReadFieldInformation("PrimaryUserRecID"), false);
                 var ciStatuses = GetCiStatus(associatedBusinessObject.ReadFieldInformation("ConfigurationItemTypeName"));

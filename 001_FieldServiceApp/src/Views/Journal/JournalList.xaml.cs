@@ -19,7 +19,7 @@ namespace FieldServiceApp.Views.Journal
     public partial class JournalList : ContentView
     {
         private readonly ReadResponse _readResponse;
-        private readonly ViewModelBase _sidePanel;
+        private readonly ViewModelBase _viewModelBase;
         private readonly JournalsViewModel _instance;
 
         public JournalList(ReadResponse readResponse, ViewModelBase viewModelBase)
@@ -27,7 +27,7 @@ namespace FieldServiceApp.Views.Journal
             InitializeComponent();
             BindingContext = _instance = new JournalsViewModel(readResponse, viewModelBase, readResponse.BusObRecId);
             _readResponse = readResponse;
-            _sidePanel = viewModelBase;
+            _viewModelBase = viewModelBase;
             GetJournals();
         }
 
@@ -123,38 +123,38 @@ namespace FieldServiceApp.Views.Journal
                 switch (journalTypeName)
                 {
                     case "Journal - Comment":
-                        contentView = new Comment(_readResponse, _sidePanel, busObRecId);
+                        contentView = new Comment(_readResponse, _viewModelBase, busObRecId);
                         break;
                     case "Journal - Customer Request":
-                        contentView = new CustomerRequest(_readResponse, _sidePanel, busObRecId);
+                        contentView = new CustomerRequest(_readResponse, _viewModelBase, busObRecId);
                         break;
                     case "Journal - History":
-                        contentView = new History(_readResponse, _sidePanel, busObRecId);
+                        contentView = new History(_readResponse, _viewModelBase, busObRecId);
                         break;
                     case "Journal - Mail History":
-                        contentView = new MailHistory(_readResponse, _sidePanel, busObRecId);
+                        contentView = new MailHistory(_readResponse, _viewModelBase, busObRecId);
                         break;
                     case "Journal - Note":
-                        contentView = new Note(_readResponse, _sidePanel, busObRecId);
+                        contentView = new Note(_readResponse, _viewModelBase, busObRecId);
                         break;
                     case "Journal - Queue History":
-                        contentView = new QueueHistory(_readResponse, _sidePanel, busObRecId);
+                        contentView = new QueueHistory(_readResponse, _viewModelBase, busObRecId);
                         break;
                     case "Journal - Remote Support History":
-                        contentView = new RemoteSupportHistory(_readResponse, _sidePanel, busObRecId);
+                        contentView = new RemoteSupportHistory(_readResponse, _viewModelBase, busObRecId);
                         break;
                     case "Journal - SLM History":
-                        contentView = new SLMHistory(_readResponse, _sidePanel, busObRecId);
+                        contentView = new SLMHistory(_readResponse, _viewModelBase, busObRecId);
                         break;
                     case "Service Call Activity":
-                        contentView = new ServiceCallActivity(_readResponse, _sidePanel, busObRecId);
+                        contentView = new ServiceCallActivity(_readResponse, _viewModelBase, busObRecId);
                         break;
                     default:
-                        contentView = new Note(_readResponse, _sidePanel, busObRecId);
+                        contentView = new Note(_readResponse, _viewModelBase, busObRecId);
                         break;
                 }
 
-                _sidePanel.SidePanel = contentView;
+                _viewModelBase.SidePanel = contentView;
             }
             catch (Exception ex)
             {
@@ -189,11 +189,11 @@ namespace FieldServiceApp.Views.Journal
                         newReadResponse.SetFieldInformation(summary.BusObId, "JournalTypeID");
                         newReadResponse.SetFieldInformation(summary.DisplayName, "JournalTypeName");
 
-                        newJournalsBindingModel = new NewJournalViewModel(_readResponse, newReadResponse, _sidePanel);
+                        newJournalsBindingModel = new NewJournalViewModel(_readResponse, newReadResponse, _viewModelBase);
                     }, tokenSource.Token);
                     if (await Task.WhenAny(task).ConfigureAwait(false) == task && newJournalsBindingModel != null)
                     {
-                        Device.BeginInvokeOnMainThread(() => { _sidePanel.SidePanel = new NewNote(newJournalsBindingModel); });
+                        Device.BeginInvokeOnMainThread(() => { _viewModelBase.SidePanel = new NewNote(newJournalsBindingModel); });
                     }
                     tokenSource.Cancel();
                     task.Wait(tokenSource.Token);

@@ -26,7 +26,7 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 		[Preserve(AllMembers = true)]
 		public static void RunCrop(ref string oldPath, double imageWidth, double imageHeight, double CircleContainerSideSize)
 		{
-			Bitmap bmp                                   = Associated.RotateBitmapIfNecessary(oldPath);
+			Bitmap bmp                                   = BitmapHelper.RotateBitmapIfNecessary(oldPath);
             int originalWidth                            = bmp.Width;
             int originalHeight                           = bmp.Height;
 
@@ -38,12 +38,12 @@ namespace FieldServiceApp.Droid.Helpers.Devices
 				(originalWidth  * CircleContainerSideSize) / originalHeight :
 				(originalHeight * CircleContainerSideSize) / originalWidth;
 
-            Associated.PerformCrop(bmp, Convert.ToInt32(resultWidth), Convert.ToInt32(resultHeight), CircleContainerSideSize, ref oldPath);
+            BitmapHelper.PerformCrop(bmp, Convert.ToInt32(resultWidth), Convert.ToInt32(resultHeight), CircleContainerSideSize, ref oldPath);
 		}
 	}
 
 	[Preserve(AllMembers = true)]
-	public static class Associated
+	public static class BitmapHelper
 	{
 		public static Bitmap RotateBitmapIfNecessary(string filePath)
 		{
